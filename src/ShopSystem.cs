@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System;
 using System.Security.Cryptography;
-using JsonFx.Json;
-using Ionic.Zip;
-using Ionic.Crc;
 
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using P2;
 using Pathfinding;
 using UnityEngine;
 

@@ -1505,7 +1505,7 @@ public class STATE : MonoBehaviour {
         GameObject finish = GameObject.Find("教学");
         if (finish != null) {
             finish.GetComponent<TweenScale>().enabled = true;
-            finish.GetComponent<DestroyAfterSome>().enabled = true;
+            finish.GetComponent<DestroyAfterSomeTime>().enabled = true;
             finish.transform.localScale = new Vector3(1F, 0.603F, 0.603F);
             if (instance.HOST_ADRESS == "arena") {
                 Destroy(finish);

@@ -99,7 +99,7 @@ public class TextLibrary : MonoBehaviour {
     {
         // This path is relative to the process working directory. Every file in the folder is read
         // as a translation, whatever its extension, and a missing folder throws.
-        string[] files = Directory.GetFiles(@"Config\Translation\");
+        string[] files = Directory.GetFiles(Path.Combine("Config", "Translation"));
         for(int i=0; i<files.Length; i++)
         {
                // An empty file makes lines[0] throw before anything from it is added.

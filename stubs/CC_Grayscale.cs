@@ -3,5 +3,5 @@ using UnityEngine;
 
 public class CC_Grayscale : MonoBehaviour
 {
-    public float amount = 1f;
+    public float amount;
 }

@@ -3,6 +3,6 @@ using UnityEngine;
 
 public class CC_PhotoFilter : MonoBehaviour
 {
-    public Color color = new Color(1f, 0.5f, 0.2f, 1f);
-    public float density = 0.35f;
+    public Color color;
+    public float density;
 }

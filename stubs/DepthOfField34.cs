@@ -3,6 +3,6 @@ using UnityEngine;
 
 public class DepthOfField34 : MonoBehaviour
 {
-    public float focalPoint = 1f;
+    public float focalPoint;
     public float focalSize;
 }

@@ -1,4 +1,5 @@
-// Stand-in for NGUI's UISprite: a widget with colour and alpha, nothing drawn.
+// Stand-in for NGUI's UISprite: a widget that names the atlas sprite it shows; nothing is drawn.
 public class UISprite : UIWidget
 {
+    public string spriteName;
 }

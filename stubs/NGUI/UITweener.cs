@@ -15,7 +15,6 @@ public abstract class UITweener : MonoBehaviour
 
     private float factor;
     private bool forward = true;
-    private float lastTime = -1f;
 
     public AnimationOrTween.Direction direction
     {
@@ -24,17 +23,9 @@ public abstract class UITweener : MonoBehaviour
 
     protected abstract void OnUpdate(float f);
 
-    protected void OnEnable()
+    private void Update()
     {
-        lastTime = -1f;
-    }
-
-    protected void Update()
-    {
-        float now = Time.realtimeSinceStartup;
-        float delta = lastTime < 0f ? 0f : now - lastTime;
-        lastTime = now;
-        float step = duration > 0f ? delta / duration : 1f;
+        float step = duration > 0f ? Time.unscaledDeltaTime / duration : 1f;
         factor += forward ? step : -step;
         if (factor >= 1f || factor <= 0f)
         {

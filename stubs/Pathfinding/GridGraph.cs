@@ -9,10 +9,11 @@
 //   obstacleMask    layers that block a node
 //   probeDirection  where a node looks for ground: -Vector3.up on the side-view play field (creatures
 //                   stand on decks and ground), Vector3.forward on the top-view world map (sea)
-//   probeLength     how far that probe reaches
-// A node is walkable when its probe hits ground within probeLength or the node lies inside a ground
-// collider (a ladder), and it lies inside no obstacle collider. Everything of the 2D game lies flat in
-// x and y, so "inside" means that a ray along z through the node's x and y hits the collider.
+//   probeLength     how far that probe reaches; on the play field this also sets how high a step
+//                   walkers climb, as the nodes beside a step need ground within it
+// A node is walkable when its probe hits a ground collider within probeLength or the node lies inside
+// one (a ladder), and it lies inside no obstacle collider. Everything of the 2D game lies flat in x and y,
+// so "inside" means inside the collider's x-y extent, whatever its z.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -31,8 +32,6 @@ namespace Pathfinding
 
         internal GraphNode[] nodes = new GraphNode[0];
 
-        const float ZReach = 1000f;
-
         // Builds the nodes and gives each connected walkable region the next area id after lastArea.
         internal void Scan(ref int lastArea)
         {
@@ -46,12 +45,53 @@ namespace Pathfinding
                     n.x = x;
                     n.y = y;
                     n.position = center + new Vector3((x + 0.5f - width * 0.5f) * nodeSize, (y + 0.5f - depth * 0.5f) * nodeSize, 0f);
-                    RaycastHit hit;
-                    bool ground = Physics.Raycast(n.position, probeDirection, out hit, probeLength, groundMask) || Inside(n.position, groundMask);
-                    n.walkable = ground && !Inside(n.position, obstacleMask);
                     nodes[y * width + x] = n;
                 }
             }
+
+            // The colliders are read once and each marks the nodes it covers or that its probe reaches,
+            // with the hits Physics.Raycast would give: enabled colliders of active objects, by bounds.
+            bool[] ground = new bool[nodes.Length];
+            bool[] blocked = new bool[nodes.Length];
+            Vector3 reach = probeDirection.normalized * probeLength;
+            foreach (GameObject go in Host.Objects())
+            {
+                int bit = 1 << go.layer;
+                bool isGround = (groundMask & bit) != 0;
+                bool isObstacle = (obstacleMask & bit) != 0;
+                if ((!isGround && !isObstacle) || !go.activeInHierarchy)
+                    continue;
+                foreach (Collider c in go.GetComponents<Collider>())
+                {
+                    if (!c.enabled)
+                        continue;
+                    Bounds b = c.bounds;
+                    int x0 = FirstIndex(b.min.x - Mathf.Max(reach.x, 0f), center.x, width);
+                    int x1 = LastIndex(b.max.x - Mathf.Min(reach.x, 0f), center.x, width);
+                    int y0 = FirstIndex(b.min.y - Mathf.Max(reach.y, 0f), center.y, depth);
+                    int y1 = LastIndex(b.max.y - Mathf.Min(reach.y, 0f), center.y, depth);
+                    for (int y = y0; y <= y1; y++)
+                    {
+                        for (int x = x0; x <= x1; x++)
+                        {
+                            int i = y * width + x;
+                            Vector3 p = nodes[i].position;
+                            float d;
+                            if (p.x >= b.min.x && p.x <= b.max.x && p.y >= b.min.y && p.y <= b.max.y)
+                            {
+                                ground[i] |= isGround;
+                                blocked[i] |= isObstacle;
+                            }
+                            else if (isGround && b.IntersectRay(new Ray(p, probeDirection), out d) && d <= probeLength)
+                            {
+                                ground[i] = true;
+                            }
+                        }
+                    }
+                }
+            }
+            for (int i = 0; i < nodes.Length; i++)
+                nodes[i].walkable = ground[i] && !blocked[i];
 
             Queue<GraphNode> open = new Queue<GraphNode>();
             foreach (GraphNode start in nodes)
@@ -75,10 +115,15 @@ namespace Pathfinding
             }
         }
 
-        static bool Inside(Vector3 p, LayerMask mask)
+        // Index range of the nodes whose coordinate along one axis lies within [min, max].
+        int FirstIndex(float min, float middle, int count)
         {
-            RaycastHit hit;
-            return Physics.Raycast(new Vector3(p.x, p.y, p.z - ZReach), Vector3.forward, out hit, 2f * ZReach, mask);
+            return Mathf.Max(0, Mathf.CeilToInt((min - middle) / nodeSize + count * 0.5f - 0.5f));
+        }
+
+        int LastIndex(float max, float middle, int count)
+        {
+            return Mathf.Min(count - 1, Mathf.FloorToInt((max - middle) / nodeSize + count * 0.5f - 0.5f));
         }
 
         GraphNode At(int x, int y)

@@ -1,6 +1,8 @@
 // Stand-in for Unity's audio and text assets: an AudioSource keeps its clip and playing state.
 namespace UnityEngine
 {
+    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+
     public class AudioClip : Object
     {
         public float length = 1f;
@@ -15,6 +17,8 @@ namespace UnityEngine
         public bool loop;
         public bool mute;
         public bool playOnAwake;
+        public float spread, minDistance = 1f, maxDistance = 500f;
+        public AudioRolloffMode rolloffMode;
         bool playing;
         float startedAt;
         /// <summary>Plays until the clip's length has passed, unless it loops.</summary>

@@ -179,6 +179,8 @@ namespace UnityEngine
         /// <summary>The addresses opened, printed as they are (a browser is another program).</summary>
         public static readonly List<string> openedURLs = new List<string>();
         public static void LoadLevel(int level) { Host.levelToLoad = level; }
+        /// <summary>The game has one scene: loading it by name reloads level 0.</summary>
+        public static void LoadLevel(string name) { Host.levelToLoad = 0; }
         public static void Quit() { Host.quit = true; Debug.Log("Application.Quit"); }
         public static void OpenURL(string url)
         {

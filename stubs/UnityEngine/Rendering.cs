@@ -10,9 +10,12 @@ namespace UnityEngine
         public static Shader Find(string name) { return new Shader { m_name = name }; }
     }
 
+    public enum FilterMode { Point, Bilinear, Trilinear }
+
     public class Texture : Object
     {
         public int width, height;
+        public FilterMode filterMode = FilterMode.Bilinear;
     }
 
     /// <summary>Art is a blank texture of the given size.</summary>

@@ -103,7 +103,13 @@ namespace UnityEngine
             if (space == Space.Self) localRotation = localRotation * q;
             else rotation = q * rotation;
         }
-        public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
+        public void Rotate(Vector3 axis, float angle) { Rotate(axis, angle, Space.Self); }
+        public void Rotate(Vector3 axis, float angle, Space space)
+        {
+            Quaternion q = Quaternion.AngleAxis(angle, axis);
+            if (space == Space.Self) localRotation = localRotation * q;
+            else rotation = q * rotation;
+        }
 
         public void LookAt(Transform target) { LookAt(target.position); }
         public void LookAt(Vector3 target)

@@ -1,0 +1,23 @@
+using System.IO;
+using UnityEngine;
+
+/// <summary>Starts the game as `dotnet run --project example` does, in the repository root, with PlayerPrefs and saves in a folder of the test's own.</summary>
+public static class Boot
+{
+    public static void Start()
+    {
+        Data.Root = Path.GetFullPath(Path.Combine(System.AppContext.BaseDirectory, "../../../.."));
+        Directory.SetCurrentDirectory(Data.Root);
+        Host.Reset();
+        PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "pirates-tests-prefs.txt");
+        PlayerPrefs.DeleteAll();
+        Host.loadLevel = level => Scene.Build();
+        Scene.Build();
+        Frames(120);
+    }
+
+    public static void Frames(int n)
+    {
+        for (int i = 0; i < n; i++) Host.Step();
+    }
+}

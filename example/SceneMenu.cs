@@ -151,9 +151,11 @@ public static partial class Scene
     /// <summary>A row of the ship-part list (PauseMenu.DisplayCategory): button, tile icon, backdrop and count.</summary>
     static GameObject ShipItemPrefab()
     {
+        // The row itself is the button: DisplayCategory names the row by tile index.
         GameObject item = Prefab("SHIPITEM");
-        UIButtonMessage button = Button("button", item, null, "SelectTile");
-        button.gameObject.AddComponent<UIButtonSound>().audioClip = new AudioClip("click");
+        item.AddComponent<BoxCollider>();
+        item.AddComponent<UIButtonMessage>().functionName = "SelectTile";
+        item.AddComponent<UIButtonSound>().audioClip = new AudioClip("click");
         GameObject icon = Obj("icon", item);
         Render(icon);
         icon.AddComponent<AnimateTiledTexture>();

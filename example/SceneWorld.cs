@@ -37,6 +37,14 @@ public static partial class Scene
             commands.Commands.Add(Label("text", button, ""));
         }
         commands.upgrade_clip = new AudioClip("upgrade");
+        // A row of the owned-item list of an equipment slot (UICommands.EquipSlot).
+        commands.ItemPrefab = Prefab("EQUIP_ITEM");
+        commands.ItemPrefab.AddComponent<BoxCollider>();
+        commands.ItemPrefab.AddComponent<UIButtonMessage>().functionName = "EquipItem";
+        Label("NAME", commands.ItemPrefab, "");
+        // The ship system panel's part categories (PauseMenu.DisplayCategory).
+        foreach (string c in new[] { "hull", "decor", "food", "special" })
+            Label("text", Button(c, Find("SHIPITEMPOINTER").transform.parent.gameObject, engineObject, "SelectCategory").gameObject, c.ToUpper());
 
         Label("QUARTER", worldUI, "").gameObject.AddComponent<Quarter>();
         Wild wild = Obj("Wild", null).AddComponent<Wild>();

@@ -508,10 +508,10 @@ public class PauseMenu : MonoBehaviour {
 			OBJ.transform.FindChild("eq2").FindChild("weapon").renderer.enabled = false;
 		}
 		if (pi.STATS.EQUIP3 != -1) {
-			int passive = Engine.instance.Equips.PassiveItems[pi.STATS.EQUIP3].texture;// MESH
+			int passive = Engine.instance.Equips.PassiveItems[pi.STATS.PassiveID()].texture;// MESH
 			OBJ.transform.FindChild("eq3").FindChild("weapon").renderer.enabled = true;
 			OBJ.transform.FindChild("eq3").FindChild("weapon").renderer.material.SetTexture("_MainTex",Engine.instance.Equips.PassiveItemSkins[passive]);
-			OBJ.transform.FindChild("eq3").FindChild("NAME").GetComponent<UILabel>().text = Engine.instance.Equips.PassiveItems[pi.STATS.EQUIP3].TAG.ToUpper();
+			OBJ.transform.FindChild("eq3").FindChild("NAME").GetComponent<UILabel>().text = Engine.instance.Equips.PassiveItems[pi.STATS.PassiveID()].TAG.ToUpper();
 		} else {
 			OBJ.transform.FindChild("eq3").FindChild("weapon").renderer.enabled = false;
 		}
@@ -565,13 +565,11 @@ public class PauseMenu : MonoBehaviour {
 		float max2 = 20f;
 		List<int> Indexes = Engine.instance.OurShipDATA.SIM_LOGIC.GetCrewIndexesIncCaptain(0);
 		for (int i = 0; i < Indexes.Count; i++) {
-			// Skill levels are read from Crew[i], not Crew[Indexes[i]]. Only the count of Indexes
-			// is taken from the roster list.
-			float skillcount = Engine.instance.OurShipDATA.Crew[i].STATS.GetSkillLV("MAP AWARENESS");
+			float skillcount = Engine.instance.OurShipDATA.Crew[Indexes[i]].STATS.GetSkillLV("MAP AWARENESS");
 			max += 5f * skillcount;
 		}
 		for (int i = 0; i < Indexes.Count; i++) {
-			float skillcount = Engine.instance.OurShipDATA.Crew[i].STATS.GetSkillLV("MAP READING");
+			float skillcount = Engine.instance.OurShipDATA.Crew[Indexes[i]].STATS.GetSkillLV("MAP READING");
 			max2 += skillcount * 30f;
 		}
 		

@@ -35,6 +35,7 @@ public static partial class Scene
         pop.enabled = false;
 
         GameObject story = Obj("STORY", Obj("STORY.ANCHOR", root));
+        Slide(story, new Vector3(0f, -1500f, 0f), false);
         Label("label", story, "");
         Button("answer1", story, null, "Answer").gameObject.AddComponent<UILabel>();
         Button("answer2", story, null, "Answer").gameObject.AddComponent<UILabel>();

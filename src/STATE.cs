@@ -441,10 +441,9 @@ public class STATE : MonoBehaviour {
 
             // 世界描述标签解析
             {
-            // The tags are written with a trailing "_", and this split keeps empty entries, so one
-            // empty tag is added to WorldDescription. The list is not cleared first, so loading
-            // again in the same scene adds the tags a second time.
-            string[] meta = values[11].Split(new char[1] { '_' });
+            // The tags are written with a trailing "_"; the empty entries are dropped. The list is
+            // not cleared first, so loading again in the same scene adds the tags a second time.
+            string[] meta = values[11].Split(new char[1] { '_' }, System.StringSplitOptions.RemoveEmptyEntries);
                 for (int i = 0; i < meta.Length; i++) {
                     instance.WorldDescription.Add(meta[i]);
                 }

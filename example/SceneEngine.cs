@@ -37,6 +37,7 @@ public static partial class Scene
         Render(Prefab("AllowArea"));
         GameObject light = Prefab("lantern_light");
         light.AddComponent<Light2D>().LightRadius = 3f;
+        light.AddComponent<RealisticLightLogic>().light = light.GetComponent<Light2D>();
         Sail();
 
         Emblem();
@@ -52,6 +53,7 @@ public static partial class Scene
         coin.AddComponent<SphereCollider>().radius = 0.2f;
         Render(coin);
         coin.AddComponent<ParticleSystem>();
+        coin.AddComponent<RaycastParent>().loot = true;
         GameObject blood = Prefab("BloodCube");
         blood.AddComponent<Rigidbody>();
         Render(blood);
@@ -90,7 +92,9 @@ public static partial class Scene
 
         // Effects the code holds on to: a carried cannonball, a torch's light, the tactical overlay and marker.
         Render(Prefab("fx_carried_cannonball"));
-        Prefab("fx_torch_light").AddComponent<Light2D>().LightRadius = 2f;
+        GameObject torch = Prefab("fx_torch_light");
+        torch.AddComponent<Light2D>().LightRadius = 2f;
+        torch.AddComponent<RealisticLightLogic>().light = torch.GetComponent<Light2D>();
         TacticalOverlay();
         Render(Prefab("fx_tactical_marker"));
         foreach (string list in new[] { "effects_other.txt", "effects_hit.txt", "effects_death.txt", "effects_blood.txt" })
@@ -106,7 +110,7 @@ public static partial class Scene
 
         // Engine.RandomPrefabs 0..3: on a corpse, on crap, unused, on a meal; the World part adds the
         // pause menu's and shop's (Prefab_List, 10..12).
-        Render(Prefab("random_corpse"));
+        Render(Prefab("random_corpse")).gameObject.AddComponent<ResetRotatio>();
         Render(Prefab("random_flies"));
         Prefab("random_2");
         Render(Prefab("random_cutlery"));
@@ -436,6 +440,18 @@ public static partial class Scene
             GameObject part = Obj(f.Name, go);
             if (f.FieldType == typeof(GameObject)) part.AddComponent<UISprite>();
             f.SetValue(sheet, f.FieldType == typeof(GameObject) ? (object)part : part.AddComponent(f.FieldType));
+        }
+        // Morale and hunger flash when they fall under 30 %.
+        foreach (UILabel percent in new[] { sheet.STAT_TEXT_MORALE, sheet.STAT_TEXT_HUNGER })
+        {
+            IfAboveTween flash = percent.gameObject.AddComponent<IfAboveTween>();
+            flash.below = 30;
+            flash.color = percent.gameObject.AddComponent<TweenColor>();
+            flash.color.from = Color.red;
+            flash.color.enabled = false;
+            flash.scale = percent.gameObject.AddComponent<TweenScale>();
+            flash.scale.from = Vector3.one * 1.5f;
+            flash.scale.enabled = false;
         }
         return panel;
     }

@@ -42,7 +42,7 @@ public class FriendSystem
         int friendship = pirate.STATS.GetFriend(other.name);
         // Independent of the chat branch, so a team 0 bully still chats after the 10% damage roll.
         if (pirate.STATS.GetSkillLV("BULLY") > 0 && UnityEngine.Random.Range(0, 100) < 10 && pirate.STATS.TEAM == 0)
-            Engine.instance.OurShipDATA.TakeDamage(pirate, other);
+            Engine.instance.OurShipDATA.TakeDamage(other, pirate);
         // Within ±30 the morale gap decides the tone; outside it, morale no longer matters.
         if (Mathf.Abs(pirate.STATS.MORALE - other.STATS.MORALE) > 200f && Mathf.Abs(friendship) <= 30)
         {
@@ -147,7 +147,7 @@ public class FriendSystem
     {
         Pirate pirate = Engine.instance.OurShipDATA.Crew[index];
         Pirate other = Engine.instance.OurShipDATA.Crew[target];
-        pirate.STATS.AddFriend("tavern" + IslandGenerator.instance.index, Simulation.instance.day);
+        pirate.STATS.AddFriend("tavern" + IslandGenerator.instance.index, Simulation.instance.day - pirate.STATS.GetFriend("tavern" + IslandGenerator.instance.index));
         pirate.eatdelay = 0.0f;
         string PICKED_HELLO_STR = Engine.instance.LIBRARY.friend_tavernrum[UnityEngine.Random.Range(0, Engine.instance.LIBRARY.friend_tavernrum.Count)];
         pirate.Talk2(PICKED_HELLO_STR, 9f, 15f);
@@ -171,7 +171,7 @@ public class FriendSystem
         Pirate pirate = Engine.instance.OurShipDATA.Crew[index];
         Pirate other = Engine.instance.OurShipDATA.Crew[target];
         int equipIndex = pirate.STATS.EQUIP1;
-        pirate.STATS.AddFriend("weaponupgrade" + IslandGenerator.instance.index, Simulation.instance.day);
+        pirate.STATS.AddFriend("weaponupgrade" + IslandGenerator.instance.index, Simulation.instance.day - pirate.STATS.GetFriend("weaponupgrade" + IslandGenerator.instance.index));
         pirate.eatdelay = 0.0f;
         string PICKED_HELLO_STR = Engine.instance.LIBRARY.friend_weaponupgrade[UnityEngine.Random.Range(0, Engine.instance.LIBRARY.friend_weaponupgrade.Count)];
         string PCIKED_STRING1 = PICKED_HELLO_STR.Replace("[X]", Engine.instance.Equips.ITEMS[equipIndex].WEAPON_NAME);
@@ -205,7 +205,7 @@ public class FriendSystem
     {
         Pirate pirate = Engine.instance.OurShipDATA.Crew[index];
         Pirate other = Engine.instance.OurShipDATA.Crew[target];
-        pirate.STATS.AddFriend("tavernfood" + IslandGenerator.instance.index, Simulation.instance.day);
+        pirate.STATS.AddFriend("tavernfood" + IslandGenerator.instance.index, Simulation.instance.day - pirate.STATS.GetFriend("tavernfood" + IslandGenerator.instance.index));
         pirate.eatdelay = 0.0f;
         string PICKED_HELLO_STR = Engine.instance.LIBRARY.friend_tavernrum[UnityEngine.Random.Range(0, Engine.instance.LIBRARY.friend_tavernrum.Count)];
         pirate.Talk2(PICKED_HELLO_STR, 9f, 15f);

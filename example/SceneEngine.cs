@@ -61,11 +61,13 @@ public static partial class Scene
         MessageText("MessageText2", true);
 
         // Engine.Cannons: 0 a cannonball, 1 an explosion point, 2 a thrown weapon, 3 a fishing hook, 4 a bomb.
+        // ShipData.SpawnCannon pushes shots with a drag-free path's velocity divided by one fixed step: a body
+        // of that step's mass (0.02) and no air drag flies off at that velocity and lands on the target.
         GameObject ball = Prefab("cannon_ball");
-        ball.AddComponent<Rigidbody>();
+        ball.AddComponent<Rigidbody>().mass = 0.02f;
         ball.AddComponent<SphereCollider>().enabled = false;
         Render(ball);
-        ball.AddComponent<IfAboveThenSlow>();
+        ball.AddComponent<IfAboveThenSlow>().drag = 0f;
         Expire(Prefab("cannon_explosion"), 1f);
         GameObject thrown = Prefab("cannon_thrown");
         thrown.AddComponent<Rigidbody>();
@@ -74,7 +76,7 @@ public static partial class Scene
         thrown.AddComponent<ProjectileCollider>();
         Expire(thrown, 4f);
         GameObject fishHook = Prefab("cannon_fishhook");
-        fishHook.AddComponent<Rigidbody>();
+        fishHook.AddComponent<Rigidbody>().mass = 0.02f;
         Render(fishHook);
         fishHook.AddComponent<CatchFish>();
         Expire(Prefab("cannon_bomb"), 1f);

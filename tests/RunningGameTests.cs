@@ -106,6 +106,21 @@ public class RunningGameTests
     }
 
     [Fact]
+    public void AManCannonFiresAtAnEnemyBeyondTenUnitsAndTheShotFliesToIt()
+    {
+        Continue("cannon.save");
+        for (int i = 0; i < 60 && Part("-7_-6_-1").CANNONS > 0; i++) Boot.Frames(15);
+        GameObject shot = GameObject.Find("cannon_ball(Clone)");
+        float enemy = Crew("敌人").prefab.transform.position.x;
+        Boot.Frames(120);
+
+        Assert.Equal(0, Part("-7_-6_-1").CANNONS);
+        Assert.True(Crew("炮手").STATS.ABILITIES_XP[1] > 0);
+        // The flight takes 0.55 * 4.5 seconds: two seconds after the shot it is past halfway.
+        Assert.True(shot.transform.position.x > (enemy - 7f) / 2f);
+    }
+
+    [Fact]
     public void TrainingLevelsTheCaptainUpAndCookingRaisesTheCooksSkill()
     {
         Continue("levels.save");

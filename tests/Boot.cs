@@ -9,8 +9,6 @@ public static class Boot
         Data.Root = Path.GetFullPath(Path.Combine(System.AppContext.BaseDirectory, "../../../.."));
         Directory.SetCurrentDirectory(Data.Root);
         Host.Reset();
-        // One world for every run of a test: its checks then don't hang on a lucky roll.
-        UnityEngine.Random.seed = 1;
         PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "pirates-tests-prefs.txt");
         PlayerPrefs.DeleteAll();
         Host.loadLevel = level => Scene.Build();

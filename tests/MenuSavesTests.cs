@@ -131,7 +131,8 @@ public class MenuSavesTests
         Boot.Frames(180);
         Assert.Same(playing, STATE.instance);
 
-        Program.Command("key Space");
+        // Paused as the pause key does once the fade has cleared (J21 tests the key itself).
+        Simulation.instance.PauseManual();
         Program.Command("send STATE ReturnToMainMenu");
         Until(() => STATE.instance != playing, 600);
         Assert.True(Simulation.instance.menu);

@@ -89,6 +89,15 @@ public static class Data
             if (type == typeof(AudioClip)) return new AudioClip(value);
             throw new InvalidDataException("no asset named " + value + " for a " + type.Name);
         }
+        if (type.IsClass && type.GetConstructor(Type.EmptyTypes) != null)
+        {
+            // A record inside a record (a weapon's boosts): its fields in order, separated by ':'.
+            object record = Activator.CreateInstance(type);
+            string[] values = value.Split(':');
+            FieldInfo[] fields = type.GetFields();
+            for (int i = 0; i < values.Length; i++) fields[i].SetValue(record, Parse(values[i], fields[i].FieldType));
+            return record;
+        }
         throw new InvalidDataException("can't read a " + type.Name);
     }
 }

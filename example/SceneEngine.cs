@@ -61,14 +61,16 @@ public static partial class Scene
         MessageText("MessageText2", true);
 
         // Engine.Cannons: 0 a cannonball, 1 an explosion point, 2 a thrown weapon, 3 a fishing hook, 4 a bomb.
+        // A shot gets its flight as a force over one fixed step (ShipData.GetTrajectoryVelocity):
+        // shots weigh one fixed step.
         GameObject ball = Prefab("cannon_ball");
-        ball.AddComponent<Rigidbody>();
+        ball.AddComponent<Rigidbody>().mass = 0.02f;
         ball.AddComponent<SphereCollider>().enabled = false;
         Render(ball);
         ball.AddComponent<IfAboveThenSlow>();
         Expire(Prefab("cannon_explosion"), 1f);
         GameObject thrown = Prefab("cannon_thrown");
-        thrown.AddComponent<Rigidbody>();
+        thrown.AddComponent<Rigidbody>().mass = 0.02f;
         thrown.AddComponent<SphereCollider>().isTrigger = true;
         Render(Obj("weapon", thrown));
         thrown.AddComponent<ProjectileCollider>();

@@ -83,11 +83,13 @@ public static partial class Scene
         }
 
         // The play field: island ground and ship decks, half-unit nodes from x -60 to 140, y -19 to 11.
+        // Walkers stand above blocks and ground, climb inside ladders and stairs, never inside a block.
         AstarPath astar = Find("A*").GetComponent<AstarPath>();
         astar.graphs.Add(new GridGraph
         {
             center = new Vector3(40f, -4f, 0f), width = 400, depth = 60, nodeSize = 0.5f,
-            groundMask = (1 << LayerBlock) | (1 << LayerVillage), probeLength = 1f
+            groundMask = (1 << LayerBlock) | (1 << LayerVillage) | (1 << LayerLadder) | (1 << LayerWalkable),
+            obstacleMask = (1 << LayerBlock) | (1 << LayerVillage), probeLength = 1f
         });
         // The world map: one node on each sea point of the map texture, over the map's ground.
         int cells = (engine.MAP_LINUX_TEX != null ? engine.MAP_LINUX_TEX.width : 1024) / 16;
@@ -393,12 +395,22 @@ public static partial class Scene
             l.maWeapon = preview;
         }
         string[] bars = { "life", "combat", "guns", "morale", "sailing", "rigging", "cooking", "survival", "speech", "hunger", "carpentry" };
+        CharSheet filled = Find("CharSheet").GetComponent<CharSheet>();
         for (int i = 0; i < bars.Length; i++)
         {
             GameObject bar = WorldBox(bars[i], sheet, new Vector3(0.5f, 0.06f, 0.1f));
             bar.transform.localPosition = new Vector3(0.5f, 0.6f - 0.1f * i, 0f);
             bar.AddComponent<InfoLabel>();
-            Obj("value", bar).AddComponent<UISprite>();
+            // The life, morale and hunger remarks read the sheet's own bars, which ShowFullCharCard fills.
+            GameObject value = bars[i] == "life" ? filled.STAT_SPRITE_LIFE.gameObject : bars[i] == "morale" ? filled.Morale : bars[i] == "hunger" ? filled.Hunger : null;
+            if (value == null)
+            {
+                Obj("value", bar).AddComponent<UISprite>();
+                continue;
+            }
+            value.name = "value";
+            value.transform.parent = bar.transform;
+            value.transform.localPosition = Vector3.zero;
         }
     }
 

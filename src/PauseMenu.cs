@@ -26,7 +26,7 @@ public class PauseMenu : MonoBehaviour {
 		instance = this;
 		
 		// Parks the radial menu far off-screen, the position later checks treat as hidden.
-		Engine.instance.RadialOverlay.transform.position = new Vector3(10000, 10000, 1000);
+		Engine.instance.RadialOverlay.transform.position = new Vector3(10000, 10000, 10000);
 	}
 
 	public UILabel SHIPBUILD_INFOLABEL;

@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// Tells whether the creature touches a ladder tile. Ladder tiles are triggers on layer 12
 /// (Engine.ConstructTile, ShipLibrary.ProcessTile). onladderdelay is the time until which the
-/// creature counts as just off a ladder, so Pirate does not hop there.
+/// creature counts as just off a ladder, so Pirate does not hop there. On a ladder it does not fall.
 /// </summary>
 public class PirateLadderLogic : MonoBehaviour
 {
@@ -29,6 +29,15 @@ public class PirateLadderLogic : MonoBehaviour
             onladderdelay = Time.time + 0.5f;
         }
         onladder = ladders.Count > 0;
+    }
+
+    // A creature on a ladder holds on to it: it does not fall while it climbs.
+    private void FixedUpdate()
+    {
+        if (onladder && rigidbody.velocity.y < 0f)
+        {
+            rigidbody.velocity = new Vector3(rigidbody.velocity.x, 0f, rigidbody.velocity.z);
+        }
     }
 
     private void OnTriggerEnter(Collider other)

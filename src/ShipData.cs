@@ -2951,9 +2951,9 @@ public class ShipData : MonoBehaviour
             }
             else
             {
-                // Parry needs a parry boost on the attacker's weapon slot, or PARRY BASICS beating
+                // Parry needs a parry boost on the victim's melee weapon, or PARRY BASICS beating
                 // a 0 to 100 roll.
-                if (victim.STATS.GetBoost("parry", eqNum) >= 0 || victim.STATS.GetSkillLV("PARRY BASICS") > Random.Range(0, 101))
+                if (victim.STATS.GetBoost("parry", victim.STATS.EQUIP1) >= 0 || victim.STATS.GetSkillLV("PARRY BASICS") > Random.Range(0, 101))
                 {
                     hit = false;
                     SFX.instance.PlaySound2("parry", false, Vector3.zero, Random.Range(0.8f, 1.2f));
@@ -3614,6 +3614,7 @@ public class ShipData : MonoBehaviour
         KilledPirateStatistics(victim);
 
         victim.prefab.GetComponent<CapsuleCollider>().height = 0.14f;
+        bool onship = victim.prefab.transform.parent == this.transform;
         victim.prefab.transform.parent = Engine.instance.OurShipDATA.transform;
         victim.prefab.rigidbody.constraints = RigidbodyConstraints.None;
         victim.prefab.rigidbody.collisionDetectionMode = CollisionDetectionMode.Continuous;
@@ -3629,9 +3630,8 @@ public class ShipData : MonoBehaviour
             GameObject prefab_to_spawn = Instantiate(Engine.instance.RandomPrefabs[0], victim.prefab.transform.position, Quaternion.identity) as GameObject;
             prefab_to_spawn.transform.parent = victim.prefab.transform;
 
-            // Just before this, the corpse was parented to OurShipDATA, so this is true only when
-            // this instance is the player's ship.
-            if (victim.prefab.transform.parent == this.transform)
+            // Only a victim that stood on this ship becomes its "dead body" tile.
+            if (onship)
             {
                 ShipItemData se = victim.prefab.AddComponent<ShipItemData>();
                 se.TILE_INDEX = 54;

@@ -29,7 +29,8 @@ public class Stats
     public int AI;
     public int AI_GRAPPLE;
     public int AI_CANNON;
-    public int AI_MOVE;
+    // No card switch or save holds AI_MOVE: crew follow move orders.
+    public int AI_MOVE = 1;
 
     public int TP;
     public int BIO_BUILD;

@@ -28,8 +28,9 @@ public class QuickRope2 : MonoBehaviour
         QuickRope2 rope = go.AddComponent<QuickRope2>();
         rope.ropeEnd = new GameObject("Rope_End");
         rope.ropeEnd.transform.position = end;
+        // The Line type draws with a line material of its own.
         if (type == BasicRopeTypes.Line)
-            go.AddComponent<LineRenderer>();
+            go.AddComponent<LineRenderer>().sharedMaterial = new Material(Shader.Find("Particles/Alpha Blended"));
         rope.ApplyRopeSettings();
         return rope;
     }

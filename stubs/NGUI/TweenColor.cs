@@ -1,4 +1,4 @@
-// Stand-in for NGUI's TweenColor: tweens the colour of the widget on its object.
+// Stand-in for NGUI's TweenColor: tweens the colour of the widget on its object or, as NGUI does, below it.
 using UnityEngine;
 
 public class TweenColor : UITweener
@@ -8,6 +8,9 @@ public class TweenColor : UITweener
 
     protected override void OnUpdate(float f)
     {
-        GetComponent<UIWidget>().color = Color.Lerp(from, to, f);
+        UIWidget widget = GetComponent<UIWidget>();
+        if (widget == null)
+            widget = GetComponentInChildren<UIWidget>();
+        widget.color = Color.Lerp(from, to, f);
     }
 }

@@ -53,11 +53,14 @@ namespace UnityEngine
             {
                 Bounds local = LocalBounds;
                 Transform t = transform;
+                // Transform.TransformPoint of each corner, with the world pose read once.
+                Vector3 position = t.position, scale = t.lossyScale;
+                Quaternion rotation = t.rotation;
                 Vector3 min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue), max = -min;
                 for (int i = 0; i < 8; i++)
                 {
                     Vector3 corner = local.center + Vector3.Scale(local.extents, new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1));
-                    Vector3 w = t.TransformPoint(corner);
+                    Vector3 w = position + rotation * Vector3.Scale(scale, corner);
                     min = Vector3.Min(min, w);
                     max = Vector3.Max(max, w);
                 }

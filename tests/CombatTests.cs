@@ -54,7 +54,7 @@ public class CombatTests
         return pi;
     }
 
-    /// <summary>Our first hull row at y -7, where the ship editor starts, and the ground under A*.</summary>
+    /// <summary>A row of our ship's parts, placed as the ship editor places them, and the A* graph rescanned.</summary>
     static void BuildDeck(int from, int to, int y, int tile)
     {
         for (int x = from; x <= to; x++)

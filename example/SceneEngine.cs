@@ -72,7 +72,7 @@ public static partial class Scene
         ball.AddComponent<IfAboveThenSlow>().drag = 0f;
         Expire(Prefab("cannon_explosion"), 1f);
         GameObject thrown = Prefab("cannon_thrown");
-        thrown.AddComponent<Rigidbody>();
+        thrown.AddComponent<Rigidbody>().mass = 0.02f;
         thrown.AddComponent<SphereCollider>().isTrigger = true;
         Render(Obj("weapon", thrown));
         thrown.AddComponent<ProjectileCollider>();

@@ -54,6 +54,7 @@ public static class Program
             case "mouse": Mouse(float.Parse(w[1]), float.Parse(w[2])); break;
             case "click": Click(0); break;
             case "rclick": Click(1); break;
+            case "drag": Drag(float.Parse(w[1]), float.Parse(w[2]), float.Parse(w[3]), float.Parse(w[4])); break;
             case "send": Send(w[1], w[2], w.Length > 3 ? string.Join(" ", w, 3, w.Length - 3) : null); break;
             case "labels": Labels(); break;
             case "show": Show(string.Join(" ", w, 1, w.Length - 1)); break;
@@ -102,6 +103,16 @@ public static class Program
         Input.SetMouseButton(button, true);
         Frames(1);
         Input.SetMouseButton(button, false);
+        Frames(1);
+    }
+
+    /// <summary>Holds the left button from one world point to another, moving over ten frames.</summary>
+    static void Drag(float x1, float y1, float x2, float y2)
+    {
+        Mouse(x1, y1);
+        Input.SetMouseButton(0, true);
+        for (int i = 1; i <= 10; i++) Mouse(x1 + (x2 - x1) * i / 10f, y1 + (y2 - y1) * i / 10f);
+        Input.SetMouseButton(0, false);
         Frames(1);
     }
 

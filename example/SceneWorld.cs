@@ -157,8 +157,9 @@ public static partial class Scene
         WorldTween<TweenScale>(hint.gameObject).from = new Vector3(0.001f, 0.001f, 0.001f);
         hint.transform.localScale = new Vector3(0.001f, 0.001f, 0.001f);
 
-        GameObject list = Obj("ShopSystem", worldHud);
-        list.transform.localScale = Vector3.one * 0.1f;
+        // The list stands in front of the main camera, where ShopSystem's rays reach it; ShopActivator
+        // shows it (scale 1) and shrinks it again.
+        GameObject list = Obj("ShopSystem", mainCamera.gameObject, new Vector3(-12f, 8f, 50f));
         ShopSystem shop = list.AddComponent<ShopSystem>();
         shop.OWN_GOLD = Label("OWN_GOLD", list, "");
         WorldTween<TweenScale>(shop.OWN_GOLD.gameObject);
@@ -169,6 +170,7 @@ public static partial class Scene
         shop.ShopOwnItemPrefab = WorldShopRow("SHOP_OWN_ROW");
         shop.PiratePrefab = WorldShopRow("SHOP_PIRATE_ROW");
         shop.OwnPiratePrefab = WorldShopRow("SHOP_OWN_PIRATE_ROW");
+        list.transform.localScale = new Vector3(0.001f, 0.001f, 0.001f);
     }
 
     /// <summary>A ShopSystem row: its texts, a flashing backdrop and the BUY button the click is tested against.</summary>
@@ -420,6 +422,9 @@ public static partial class Scene
                 if (group.TAG == "actions")
                 {
                     tile.tag = "shop_action";
+                    // The button above the shopkeeper: the pointer's ray finds it, and it blocks orders.
+                    tile.layer = LayerUI;
+                    tile.AddComponent<BoxCollider>();
                     tile.AddComponent<ShopActivator>().data = string.Empty;
                 }
             }

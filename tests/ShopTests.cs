@@ -1,0 +1,242 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>J37–J38: the town shop of Simulation, opened by pausing near a merchant, and the ShopSystem list opened from a shop's sign.</summary>
+public class ShopTests
+{
+    static ShipData Ship { get { return Engine.instance.OurShipDATA; } }
+
+    static Pirate Captain { get { return Ship.Crew[Engine.instance.selected_pirate]; } }
+
+    /// <summary>A new random world, the fade over: the captain's ship lies at the home town. The seed gives
+    /// a town with no hostile animal, which would keep the merchants' hint down.</summary>
+    static void NewGame()
+    {
+        Boot.Start();
+        Random.seed = 7;
+        Program.Command("send STATE RestartRandomGame");
+        Program.Command("wait 6");
+    }
+
+    /// <summary>Puts the captain beside the town's merchant of that kind (the walk there is J22's) and lets the clock tick.</summary>
+    static void StandBy(string kind)
+    {
+        Pirate merchant = null;
+        for (int i = 0; i < Ship.Crew.size; i++)
+            if (Ship.Crew[i].STATS.ABILITY1 == "Merchant" && Ship.Crew[i].STATS.ABILITY2 == kind) merchant = Ship.Crew[i];
+        Captain.prefab.transform.position = merchant.prefab.transform.position;
+        Program.Command("wait 2");
+        Assert.Equal(kind, Simulation.instance.selected_shop);
+    }
+
+    /// <summary>The names of the town shop's row buttons, as ShopBuy/ShopSell name them (kind_category_index_price).</summary>
+    static List<string> Buttons()
+    {
+        var names = new List<string>();
+        foreach (Transform entry in GameObject.Find("SHOP.POINT").transform.Find("POINT"))
+            names.Add(entry.Find("BUY").GetChild(0).name);
+        return names;
+    }
+
+    static int Price(string button)
+    {
+        return int.Parse(button.Split('_')[3]);
+    }
+
+    static ShopActivator Sign(string kind)
+    {
+        return Engine.instance.shop_activators.Find(a => a.data.StartsWith(kind));
+    }
+
+    static void ClickAt(Vector3 p)
+    {
+        Program.Command("mouse " + p.x + " " + p.y);
+        Program.Command("click");
+    }
+
+    [Fact]
+    public void AMerchantBesideTheCaptainLightsTheHintAndThePauseOpensHisShopWhereRowsBuyAndSell()
+    {
+        NewGame();
+        StandBy("Weapon");
+        Assert.Equal(Vector3.one, GameObject.Find("SHOP.INFO").transform.localScale);
+        Program.Command("key Space");
+        Assert.Equal(Vector3.one, GameObject.Find("SHOP.POINT").transform.localScale);
+        string melee = Buttons().Find(b => b.StartsWith("buy_wep_")), ranged = Buttons().Find(b => b.StartsWith("buy_rwep_"));
+        int gold = Ship.GOLD, items = Ship.ITEMS.size;
+
+        Program.Command("send Engine ShopTransaction " + melee);
+        Program.Command("send Engine ShopTransaction " + ranged);
+        Assert.Equal(gold - Price(melee) - Price(ranged), Ship.GOLD);
+        Assert.Equal(Ship.GOLD.ToString(), STATE.instance.ui_golddisplay.text);
+        Assert.Equal("wep", Ship.ITEMS[items].category);
+        Assert.Equal("r wep", Ship.ITEMS[items + 1].category);
+        Assert.Equal(Price(ranged), (int)Engine.instance.Equips.ITEMS[Ship.ITEMS[items + 1].index].PRICE);
+
+        // One coin short: refused.
+        Ship.GOLD = Price(ranged) - 1;
+        Program.Command("send Engine ShopTransaction " + ranged);
+        Assert.Equal(Price(ranged) - 1, Ship.GOLD);
+        Assert.Equal(items + 2, Ship.ITEMS.size);
+
+        // The sell list prices the ranged weapon at half what was paid.
+        Program.Command("send Engine ShopSell SHOP.SELL");
+        string sell = "sell_rwep_" + (items + 1) + "_" + Price(ranged) / 2;
+        Assert.Contains(sell, Buttons());
+        Program.Command("send Engine ShopTransaction " + sell);
+        Assert.Equal(Price(ranged) - 1 + Price(ranged) / 2, Ship.GOLD);
+        Assert.Equal(items + 1, Ship.ITEMS.size);
+        Assert.Equal(0, Host.exceptions);
+    }
+
+    [Fact]
+    public void TavernHiresAtTheListedPriceAndAKickedHandReturnsForHireAtAPriceRebuiltFromHisWorth()
+    {
+        NewGame();
+        StandBy("Tavern");
+        Program.Command("key Space");
+        string hire = Buttons()[0];
+        int index = int.Parse(hire.Split('_')[2]);
+        Pirate hand = Ship.Crew[index];
+        float salary = hand.STATS.SALARY;
+        bool banker = Engine.instance.LIBRARY.bio_past[hand.STATS.BIO_PAST].Contains("BANKER");
+        Ship.GOLD = Price(hire);
+
+        Program.Command("send Engine ShopTransaction " + hire);
+        Assert.Equal(0, hand.STATS.TEAM);
+        Assert.Equal(0, Ship.GOLD);
+        Assert.Equal(banker ? salary : salary / 2f, hand.STATS.SALARY);
+        Assert.DoesNotContain(hire, Buttons());
+
+        // Kicking lists our hands but never the captain.
+        Program.Command("send Engine ShopSell SHOP.SELL");
+        string kick = "sell_tavern_" + index;
+        Assert.Equal(new List<string> { kick }, Buttons());
+        Program.Command("send Engine ShopTransaction " + kick);
+        Assert.Equal(3, hand.STATS.TEAM);
+        Assert.Equal(9, hand.STATS.GROUP);
+        Assert.Equal((int)(hand.STATS.EXP() * 2) + hand.STATS.ABILITIES.Count * 100, hand.STATS.SALARY);
+        Assert.Empty(Buttons());
+        Assert.Equal(0, Host.exceptions);
+    }
+
+    [Fact]
+    public void SellListShowsTwentyThreeEntriesAPageAndMerchantSkillRaisesWhatASaleFetches()
+    {
+        NewGame();
+        Program.Command("key L+P");
+        StandBy("Food");
+        Program.Command("key Space");
+        Program.Command("send Engine ShopSell SHOP.SELL");
+        Transform point = GameObject.Find("SHOP.POINT").transform.Find("POINT");
+        Assert.Equal(24, point.childCount);
+        Assert.Equal("SHOP_NEXT(Clone)", point.GetChild(23).name);
+
+        Program.Command("send Engine SellPage buy");
+        Assert.Equal("SHOP_PREV(Clone)", point.GetChild(0).name);
+        Assert.StartsWith("sell_tile_23_", Buttons()[1]);
+        Program.Command("send Engine PrewPage buy");
+        Assert.StartsWith("sell_tile_0_", Buttons()[0]);
+
+        // Two MERCHANT levels in the crew: 5% more a level on the listed price.
+        Captain.STATS.AddSkill("MERCHANT", 2);
+        Program.Command("send Engine ShopSell SHOP.SELL");
+        string sell = Buttons().Find(b => Price(b) >= 20);
+        int gold = Ship.GOLD;
+        Program.Command("send Engine ShopTransaction " + sell);
+        Assert.Equal(gold + Price(sell) + (int)(Price(sell) / 100f * 10), Ship.GOLD);
+        Assert.Equal(0, Host.exceptions);
+    }
+
+    [Fact]
+    public void AShopSignOpensTheListWhoseRowsBuySellAndScrollAndASecondClickClosesIt()
+    {
+        NewGame();
+        ShopActivator sign = Sign("weapon_shop");
+        ClickAt(sign.transform.position);
+        Assert.True(sign.open);
+        Assert.Equal(1, Engine.instance.Opens());
+        Assert.Equal(Vector3.one, ShopSystem.instance.transform.localScale);
+        Assert.Equal("BUY", ShopSystem.instance.INFO.text);
+        Assert.Equal(sign.data.Split(new[] { '<' }, System.StringSplitOptions.RemoveEmptyEntries).Length - 1, ShopSystem.instance.ShopItems.Count);
+        Program.Command("wait 1");
+
+        ShopItem row = ShopSystem.instance.ShopItems[0];
+        int gold = Ship.GOLD, items = Ship.ITEMS.size, price = int.Parse(row.PRICE.text);
+        ClickAt(row.BUY.transform.position);
+        Assert.Equal(gold - price, Ship.GOLD);
+        Assert.Equal(items + 1, Ship.ITEMS.size);
+
+        // Dragging the background 4 up scrolls the rows 1.5 times the travel after the first step.
+        float y = row.transform.position.y;
+        Vector3 back = ShopSystem.instance.BACK.transform.position;
+        Program.Command("drag " + (back.x - 5) + " " + (back.y - 4) + " " + (back.x - 5) + " " + back.y);
+        Assert.Equal(y + 5.4f, row.transform.position.y, 2);
+
+        Program.Command("send ShopSystem OpenShopSell");
+        Program.Command("wait 1");
+        Assert.Equal("出售", ShopSystem.instance.INFO.text);
+        ShopItem bought = ShopSystem.instance.ShopItems[items];
+        int sale = int.Parse(bought.PRICE.text);
+        ClickAt(bought.BUY.transform.position);
+        Assert.Equal(gold - price + sale, Ship.GOLD);
+        Assert.Equal(items, Ship.ITEMS.size);
+
+        ClickAt(sign.transform.position);
+        Assert.False(sign.open);
+        Assert.Equal(0, Engine.instance.Opens());
+        Assert.True(ShopSystem.instance.transform.localScale.x < 0.01f);
+        Assert.Equal(0, Host.exceptions);
+    }
+
+    [Fact]
+    public void TheListHiresKicksAndStacksGoodsAndOnlyTheLastSignClickedStaysOpen()
+    {
+        NewGame();
+        ShopActivator tavern = Sign("tavern_shop"), food = Sign("food_shop");
+        ClickAt(tavern.transform.position);
+        Assert.Equal("雇佣", ShopSystem.instance.INFO.text);
+        Program.Command("wait 1");
+        ShopItem row = ShopSystem.instance.ShopItems[0];
+        Pirate hand = Ship.Crew[int.Parse(row.name)];
+        float salary = hand.STATS.SALARY;
+        int listed = ShopSystem.instance.ShopItems.Count;
+        Ship.GOLD = (int)salary;
+        ClickAt(row.BUY.transform.position);
+        Assert.Equal(0, hand.STATS.TEAM);
+        Assert.Equal(salary / (hand.STATS.HasAbility("贪婪") ? 2.5f : 3.5f), hand.STATS.SALARY);
+        Assert.Equal(listed - 1, ShopSystem.instance.ShopItems.Count);
+
+        // Broke now: the next hand stays in the tavern.
+        Program.Command("wait 1");
+        Pirate next = Ship.Crew[int.Parse(ShopSystem.instance.ShopItems[0].name)];
+        ClickAt(ShopSystem.instance.ShopItems[0].BUY.transform.position);
+        Assert.Equal(3, next.STATS.TEAM);
+
+        // Two of us: the kick list holds the hand alone, never the captain.
+        Program.Command("send ShopSystem OpenShopSell");
+        Assert.Equal("踢走", ShopSystem.instance.INFO.text);
+        Assert.Single(ShopSystem.instance.ShopItems);
+        Program.Command("wait 1");
+        ClickAt(ShopSystem.instance.ShopItems[0].BUY.transform.position);
+        Assert.Equal(3, hand.STATS.TEAM);
+        Assert.Empty(ShopSystem.instance.ShopItems);
+
+        // Another sign closes the tavern; its goods stack in one entry.
+        ClickAt(food.transform.position);
+        Assert.False(tavern.open);
+        Assert.True(food.open);
+        Program.Command("wait 1");
+        row = ShopSystem.instance.ShopItems[0];
+        Ship.GOLD = 1000;
+        int items = Ship.ITEMS.size;
+        ClickAt(row.BUY.transform.position);
+        ClickAt(row.BUY.transform.position);
+        Item goods = Ship.ITEMS[Ship.ITEMS.size - 1];
+        Assert.Equal(items + 1, Ship.ITEMS.size);
+        Assert.Equal(2, goods.amount);
+        Assert.Equal(row.INFO.text, Engine.instance.Tiles[goods.index].NAME);
+        Assert.Equal(0, Host.exceptions);
+    }
+}

@@ -35,6 +35,7 @@ public static partial class Scene
         pop.enabled = false;
 
         GameObject story = Obj("STORY", Obj("STORY.ANCHOR", root));
+        Slide(story, new Vector3(0f, -1500f, 0f), false);
         Label("label", story, "");
         Button("answer1", story, null, "Answer").gameObject.AddComponent<UILabel>();
         Button("answer2", story, null, "Answer").gameObject.AddComponent<UILabel>();
@@ -151,9 +152,11 @@ public static partial class Scene
     /// <summary>A row of the ship-part list (PauseMenu.DisplayCategory): button, tile icon, backdrop and count.</summary>
     static GameObject ShipItemPrefab()
     {
+        // The row itself is the button: DisplayCategory names the row by tile index.
         GameObject item = Prefab("SHIPITEM");
-        UIButtonMessage button = Button("button", item, null, "SelectTile");
-        button.gameObject.AddComponent<UIButtonSound>().audioClip = new AudioClip("click");
+        item.AddComponent<BoxCollider>();
+        item.AddComponent<UIButtonMessage>().functionName = "SelectTile";
+        item.AddComponent<UIButtonSound>().audioClip = new AudioClip("click");
         GameObject icon = Obj("icon", item);
         Render(icon);
         icon.AddComponent<AnimateTiledTexture>();

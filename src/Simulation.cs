@@ -3957,14 +3957,15 @@ public class Simulation : MonoBehaviour
 
     internal void SellPage()
     {
-        // Pages step by 23, the number of entries shown per page.
-        beginsell += 23;
+        // Pages step by the number of entries shown: 23 on the first page, 22 beside the back button
+        // on later ones.
+        beginsell += beginsell == 0 ? 23 : 22;
         ShopSell();
     }
 
     internal void PrewPage()
     {
-        beginsell -= 23;
+        beginsell -= beginsell == 23 ? 23 : 22;
         ShopSell();
     }
 

@@ -9,23 +9,28 @@ public class ShopTests
 
     static Pirate Captain { get { return Ship.Crew[Engine.instance.selected_pirate]; } }
 
-    /// <summary>A new random world, the fade over: the captain's ship lies at the home town. The seed gives
-    /// a town with no hostile animal, which would keep the merchants' hint down.</summary>
+    /// <summary>A new random world, the fade over: the captain's ship lies at the home town.</summary>
     static void NewGame()
     {
         Boot.Start();
-        Random.seed = 7;
         Program.Command("send STATE RestartRandomGame");
         Program.Command("wait 6");
     }
 
-    /// <summary>Puts the captain beside the town's merchant of that kind (the walk there is J22's) and lets the clock tick.</summary>
+    /// <summary>Puts the captain beside the town's merchant of that kind (the walk there is J22's) and lets the clock tick.
+    /// The island's hostile animals go first (the fight is J25's): no shop while enemies are about.</summary>
     static void StandBy(string kind)
     {
-        Pirate merchant = null;
-        for (int i = 0; i < Ship.Crew.size; i++)
+        Pirate captain = Captain, merchant = null;
+        for (int i = Ship.Crew.size - 1; i >= 0; i--)
+        {
             if (Ship.Crew[i].STATS.ABILITY1 == "Merchant" && Ship.Crew[i].STATS.ABILITY2 == kind) merchant = Ship.Crew[i];
-        Captain.prefab.transform.position = merchant.prefab.transform.position;
+            if (Ship.Crew[i].STATS.TEAM == 2 && !Engine.instance.Pirates[Ship.Crew[i].prefab_index].passive) Ship.KillPirate(Ship.Crew[i]);
+        }
+        // Set down there as a player's order leaves him: his walk dropped, the simulation's own orders held off.
+        captain.prefab.transform.position = merchant.prefab.transform.position;
+        captain.path = null;
+        captain.blocksimulation = Time.time + 60;
         Program.Command("wait 2");
         Assert.Equal(kind, Simulation.instance.selected_shop);
     }
@@ -133,9 +138,14 @@ public class ShopTests
         Assert.Equal(24, point.childCount);
         Assert.Equal("SHOP_NEXT(Clone)", point.GetChild(23).name);
 
+        // Later pages hold 22 beside the back button: the third starts at entry 45.
         Program.Command("send Engine SellPage buy");
         Assert.Equal("SHOP_PREV(Clone)", point.GetChild(0).name);
         Assert.StartsWith("sell_tile_23_", Buttons()[1]);
+        Assert.StartsWith("sell_tile_44_", Buttons()[22]);
+        Program.Command("send Engine SellPage buy");
+        Assert.StartsWith("sell_tile_45_", Buttons()[1]);
+        Program.Command("send Engine PrewPage buy");
         Program.Command("send Engine PrewPage buy");
         Assert.StartsWith("sell_tile_0_", Buttons()[0]);
 

@@ -9,12 +9,14 @@ public class ShopTests
 
     static Pirate Captain { get { return Ship.Crew[Engine.instance.selected_pirate]; } }
 
-    /// <summary>A new random world, the fade over: the captain's ship lies at the home town.</summary>
+    /// <summary>A new random world, the fade over: the captain's ship lies at the home town. Prices at their
+    /// base: the captain's trade skill, which some classes bring, set to none.</summary>
     static void NewGame()
     {
         Boot.Start();
         Program.Command("send STATE RestartRandomGame");
         Program.Command("wait 6");
+        Captain.STATS.AddSkill("MERCHANT", 0);
     }
 
     /// <summary>Puts the captain beside the town's merchant of that kind (the walk there is J22's) and lets the clock tick.
@@ -68,29 +70,30 @@ public class ShopTests
         Assert.Equal(Vector3.one, GameObject.Find("SHOP.INFO").transform.localScale);
         Program.Command("key Space");
         Assert.Equal(Vector3.one, GameObject.Find("SHOP.POINT").transform.localScale);
-        string melee = Buttons().Find(b => b.StartsWith("buy_wep_")), ranged = Buttons().Find(b => b.StartsWith("buy_rwep_"));
+        // The stock is drawn: two rows, each a melee (buy_wep) or ranged (buy_rwep) weapon.
+        string first = Buttons()[0], second = Buttons()[1];
         int gold = Ship.GOLD, items = Ship.ITEMS.size;
 
-        Program.Command("send Engine ShopTransaction " + melee);
-        Program.Command("send Engine ShopTransaction " + ranged);
-        Assert.Equal(gold - Price(melee) - Price(ranged), Ship.GOLD);
+        Program.Command("send Engine ShopTransaction " + first);
+        Program.Command("send Engine ShopTransaction " + second);
+        Assert.Equal(gold - Price(first) - Price(second), Ship.GOLD);
         Assert.Equal(Ship.GOLD.ToString(), STATE.instance.ui_golddisplay.text);
-        Assert.Equal("wep", Ship.ITEMS[items].category);
-        Assert.Equal("r wep", Ship.ITEMS[items + 1].category);
-        Assert.Equal(Price(ranged), (int)Engine.instance.Equips.ITEMS[Ship.ITEMS[items + 1].index].PRICE);
+        Assert.Equal(first.StartsWith("buy_wep_") ? "wep" : "r wep", Ship.ITEMS[items].category);
+        Assert.Equal(second.StartsWith("buy_wep_") ? "wep" : "r wep", Ship.ITEMS[items + 1].category);
+        Assert.Equal(Price(second), (int)Engine.instance.Equips.ITEMS[Ship.ITEMS[items + 1].index].PRICE);
 
         // One coin short: refused.
-        Ship.GOLD = Price(ranged) - 1;
-        Program.Command("send Engine ShopTransaction " + ranged);
-        Assert.Equal(Price(ranged) - 1, Ship.GOLD);
+        Ship.GOLD = Price(second) - 1;
+        Program.Command("send Engine ShopTransaction " + second);
+        Assert.Equal(Price(second) - 1, Ship.GOLD);
         Assert.Equal(items + 2, Ship.ITEMS.size);
 
-        // The sell list prices the ranged weapon at half what was paid.
+        // The sell list prices the weapon at half what was paid.
         Program.Command("send Engine ShopSell SHOP.SELL");
-        string sell = "sell_rwep_" + (items + 1) + "_" + Price(ranged) / 2;
+        string sell = "sell_" + second.Split('_')[1] + "_" + (items + 1) + "_" + Price(second) / 2;
         Assert.Contains(sell, Buttons());
         Program.Command("send Engine ShopTransaction " + sell);
-        Assert.Equal(Price(ranged) - 1 + Price(ranged) / 2, Ship.GOLD);
+        Assert.Equal(Price(second) - 1 + Price(second) / 2, Ship.GOLD);
         Assert.Equal(items + 1, Ship.ITEMS.size);
         Assert.Equal(0, Host.exceptions);
     }

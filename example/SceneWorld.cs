@@ -90,8 +90,10 @@ public static partial class Scene
             groundMask = (1 << LayerBlock) | (1 << LayerVillage), probeLength = 1f
         });
         // The world map: one node on each sea point of the map texture, over the map's ground.
+        // The map is drawn while paused: the pause panel slid in (its tween's to), POINT2 at its origin (PauseMenu.ClearPoint).
         int cells = (engine.MAP_LINUX_TEX != null ? engine.MAP_LINUX_TEX.width : 1024) / 16;
-        Vector3 origin = Find("POINT2").transform.position + new Vector3(-0.08348244f, 0.084683f, -1f);
+        Transform panel = worldPausePanel.transform;
+        Vector3 origin = panel.parent.TransformPoint(panel.GetComponent<TweenPosition>().to) + new Vector3(-0.08348244f, 0.084683f, -1f);
         Vector3 centre = origin + new Vector3((cells - 1) * 0.5f * WorldMapCell, -(cells - 1) * 0.5f * WorldMapCell, 0f);
         GameObject ground = Obj("WORLD MAP GROUND", null, centre);
         ground.layer = WorldMapLayer;

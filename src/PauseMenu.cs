@@ -767,8 +767,8 @@ public class PauseMenu : MonoBehaviour {
 					OBJ.GetComponentInChildren<AnimateTiledTexture>()._sprite = 23;
 				}
 				// The name packs "x_y_label". Hover splits it on '_' and reads parts 0–2, so a
-				// crew name must not contain an underscore. "DANGER" or "Event" in the name marks
-				// a ship for the hover code.
+				// crew name must not contain an underscore. "DANGER", "危险" (legendary) or "Event"
+				// in the name marks a ship for the hover code.
 				string extra = ((int)position[0]).ToString() + "_" + ((int)position[1]).ToString() + "_[FF9999]" + STATE.instance.SHIPS[i].crew_name + "[-]\n[FFFFFF]DANGER [-][FF5544]" + STATE.instance.SHIPS[i].dificulty.ToString() + "[-]";
 				if (STATE.instance.SHIPS[i].crew_name == "Event") {
 					extra = ((int)position[0]).ToString() + "_" + ((int)position[1]).ToString() + "_[FF9999]" + STATE.instance.SHIPS[i].crew_name + "[-]\n[FFFFFF]可能出\n什么事！";
@@ -1509,6 +1509,7 @@ public class PauseMenu : MonoBehaviour {
 					Engine.instance.MapOverlay.transform.position = MapLocations[i].transform.position + new Vector3(xaxa,-0.01f+yaya,-2);
 					if (MapLocations[i].GetComponentInChildren<AnimateTiledTexture>() != null) {
 					if (MapLocations[i].transform.name.Contains("DANGER") 
+					    || MapLocations[i].transform.name.Contains("危险")
 					    || MapLocations[i].transform.name.Contains("Event")
 						) {
 						string[] youth = MapLocations[i].transform.name.Split('_');

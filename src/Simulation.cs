@@ -3246,7 +3246,7 @@ public class Simulation : MonoBehaviour
                         if (Mathf.Abs(a.transform.position.y - pi.prefab.transform.position.y) < 2.5f)
                         {
 
-                            if (a.name.Contains("金币"))
+                            if (a.name.Contains("Coin"))
                             {
                                 // Drop names carry the amount or catalogue index as the second '_'
                                 // part.

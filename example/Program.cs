@@ -51,7 +51,7 @@ public static class Program
             case "frames": Frames(int.Parse(w[1])); break;
             case "wait": Frames((int)Math.Ceiling(float.Parse(w[1]) * 60f)); break;
             case "key": Key(w[1]); break;
-            case "mouse": Mouse(float.Parse(w[1]), float.Parse(w[2])); break;
+            case "mouse": if (w.Length == 2) MouseOver(w[1]); else Mouse(float.Parse(w[1]), float.Parse(w[2])); break;
             case "click": Click(0); break;
             case "rclick": Click(1); break;
             case "send": Send(w[1], w[2], w.Length > 3 ? string.Join(" ", w, 3, w.Length - 3) : null); break;
@@ -93,6 +93,17 @@ public static class Program
     {
         Camera cam = Camera.main;
         Input.mousePosition = cam == null ? new Vector3(x, y, 0f) : cam.WorldToScreenPoint(new Vector3(x, y, cam.transform.position.z + 10f));
+        Input.mousePosition.z = 0f;
+        Frames(1);
+    }
+
+    /// <summary>Puts the pointer over a named object, as the camera that draws it sees it (NGUI's under the UI root).</summary>
+    static void MouseOver(string name)
+    {
+        GameObject go = Scene.Find(name);
+        if (go == null) { Console.WriteLine("no object " + name); return; }
+        Camera cam = go.transform.root.name == "UI Root" ? Scene.Find("NGUICamera").GetComponent<Camera>() : Camera.main;
+        Input.mousePosition = cam.WorldToScreenPoint(go.transform.position);
         Input.mousePosition.z = 0f;
         Frames(1);
     }

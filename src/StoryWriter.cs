@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -113,28 +114,186 @@ public class StoryWriter : MonoBehaviour
         yield return st.SaveNewGame();
     }
 
+    /// <summary>
+    /// Sets off along Simulation.SAIL_PATH behind the fader: the first leg begins and the place is
+    /// left for the open sea (SailToArea with SAILING 1).
+    /// </summary>
     public IEnumerator StartSailBegin()
     {
-        yield break;
+        writing = true;
+        Simulation sim = Simulation.instance;
+        yield return FadeOut();
+        label.text = "起锚出航！航程：[FFFF55]" + (sim.SAIL_PATH.Count - 1) + "[-] 段";
+        sim.SAILING = 1;
+        sim.MINUTES_SAIL_CURRENT = 0;
+        IslandGenerator.instance.SailToArea((int)sim.X, (int)sim.Y);
+        yield return new WaitForSeconds(2f);
+        label.text = string.Empty;
+        FadeIn();
     }
 
+    /// <summary>
+    /// Lands at the end of the path: SailToArea builds the place (the sunk enemy ship's generator
+    /// rises again), and the voyage and its destination are cleared.
+    /// </summary>
     public IEnumerator StartSailEnd()
     {
-        yield break;
+        writing = true;
+        Simulation sim = Simulation.instance;
+        yield return FadeOut();
+        ShipLibrary.instance.ship_sink = false;
+        IslandGenerator.instance.SailToArea((int)sim.X, (int)sim.Y);
+        int index = IslandGenerator.instance.index;
+        label.text = index != 0 ? "我们抵达了 [FFFF55]" + IslandGenerator.instance.RawIslandData[index][0] + "[-]" : "我们抵达了目的地，四周只有大海";
+        sim.SAILING = 0;
+        sim.MINUTES_SAIL_CURRENT = 0;
+        sim.SAIL_PATH.Clear();
+        sim.SAIL_x = 0f;
+        sim.SAIL_y = 0f;
+        AstarPath.active.Scan();
+        yield return new WaitForSeconds(2f);
+        label.text = string.Empty;
+        FadeIn();
     }
 
+    /// <summary>
+    /// -1 ends an encounter with the ship stopped at sea: the captain calls to drop the sails.
+    /// </summary>
     public IEnumerator StartEncounter(int enc)
     {
+        if (enc == -1)
+        {
+            ShipLibrary.instance.SHIP_ENCOUNTER_ID = -1;
+            Pirate captain = Engine.instance.OurShipDATA.Crew[Engine.instance.selected_pirate];
+            captain.Talk(Engine.instance.LIBRARY.StopSailMessages[Random.Range(0, Engine.instance.LIBRARY.StopSailMessages.Count)], 15f, 30f);
+        }
         yield break;
     }
 
+    /// <summary>
+    /// 1000 meets the map ship ShipLibrary.temp_ship_encounter_id: fighting builds it beside ours.
+    /// 4000 a storm, 4001 a drifting barrel, 4002 a wreck with treasure; -1 (a place at sea) one of
+    /// these at random.
+    /// </summary>
     public IEnumerator PirateStory(int enc)
     {
-        yield break;
+        // A place at sea tells its story (SailToArea) after the landing's own.
+        while (writing) yield return null;
+        writing = true;
+        Show(true);
+        ShipData ship = Engine.instance.OurShipDATA;
+        if (enc == -1)
+        {
+            enc = Random.Range(4000, 4003);
+        }
+        if (enc == 1000)
+        {
+            MapShip other = STATE.instance.SHIPS[ShipLibrary.instance.temp_ship_encounter_id];
+            string danger = other.dificulty > 999 ? "[FF9999]传奇敌人[-]" : "[FF9999]" + other.crew_name + "[-]  危险 [FF5544]" + other.dificulty + "[-]";
+            yield return Ask("前方出现一艘船！\n" + danger, "迎战", "避开");
+            if (answer == 1)
+            {
+                ShipLibrary.instance.SHIP_ENCOUNTER_ID = ShipLibrary.instance.temp_ship_encounter_id;
+                ShipLibrary.instance.ship_sink = false;
+                ShipLibrary.instance.CreateShip(0);
+            }
+        }
+        if (enc == 4000)
+        {
+            yield return Ask("乌云压顶，一场风暴正向我们袭来！", "收帆避风", "全速穿过");
+            for (int i = 0; i < ship.Crew.size; i++)
+            {
+                if (ship.Crew[i].STATS.TEAM == 0)
+                {
+                    if (answer == 1) ship.Crew[i].STATS.MORALE -= ship.Crew[i].STATS.MORALE_MAX * 0.2f;
+                    else ship.Crew[i].STATS.LIFE -= ship.Crew[i].STATS.LIFE_MAX * 0.1f;
+                }
+            }
+            Simulation.instance.AddAccuire(answer == 1 ? "[FF7777]船员士气低落[-]" : "[FF7777]船员受了伤[-]");
+        }
+        if (enc == 4001 || enc == 4002)
+        {
+            yield return Ask(enc == 4001 ? "海面上漂来一只木桶。" : "我们发现了一艘沉船，船舱里似乎有宝藏！", enc == 4001 ? "捞上来" : "潜下去", "不管它");
+            if (answer == 1)
+            {
+                int gold = enc == 4001 ? Random.Range(2, 7) * 10 : Random.Range(10, 31) * 10;
+                ship.GOLD += gold;
+                Simulation.instance.AddAccuire("+[FFFF77]" + gold + "[-] 金币");
+            }
+        }
+        Show(false);
+        writing = false;
     }
 
+    /// <summary>
+    /// Takes the beaten enemy ship: every part of it goes into our hold, stacked as tiles.
+    /// </summary>
     public IEnumerator CaptureShip()
     {
-        yield break;
+        writing = true;
+        Show(true);
+        yield return Ask("敌船已无人抵抗。要占领它吗？", "占领", "放弃");
+        if (answer == 1)
+        {
+            ShipData ship = Engine.instance.OurShipDATA;
+            List<ShipItemData> parts = ShipLibrary.instance.ITEMS;
+            int taken = 0;
+            for (int i = 0; i < parts.Count; i++)
+            {
+                if (parts[i] == null) continue;
+                Item stack = null;
+                for (int j = 0; j < ship.ITEMS.size; j++)
+                {
+                    if (ship.ITEMS[j].category == "tiles" && ship.ITEMS[j].index == parts[i].TILE_INDEX) stack = ship.ITEMS[j];
+                }
+                if (stack == null)
+                {
+                    stack = new Item();
+                    stack.index = parts[i].TILE_INDEX;
+                    stack.category = "tiles";
+                    ship.ITEMS.Add(stack);
+                }
+                stack.amount++;
+                taken++;
+                Destroy(parts[i].gameObject);
+            }
+            Simulation.instance.AddAccuire("+[ff7777]" + taken + "[-] 部件");
+            parts.Clear();
+        }
+        Show(false);
+        writing = false;
+    }
+
+    /// <summary>
+    /// Brings the story panel and its anchors (parked at x 1000 once a game has begun) into view, or
+    /// sends them away.
+    /// </summary>
+    void Show(bool shown)
+    {
+        GetComponent<TweenPosition>().Play(shown);
+        foreach (GameObject anchor in STATE.instance.StoryAnchors)
+        {
+            anchor.transform.localPosition = new Vector3(shown ? 0f : 1000f, anchor.transform.localPosition.y, anchor.transform.localPosition.z);
+        }
+    }
+
+    /// <summary>
+    /// A voyage's scene change happens behind the fader, with the story panel shown.
+    /// </summary>
+    IEnumerator FadeOut()
+    {
+        Show(true);
+        STATE.instance.FaderTweener.from = 0f;
+        STATE.instance.FaderTweener.to = 1f;
+        STATE.instance.FaderTweener.Reset();
+        STATE.instance.FaderTweener.Play(true);
+        yield return new WaitForSeconds(1f);
+    }
+
+    void FadeIn()
+    {
+        Show(false);
+        writing = false;
+        STATE.instance.FaderTweener.Play(false);
     }
 }

@@ -171,7 +171,8 @@ public class StoryWriter : MonoBehaviour
     }
 
     /// <summary>
-    /// 1000 meets the map ship ShipLibrary.temp_ship_encounter_id: fighting builds it beside ours.
+    /// 1000 meets the map ship ShipLibrary.temp_ship_encounter_id: fighting builds it beside ours,
+    /// avoiding it sails on.
     /// 4000 a storm, 4001 a drifting barrel, 4002 a wreck with treasure; -1 (a place at sea) one of
     /// these at random.
     /// </summary>
@@ -223,6 +224,11 @@ public class StoryWriter : MonoBehaviour
         }
         Show(false);
         writing = false;
+        // A ship avoided at the end of the path: the voyage ends there (Sail lands only when none is met).
+        if (enc == 1000 && answer == 2 && Simulation.instance.SAILING >= Simulation.instance.SAIL_PATH.Count)
+        {
+            STATE.instance.StartSailEnd();
+        }
     }
 
     /// <summary>

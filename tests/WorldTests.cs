@@ -318,10 +318,16 @@ public class WorldTests
         ShipLibrary library = ShipLibrary.instance;
         STATE.instance.SHIPS.Add(new MapShip { location = new Vector2(Sim.X - 16, Sim.Y), dificulty = 1, crew_name = "海盗" });
         library.temp_ship_encounter_id = STATE.instance.SHIPS.size - 1;
+        // Met at the end of a voyage and avoided: nothing is built and the voyage ends there.
+        Sim.SAIL_PATH.AddRange(new[] { Name(new Vector2(Sim.X, Sim.Y)), Name(new Vector2(Sim.X - 16, Sim.Y)) });
+        Sim.SAILING = 2;
         STATE.instance.PirateStory(1000);
         Program.Command("send STORY Answer answer2");
         Assert.Equal(-1, library.SHIP_ENCOUNTER_ID);
         Assert.Empty(library.ITEMS);
+        Program.Command("wait 4");
+        Assert.Equal(0, Sim.SAILING);
+        Assert.Empty(Sim.SAIL_PATH);
 
         // Fought, its hull blasted to wreckage: it sinks, and the next landing raises the place again.
         STATE.instance.PirateStory(1000);

@@ -48,7 +48,8 @@ public static partial class Scene
         Tiled("hook", grapple, 0);
         grapple.AddComponent<Grapple>();
         GameObject coin = Prefab("Coin");
-        coin.AddComponent<Rigidbody>();
+        // Drops (coins, items) come to rest near where they land, as Unity's friction would stop them.
+        coin.AddComponent<Rigidbody>().drag = 3f;
         coin.AddComponent<SphereCollider>().radius = 0.2f;
         Render(coin);
         coin.AddComponent<ParticleSystem>();

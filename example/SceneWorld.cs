@@ -282,13 +282,16 @@ public static partial class Scene
         WorldArt("ring", radius);
     }
 
-    /// <summary>The map backdrop the NGUI ray drags (tag world_map), with its overlay as child 0.</summary>
+    /// <summary>The map backdrop the NGUI ray drags and hovers (tag world_map), with its overlay as child 0;
+    /// it spans the 1024-pixel map (0.00777 a pixel) from POINT's origin, where the sea points start.</summary>
     static GameObject WorldMapBack(string name)
     {
         GameObject back = Prefab(name);
         Render(back).enabled = false;
         back.tag = "world_map";
-        back.AddComponent<BoxCollider>().size = new Vector3(3.8f, 3.8f, 0.1f);
+        BoxCollider box = back.AddComponent<BoxCollider>();
+        box.center = new Vector3(2f, -2f, 0f);
+        box.size = new Vector3(8f, 8f, 0.1f);
         WorldArt("overlay", back);
         return back;
     }

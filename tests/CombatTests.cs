@@ -147,6 +147,8 @@ public class CombatTests
         Vector3 p = cap.prefab.transform.position;
         Pirate enemy = Add("敌人", 0, 2, p + new Vector3(3f, 0f, 0f));
         enemy.STATS.LIFE = 1f;
+        // The captain outlasts whatever weapon the enemy was dealt.
+        cap.STATS.LIFE_MAX = cap.STATS.LIFE = 1000f;
         int gold = Ship.GOLD;
 
         Click(enemy.prefab.transform.position, "click");
@@ -167,6 +169,8 @@ public class CombatTests
         attacker.STATS.EQUIP2 = -1;
         attacker.STATS.Ranged = false;
         WeaponBoost parry = new WeaponBoost { index = "parry", chance = 100 };
+        // The victim's weapon parries by the test's boost alone.
+        Engine.instance.Equips.ITEMS[victim.STATS.EQUIP1].Boost.Clear();
 
         Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP1].Boost.Add(parry);
         float life = victim.STATS.LIFE;

@@ -23,9 +23,10 @@ public class WorldTests
     {
         Program.Command("key Space");
         Program.Command("send Engine ShowTab \"SHIP SYSTEM\"");
-        Program.Command("send Engine SelectTile 1");
         for (int x = -17; x <= -10; x++)
         {
+            // The brush empties with a stack of planks: the next stack is picked again.
+            Program.Command("send Engine SelectTile 1");
             Program.Command("mouse " + x + " -7");
             Program.Command("click");
         }
@@ -330,6 +331,7 @@ public class WorldTests
         Assert.Empty(Sim.SAIL_PATH);
 
         // Fought, its hull blasted to wreckage: it sinks, and the next landing raises the place again.
+        OnDeck();
         STATE.instance.PirateStory(1000);
         int crew = Ship.Crew.size;
         Program.Command("send STORY Answer answer1");
@@ -353,6 +355,7 @@ public class WorldTests
         Assert.Equal(-4.0007f, IslandGenerator.instance.transform.localPosition.y, 3);
 
         Program.Command("wait 2");
+        OnDeck();
         int gold = Ship.GOLD;
         STATE.instance.PirateStory(4002);
         Program.Command("send STORY Answer answer1");

@@ -299,6 +299,11 @@ public class WorldTests
         Assert.Equal(ships - 1, STATE.instance.SHIPS.size);
         Assert.InRange(STATE.instance.Renown, 40, 50);
 
+        // Capture waits for a ship with nobody but our own aboard: the sea's beasts too are gone.
+        for (int i = Ship.Crew.size - 1; i >= 0; i--)
+            if (Ship.Crew[i].STATS.TEAM != 0) Ship.KillPirate(Ship.Crew[i]);
+        OnDeck();
+        Program.Command("frames 2");
         int hull = Held("tiles", 1);
         Program.Command("send RADIAL OPEN 俘虏");
         Assert.Contains("要占领它吗", STATE.instance.story.label.text);

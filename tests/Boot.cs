@@ -9,6 +9,8 @@ public static class Boot
         Data.Root = Path.GetFullPath(Path.Combine(System.AppContext.BaseDirectory, "../../../.."));
         Directory.SetCurrentDirectory(Data.Root);
         Host.Reset();
+        // One world for every test, so that each run plays the same game.
+        Random.seed = 1;
         PlayerPrefs.path = Path.Combine(Path.GetTempPath(), "pirates-tests-prefs.txt");
         PlayerPrefs.DeleteAll();
         Host.loadLevel = level => Scene.Build();

@@ -38,7 +38,12 @@ public class WorldTests
     /// <summary>The captain wanders: put back on the hull before setting sail.</summary>
     static void OnDeck()
     {
-        Captain.prefab.transform.position = new Vector3(-13f, -6f, Captain.prefab.transform.position.z);
+        OnDeck(Captain);
+    }
+
+    static void OnDeck(Pirate pirate)
+    {
+        pirate.prefab.transform.position = new Vector3(-13f, -6f, pirate.prefab.transform.position.z);
     }
 
     /// <summary>A place next to the start (one leg away), or a map ship there when ship is set.</summary>
@@ -275,6 +280,7 @@ public class WorldTests
     {
         NewGame();
         BoardAHull();
+        Pirate captain = Captain;
         // Two legs, our ship waiting at the middle point, a place where no other map ship is.
         Vector2 middle = Neighbour(false);
         STATE.instance.SHIPS.Add(new MapShip { location = middle, dificulty = 1, crew_name = "海盗" });
@@ -283,6 +289,9 @@ public class WorldTests
         Assert.Equal(Name(middle), Sim.SAIL_PATH[1]);
         OnDeck();
         Program.Command("send RADIAL OPEN SAIL");
+        // The island sinks from under whoever walked off the hull during the fade.
+        WaitWhile(() => Sim.SAILING == 0, 5);
+        OnDeck(captain);
         WaitWhile(() => STATE.instance.story.answer1.text == string.Empty, 40);
         Assert.Contains("前方出现一艘船！", STATE.instance.story.label.text);
 
@@ -299,9 +308,10 @@ public class WorldTests
         Assert.Equal(ships - 1, STATE.instance.SHIPS.size);
         Assert.InRange(STATE.instance.Renown, 40, 50);
 
-        // Capture waits for a ship with nobody but our own aboard: the sea's beasts too are gone.
+        // Capture waits for a ship with nobody but our own aboard: the sea's beasts too are gone. Removals leave the selected index behind.
         for (int i = Ship.Crew.size - 1; i >= 0; i--)
             if (Ship.Crew[i].STATS.TEAM != 0) Ship.KillPirate(Ship.Crew[i]);
+        Engine.instance.selected_pirate = System.Array.IndexOf(Ship.Crew.buffer, captain);
         OnDeck();
         Program.Command("frames 2");
         int hull = Held("tiles", 1);
@@ -383,7 +393,8 @@ public class WorldTests
         NewGame();
         Sim.SAILING = 1;
         IslandGenerator.instance.SailToArea((int)Sim.X, (int)Sim.Y);
-        Program.Command("wait 1");
+        // The island's folk leave over a few ticks (each pass skips the one after a removal); battle music plays till then.
+        Program.Command("wait 2.5");
         Assert.True(SFX.instance.IsPlaying("gulls"));
         Assert.True(SFX.instance.IsPlaying("sail"));
 

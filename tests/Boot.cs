@@ -4,6 +4,9 @@ using UnityEngine;
 /// <summary>Starts the game as `dotnet run --project example` does, in the repository root, with PlayerPrefs and saves in a folder of the test's own.</summary>
 public static class Boot
 {
+    public static ShipData Ship { get { return Engine.instance.OurShipDATA; } }
+    public static Pirate Captain { get { return Ship.Crew[Engine.instance.selected_pirate]; } }
+
     public static void Start()
     {
         Data.Root = Path.GetFullPath(Path.Combine(System.AppContext.BaseDirectory, "../../../.."));

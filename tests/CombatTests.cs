@@ -1,11 +1,9 @@
 using UnityEngine;
 using Xunit;
+using static Boot;
 
 public class CombatTests
 {
-    static ShipData Ship { get { return Engine.instance.OurShipDATA; } }
-    static Pirate Captain { get { return Ship.Crew[Engine.instance.selected_pirate]; } }
-
     /// <summary>A new random world, once it takes orders, with the captain on the home island; its wild beasts are gone so they fight nobody.</summary>
     static Pirate NewGame()
     {

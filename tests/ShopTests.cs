@@ -1,14 +1,11 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Boot;
 
 /// <summary>J37–J38: the town shop of Simulation, opened by pausing near a merchant, and the ShopSystem list opened from a shop's sign.</summary>
 public class ShopTests
 {
-    static ShipData Ship { get { return Engine.instance.OurShipDATA; } }
-
-    static Pirate Captain { get { return Ship.Crew[Engine.instance.selected_pirate]; } }
-
     /// <summary>A new random world, the fade over: the captain's ship lies at the home town. Prices at their
     /// base: the captain's trade skill, which some classes bring, set to none.</summary>
     static void NewGame()

@@ -1,13 +1,12 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using static Boot;
 
 /// <summary>J28–J36: islands and towns, scenery, chests, pick-ups, the world map, sailing, encounters, music, wildlife.</summary>
 public class WorldTests
 {
     static Simulation Sim { get { return Simulation.instance; } }
-    static ShipData Ship { get { return Engine.instance.OurShipDATA; } }
-    static Pirate Captain { get { return Ship.Crew[Engine.instance.selected_pirate]; } }
     static BetterList<BetterList<string>> Places { get { return IslandGenerator.instance.RawIslandData; } }
 
     /// <summary>A new random world, the fade over; the voyage starts at the sea point 464_464.</summary>

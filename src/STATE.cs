@@ -441,11 +441,12 @@ public class STATE : MonoBehaviour {
 
             // 世界描述标签解析
             {
-            // The tags are written with a trailing "_"; the empty entries are dropped. The list is
+            // The tags are written with a trailing "_"; the empty entries are dropped, and "morale" is
+            // joined again with the piece after it ("morale_easy"). The list is
             // not cleared first, so loading again in the same scene adds the tags a second time.
             string[] meta = values[11].Split(new char[1] { '_' }, System.StringSplitOptions.RemoveEmptyEntries);
                 for (int i = 0; i < meta.Length; i++) {
-                    instance.WorldDescription.Add(meta[i]);
+                    instance.WorldDescription.Add(meta[i] == "morale" && i + 1 < meta.Length ? meta[i] + "_" + meta[++i] : meta[i]);
                 }
             }
             HOST_ADRESS = raw[1];

@@ -60,6 +60,14 @@ public class RunningGameTests
     }
 
     [Fact]
+    public void AContinuedWorldKeepsItsTwoWordTags()
+    {
+        Continue("needs.save");
+
+        Assert.Equal(new List<string> { "brave", "morale_easy" }, STATE.instance.WorldDescription);
+    }
+
+    [Fact]
     public void CrewGetHungryAndGloomyStarveHealAndAnUnhappySailorDefects()
     {
         Continue("needs.save");

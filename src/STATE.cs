@@ -1087,6 +1087,9 @@ public class STATE : MonoBehaviour {
         IslandGenerator.instance.ClearSceneFromEnemies();
         SeaPoints.Clear();
         IslandGenerator.instance.RawIslandData.Clear();
+        SHIPS.Clear();
+        Simulation.instance.SAIL_PATH.Clear();
+        Relation_Empire = Relation_Dynasty = Relation_Republic = Relation_Order = Renown = 0;
 
         // ShipItems must not be null here, or Length throws.
         for (int i = 0; i < Engine.instance.OurShipDATA.ShipItems.Length; i++) {

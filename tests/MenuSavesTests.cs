@@ -179,6 +179,9 @@ public class MenuSavesTests
         Boot.Start();
         NewRandomWorld();
         Pirate old = Captain();
+        int ships = STATE.instance.SHIPS.size;
+        STATE.instance.Renown = 50;
+        Simulation.instance.SAIL_PATH.Add("3_4");
         Engine.instance.OurShipDATA.GOLD = 9;
         Engine.instance.OurShipDATA.GameOverCheck(old, true);
         Boot.Frames(10);
@@ -189,6 +192,9 @@ public class MenuSavesTests
         Assert.Equal(600, Engine.instance.OurShipDATA.GOLD);
         Assert.Single(Items(Engine.instance.OurShipDATA.Crew).FindAll(p => p.STATS.TEAM == 0));
         Assert.StartsWith(Captain().name + "/", File.ReadAllText("0.save").Split('@')[2]);
+        Assert.InRange(STATE.instance.SHIPS.size, 1, ships * 3 / 2);
+        Assert.Equal(0, STATE.instance.Renown);
+        Assert.Empty(Simulation.instance.SAIL_PATH);
     }
 
     [Fact]

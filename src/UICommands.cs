@@ -59,7 +59,7 @@ public class UICommands : MonoBehaviour
     }
 
     /// <summary>
-    /// "&lt;crew index&gt;_pay": pays the pirate's salary, which lifts morale to its maximum.
+    /// "&lt;crew index&gt;_pay": pays the pirate's salary into his own money, which lifts morale to its maximum.
     /// Without the gold nothing changes.
     /// </summary>
     public void Pay(Transform caller)
@@ -69,6 +69,7 @@ public class UICommands : MonoBehaviour
         if (Engine.instance.OurShipDATA.GOLD >= (int)pi.STATS.SALARY)
         {
             Engine.instance.OurShipDATA.GOLD -= (int)pi.STATS.SALARY;
+            pi.STATS.TOTAL_MONEY += (int)pi.STATS.SALARY;
             pi.STATS.MORALE = pi.STATS.MORALE_MAX;
         }
         ShowCard(index);

@@ -38,6 +38,7 @@ public class PauseScreensTests
         pi.STATS.MORALE = 10;
         float str = pi.STATS.STR;
         int gold = Engine.instance.OurShipDATA.GOLD;
+        int money = pi.STATS.TOTAL_MONEY;
 
         Program.Command("send Engine SelectCrew " + cap);
         Program.Command("send Engine Boost boost_str");
@@ -54,6 +55,7 @@ public class PauseScreensTests
         Assert.Equal(1, pi.STATS.AI_GRAPPLE);
         Assert.Equal(gold - (int)pi.STATS.SALARY, Engine.instance.OurShipDATA.GOLD);
         Assert.Equal(pi.STATS.MORALE_MAX, pi.STATS.MORALE);
+        Assert.Equal(money + (int)pi.STATS.SALARY, pi.STATS.TOTAL_MONEY);
         Assert.Equal(((int)pi.STATS.STR).ToString(), Text(cap + "/stat_STR/txt_value"));
         Assert.Equal("[55FF55]YES", Text(cap + "/ai.grapple/INFO"));
         // No talent point left: the rebuilt card has no boost buttons.

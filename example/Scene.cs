@@ -9,6 +9,9 @@ public static partial class Scene
     /// <summary>Builds the whole scene; also run by Application.LoadLevel.</summary>
     public static void Build()
     {
+        // A first start plays music and sounds at their clips' volumes; the options set before are kept.
+        if (!PlayerPrefs.HasKey("options_music")) PlayerPrefs.SetFloat("options_music", 1f);
+        if (!PlayerPrefs.HasKey("options_sfx")) PlayerPrefs.SetFloat("options_sfx", 1f);
         Data.Assets.Clear();
         BuildPrefabs();
         BuildCameras();

@@ -11,7 +11,8 @@ public class StartTests
         Assert.Equal(0, Host.exceptions);
         Assert.Equal("中文", GameObject.Find("LANGUAGE").GetComponent<UILabel>().text);
         Assert.NotNull(GameObject.Find("main_menu"));
-        Assert.Contains(SFX.instance.sources, s => s.isPlaying && s.clip.name == "adventure");
+        AudioSource music = SFX.instance.sources.Find(s => s.isPlaying && s.clip.name == "adventure");
+        Assert.Equal(SFX.instance.CLIP.Find(c => c.CLIP == music.clip).Volume, music.volume);
         Assert.True(IslandGenerator.instance.RawIslandData.size > 0);
     }
 }

@@ -175,6 +175,7 @@ public class StoryWriter : MonoBehaviour
     /// avoiding it sails on.
     /// 4000 a storm, 4001 a drifting barrel, 4002 a wreck with treasure; -1 (a place at sea) one of
     /// these at random.
+    /// 6000 an arena round won: the crew was healed and levelled, and the next round (day) follows.
     /// </summary>
     public IEnumerator PirateStory(int enc)
     {
@@ -221,6 +222,11 @@ public class StoryWriter : MonoBehaviour
                 ship.GOLD += gold;
                 Simulation.instance.AddAccuire("+[FFFF77]" + gold + "[-] 金币");
             }
+        }
+        if (enc == 6000)
+        {
+            int round = Simulation.instance.day;
+            yield return Ask("竞技场第 [FFFF55]" + (round - 1) + "[-] 回合获胜！\n全体船员已恢复生命并升级，第 [FFFF55]" + round + "[-] 回合即将开始。", "继续", string.Empty);
         }
         Show(false);
         writing = false;

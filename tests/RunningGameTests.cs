@@ -192,6 +192,11 @@ public class RunningGameTests
         Assert.Equal(3f, mate.STATS.AGE);
         Assert.Equal(mate.STATS.LIFE_MAX, mate.STATS.LIFE);
         Assert.Contains("回合 [FFFF55]2[-] 开始", Text("QUARTER"));
+        Program.Command("wait 4");
+        Assert.Contains("竞技场第 [FFFF55]1[-] 回合获胜！", STATE.instance.story.label.text);
+        Program.Command("send STORY Answer answer1");
+        Boot.Frames(2);
+        Assert.False(STATE.instance.story.writing);
     }
 
     [Fact]

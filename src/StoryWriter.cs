@@ -198,6 +198,10 @@ public class StoryWriter : MonoBehaviour
                 ShipLibrary.instance.SHIP_ENCOUNTER_ID = ShipLibrary.instance.temp_ship_encounter_id;
                 ShipLibrary.instance.ship_sink = false;
                 ShipLibrary.instance.CreateShip(0);
+                // The next tick still holds the last count: Sail waits for the crew just built (or it
+                // lands at the path's end), and the win counts as after a tick at sea.
+                ship.enemies = 1;
+                Simulation.instance.MINUTES_SAIL_CURRENT = 2;
             }
         }
         if (enc == 4000)

@@ -323,6 +323,28 @@ public class WorldTests
     }
 
     [Fact]
+    public void AShipPickedAsTheDestinationIsFought()
+    {
+        NewGame();
+        BoardAHull();
+        Pirate captain = Captain;
+        Vector2 place = Neighbour(false);
+        STATE.instance.SHIPS.Add(new MapShip { location = place, dificulty = 1, crew_name = "海盗" });
+        ChooseOnTheMap(place);
+        OnDeck();
+        Program.Command("send RADIAL OPEN SAIL");
+        WaitWhile(() => Sim.SAILING == 0, 5);
+        OnDeck(captain);
+        WaitWhile(() => STATE.instance.story.answer1.text == string.Empty, 40);
+
+        Program.Command("send STORY Answer answer1");
+        Program.Command("wait 1");
+        Assert.NotEqual(-1, ShipLibrary.instance.SHIP_ENCOUNTER_ID);
+        Assert.True(Ship.enemies > 0);
+        Assert.True(Sim.SAILING > 0);
+    }
+
+    [Fact]
     public void EncounterStoriesFleeAndSinkAndTheSeaEventsPayOrHurt()
     {
         NewGame();

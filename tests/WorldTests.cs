@@ -274,24 +274,31 @@ public class WorldTests
         Assert.Equal(0, Host.exceptions);
     }
 
-    [Fact]
-    public void AShipMetOnTheWayIsFoughtBeatenAndCaptured()
+    /// <summary>A new game on a hull, a map ship put at a neighbouring place where no other is, and a voyage there (or on past it, a second leg) until the ship's story asks. Returns the captain.</summary>
+    static Pirate SailToAShip(bool past)
     {
         NewGame();
         BoardAHull();
         Pirate captain = Captain;
-        // Two legs, our ship waiting at the middle point, a place where no other map ship is.
-        Vector2 middle = Neighbour(false);
-        STATE.instance.SHIPS.Add(new MapShip { location = middle, dificulty = 1, crew_name = "海盗" });
-        int ships = STATE.instance.SHIPS.size;
-        ChooseOnTheMap(2 * middle - new Vector2(Sim.X, Sim.Y));
-        Assert.Equal(Name(middle), Sim.SAIL_PATH[1]);
+        Vector2 at = Neighbour(false);
+        STATE.instance.SHIPS.Add(new MapShip { location = at, dificulty = 1, crew_name = "海盗" });
+        ChooseOnTheMap(past ? 2 * at - new Vector2(Sim.X, Sim.Y) : at);
+        Assert.Equal(Name(at), Sim.SAIL_PATH[1]);
         OnDeck();
         Program.Command("send RADIAL OPEN SAIL");
         // The island sinks from under whoever walked off the hull during the fade.
         WaitWhile(() => Sim.SAILING == 0, 5);
         OnDeck(captain);
         WaitWhile(() => STATE.instance.story.answer1.text == string.Empty, 40);
+        return captain;
+    }
+
+    [Fact]
+    public void AShipMetOnTheWayIsFoughtBeatenAndCaptured()
+    {
+        // Two legs, our ship waiting at the middle point.
+        Pirate captain = SailToAShip(true);
+        int ships = STATE.instance.SHIPS.size;
         Assert.Contains("前方出现一艘船！", STATE.instance.story.label.text);
 
         int crew = Ship.Crew.size;
@@ -325,18 +332,7 @@ public class WorldTests
     [Fact]
     public void AShipPickedAsTheDestinationIsFought()
     {
-        NewGame();
-        BoardAHull();
-        Pirate captain = Captain;
-        Vector2 place = Neighbour(false);
-        STATE.instance.SHIPS.Add(new MapShip { location = place, dificulty = 1, crew_name = "海盗" });
-        ChooseOnTheMap(place);
-        OnDeck();
-        Program.Command("send RADIAL OPEN SAIL");
-        WaitWhile(() => Sim.SAILING == 0, 5);
-        OnDeck(captain);
-        WaitWhile(() => STATE.instance.story.answer1.text == string.Empty, 40);
-
+        SailToAShip(false);
         Program.Command("send STORY Answer answer1");
         Program.Command("wait 1");
         Assert.NotEqual(-1, ShipLibrary.instance.SHIP_ENCOUNTER_ID);

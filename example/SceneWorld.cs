@@ -178,6 +178,10 @@ public static partial class Scene
         shop.BACK = WorldBox("BACK", list, new Vector3(20f, 20f, 0.1f));
         shop.BACK.transform.localPosition = new Vector3(0f, 0f, 1f);
         shop.INFO = Label("INFO", list, "BUY");
+        // Opens the list of what we own: goods to sell, or in a tavern the crew to dismiss.
+        GameObject sell = Button("SELL", list, list, "OpenShopSell").gameObject;
+        sell.transform.localPosition = new Vector3(5f, 3f, 0f);
+        Label("text", sell, "出售 / 踢走");
         shop.ShopItemPrefab = WorldShopRow("SHOP_ROW");
         shop.ShopOwnItemPrefab = WorldShopRow("SHOP_OWN_ROW");
         shop.PiratePrefab = WorldShopRow("SHOP_PIRATE_ROW");

@@ -81,7 +81,7 @@ public class StoryWriter : MonoBehaviour
 
         yield return Ask("你的船长是谁？", "男海盗", "女海盗");
         classindex = answer == 1 ? 0 : 12;
-        pi_name = answer == 1 ? Engine.instance.LIBRARY.GenerateRandomName() : Engine.instance.LIBRARY.GenerateRandomNameFemale();
+        pi_name = st.captain_name;
         voice = answer == 1 ? "voice" + Random.Range(1, 54) : "f_voice" + Random.Range(1, 6);
         pitch = answer == 1 ? Random.Range(0.65f, 2.1f) : Random.Range(0.8f, 2f);
         face = Random.Range(0, (answer == 1 ? e.Face : e.Face_Female).Count);

@@ -103,7 +103,7 @@ public class MenuSavesTests
         Assert.Equal(new[] { "coward", "lazy", "magic", "morale_normal", "war" }, state.WorldDescription);
         Assert.Equal(12, cap.prefab_index);
         Assert.StartsWith("f_voice", cap.STATS.voice);
-        Assert.Equal(state.story.pi_name, cap.name);
+        Assert.Equal("无名船长", cap.name);
         Assert.Equal(500, Engine.instance.OurShipDATA.GOLD);
         Assert.Contains(Items(Engine.instance.OurShipDATA.Crew), p => p.name == "霍克" && p.STATS.TEAM == 0);
         Assert.InRange(Items(state.SHIPS).FindAll(s => s.dificulty >= 1000).Count, 1, 4);

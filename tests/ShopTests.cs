@@ -184,7 +184,7 @@ public class ShopTests
         Program.Command("drag " + (back.x - 5) + " " + (back.y - 4) + " " + (back.x - 5) + " " + back.y);
         Assert.Equal(y + 5.4f, row.transform.position.y, 2);
 
-        Program.Command("send ShopSystem OpenShopSell");
+        Program.Command("send ShopSystem OpenShopSell SELL");
         Program.Command("wait 1");
         Assert.Equal("出售", ShopSystem.instance.INFO.text);
         ShopItem bought = ShopSystem.instance.ShopItems[items];
@@ -225,7 +225,7 @@ public class ShopTests
         Assert.Equal(3, next.STATS.TEAM);
 
         // Two of us: the kick list holds the hand alone, never the captain.
-        Program.Command("send ShopSystem OpenShopSell");
+        Program.Command("send ShopSystem OpenShopSell SELL");
         Assert.Equal("踢走", ShopSystem.instance.INFO.text);
         Assert.Single(ShopSystem.instance.ShopItems);
         Program.Command("wait 1");
@@ -248,5 +248,35 @@ public class ShopTests
         Assert.Equal(2, goods.amount);
         Assert.Equal(row.INFO.text, Engine.instance.Tiles[goods.index].NAME);
         Assert.Equal(0, Host.exceptions);
+    }
+
+    [Fact]
+    public void TheCaptainOfAContinuedTownIsLeftOffTheKickList()
+    {
+        // A story game without the drunk sailor, saved and continued: the captain comes first in the crew.
+        Boot.Start();
+        Program.Command("send STATE SelectSlot 1");
+        Program.Command("send STATE StartNewGame");
+        Program.Command("send STATE StartNewGame");
+        foreach (string a in new[] { "1", "1", "1", "1", "2", "1", "1", "1", "1" }) Program.Command("send STORY Answer answer" + a);
+        Program.Command("wait 8");
+        STATE playing = STATE.instance;
+        Simulation.instance.PauseManual();
+        Program.Command("send STATE ReturnToMainMenu");
+        for (int i = 0; i < 60 && STATE.instance == playing; i++) Program.Command("frames 10");
+        Program.Command("send STATE SelectSlot 1");
+        Program.Command("send STATE ContinueGame");
+        Program.Command("wait 8");
+        Assert.Equal(STATE.instance.captain_name, Ship.Crew[0].name);
+
+        // A tavern hand hired, then the kick list opened with its button.
+        ClickAt(Sign("tavern_shop").transform.position);
+        Program.Command("wait 1");
+        Pirate hand = Ship.Crew[int.Parse(ShopSystem.instance.ShopItems[0].name)];
+        Ship.GOLD = (int)hand.STATS.SALARY;
+        ClickAt(ShopSystem.instance.ShopItems[0].BUY.transform.position);
+        Program.Command("send ShopSystem OpenShopSell SELL");
+        Assert.Equal("踢走", ShopSystem.instance.INFO.text);
+        Assert.Equal(hand.name, Assert.Single(ShopSystem.instance.ShopItems).INFO.text);
     }
 }

@@ -183,11 +183,20 @@ public class WorldTests
         Assert.Equal(island, IslandGenerator.instance.index);
         GameObject chest = null;
         foreach (GameObject tile in IslandGenerator.instance.LoadedTiles) if (tile.name.StartsWith("CHEST")) chest = tile;
-        Captain.prefab.transform.position = new Vector3(chest.transform.position.x, chest.transform.position.y, Captain.prefab.transform.position.z);
+        Vector3 spot = new Vector3(chest.transform.position.x, chest.transform.position.y, Captain.prefab.transform.position.z);
+        Captain.prefab.transform.position = spot;
 
+        int gold = Ship.GOLD;
         Interact();
         Assert.False(chest);
         Assert.Contains(Engine.instance.DroppedItems, d => d != null && d.name.StartsWith("Coin_"));
+        // The drops come to rest on the island, where the captain, ordered to stay by them, picks them up.
+        Program.Command("send Engine SelectGeneralCommand command_move");
+        Program.Command("mouse " + spot.x + " " + (spot.y + 1f));
+        Program.Command("click");
+        Program.Command("wait 2");
+        Assert.All(Engine.instance.DroppedItems, d => Assert.True(d == null || d.transform.position.y > spot.y));
+        Assert.True(Ship.GOLD > gold);
         Assert.Contains(",empty,", string.Join("/", Lines(Places[island])));
 
         Sim.SAILING = 1;

@@ -255,13 +255,15 @@ namespace UnityEngine
             touching.UnionWith(now);
         }
 
-        /// <summary>Moves the body out of a solid collider along the side of least overlap (x or y), stopping its motion there.</summary>
+        /// <summary>Moves the body out of a solid collider along the side of least overlap (x or y), stopping its motion there;
+        /// a body whose centre starts inside goes out through the top, where bodies rest.</summary>
         static void PushOut(Rigidbody rb, Bounds mine, Bounds other)
         {
             float up = other.max.y - mine.min.y, down = mine.max.y - other.min.y;
             float right = other.max.x - mine.min.x, left = mine.max.x - other.min.x;
-            float dy = up < down ? up : -down, dx = right < left ? right : -left;
-            if (Mathf.Abs(dy) <= Mathf.Abs(dx))
+            bool inside = other.Contains(new Vector3(mine.center.x, mine.center.y, other.center.z));
+            float dy = up < down || inside ? up : -down, dx = right < left ? right : -left;
+            if (inside || Mathf.Abs(dy) <= Mathf.Abs(dx))
             {
                 rb.transform.position += new Vector3(0f, dy, 0f);
                 if (rb.velocity.y * dy < 0f) rb.velocity.y = 0f;

@@ -1455,7 +1455,7 @@ public class STATE : MonoBehaviour {
         // our team pile
 
         for (int add = 0; add < 1; add++) {
-            pi = Engine.instance.OurShipDATA.AddCrew(Engine.instance.LIBRARY.GenerateRandomName(), 0, 0, Vector3.zero, true);
+            pi = Engine.instance.OurShipDATA.AddCrew(captain_name, 0, 0, Vector3.zero, true);
             pi.prefab.transform.position = Engine.instance.OurShipDATA.IslandCenter();
             pi.STATS.GROUP = 10;
             pi.friendsimulatedelay = Time.time + 10;

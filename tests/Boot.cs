@@ -19,6 +19,8 @@ public static class Boot
         Host.loadLevel = level => Scene.Build();
         Scene.Build();
         Frames(120);
+        // As a game begun or continued from the slot panel, whose name a new random world's captain takes.
+        STATE.instance.captain_name = STATE.instance.ui_captainname.text;
     }
 
     public static void Frames(int n)

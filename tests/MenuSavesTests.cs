@@ -192,6 +192,7 @@ public class MenuSavesTests
         Assert.Equal(600, Engine.instance.OurShipDATA.GOLD);
         Assert.Single(Items(Engine.instance.OurShipDATA.Crew).FindAll(p => p.STATS.TEAM == 0));
         Assert.StartsWith(Captain().name + "/", File.ReadAllText("0.save").Split('@')[2]);
+        Assert.Equal(STATE.instance.captain_name, Captain().name);
         Assert.InRange(STATE.instance.SHIPS.size, 1, ships * 3 / 2);
         Assert.Equal(0, STATE.instance.Renown);
         Assert.Empty(Simulation.instance.SAIL_PATH);

@@ -198,10 +198,12 @@ public class StoryWriter : MonoBehaviour
                 ShipLibrary.instance.SHIP_ENCOUNTER_ID = ShipLibrary.instance.temp_ship_encounter_id;
                 ShipLibrary.instance.ship_sink = false;
                 ShipLibrary.instance.CreateShip(0);
-                // The next tick still holds the last count: Sail waits for the crew just built (or it
-                // lands at the path's end), and the win counts as after a tick at sea.
+                // The next tick still holds the last count: Sail waits for the crew just built, and
+                // the win counts as after a tick at sea. At the path's end the last leg is sailed
+                // again, as a middle point's leg is, so the crew can come back aboard before landing.
                 ship.enemies = 1;
                 Simulation.instance.MINUTES_SAIL_CURRENT = 2;
+                if (Simulation.instance.SAILING > 1 && Simulation.instance.SAILING == Simulation.instance.SAIL_PATH.Count) Simulation.instance.SAILING--;
             }
         }
         if (enc == 4000)

@@ -302,11 +302,9 @@ public class WorldTests
         return captain;
     }
 
-    [Fact]
-    public void AShipMetOnTheWayIsFoughtBeatenAndCaptured()
+    /// <summary>迎战 to the ship's story, its crew beaten, and its hull captured from our deck while the voyage is still under way.</summary>
+    static void FightBeatAndCapture(Pirate captain)
     {
-        // Two legs, our ship waiting at the middle point.
-        Pirate captain = SailToAShip(true);
         int ships = STATE.instance.SHIPS.size;
         Assert.Contains("前方出现一艘船！", STATE.instance.story.label.text);
 
@@ -319,9 +317,11 @@ public class WorldTests
 
         for (int i = crew; i < Ship.Crew.size; i++) Ship.Crew[i].STATS.LIFE = 0;
         WaitWhile(() => ShipLibrary.instance.SHIP_ENCOUNTER_ID != -1, 5);
-        Program.Command("wait 0.5");
+        // A landing would be over by now.
+        Program.Command("wait 4");
         Assert.Equal(ships - 1, STATE.instance.SHIPS.size);
         Assert.InRange(STATE.instance.Renown, 40, 50);
+        Assert.True(Sim.SAILING > 0);
 
         // Capture waits for a ship with nobody but our own aboard: the sea's beasts too are gone. Removals leave the selected index behind.
         for (int i = Ship.Crew.size - 1; i >= 0; i--)
@@ -335,18 +335,27 @@ public class WorldTests
         Program.Command("send STORY Answer answer1");
         Assert.Empty(ShipLibrary.instance.ITEMS);
         Assert.True(Held("tiles", 1) > hull);
+        Assert.True(Sim.SAILING > 0);
         Assert.Equal(0, Host.exceptions);
     }
 
     [Fact]
-    public void AShipPickedAsTheDestinationIsFought()
+    public void AShipMetOnTheWayIsFoughtBeatenAndCaptured()
     {
-        SailToAShip(false);
-        Program.Command("send STORY Answer answer1");
-        Program.Command("wait 1");
-        Assert.NotEqual(-1, ShipLibrary.instance.SHIP_ENCOUNTER_ID);
-        Assert.True(Ship.enemies > 0);
-        Assert.True(Sim.SAILING > 0);
+        // Two legs, our ship waiting at the middle point.
+        FightBeatAndCapture(SailToAShip(true));
+    }
+
+    [Fact]
+    public void AShipPickedAsTheDestinationIsFoughtCapturedThenTheVoyageLands()
+    {
+        Pirate captain = SailToAShip(false);
+        FightBeatAndCapture(captain);
+        WaitWhile(() => Sim.SAILING != 0, 40);
+        Assert.Equal(0, Sim.SAILING);
+        Assert.True(captain.STATS.LIFE > 0);
+        Assert.Equal(10, captain.STATS.GROUP);
+        Assert.Equal(Ship.transform, captain.prefab.transform.parent);
     }
 
     [Fact]

@@ -33,16 +33,20 @@ public class InfoLabel : MonoBehaviour {
 				// in range when the crew has shrunk.
 				if (Engine.instance.selected_pirate!=-1 && Engine.instance.selected_pirate<Engine.instance.OurShipDATA.Crew.size) {
 					STATE.instance.COMMANDS.transform.localScale = new Vector3(0.001f,0.001f,0.001f);
+					// A passed deadline means the pointer has only now come onto a slot.
+					bool popup = STATE.instance.commandsshowdelay<Time.time;
 					STATE.instance.commandsshowdelay=Time.time+0.1f;
 
 					// Disabling, resetting and re-enabling the tween restarts it from the
 					// beginning. Forcing the scale to its start value makes the first drawn frame
 					// match.
+					if (popup) {
 					EquipInfoLabel.GetComponent<TweenScale>().enabled=false;
 					EquipInfoLabel.GetComponent<TweenScale>().Reset();
 					EquipInfoLabel.GetComponent<TweenScale>().enabled=true;
 					EquipInfoLabel.GetComponent<TweenScale>().Play(true);
 					EquipInfoLabel.transform.localScale = EquipInfoLabel.GetComponent<TweenScale>().from;
+					}
 					
 					// An id of -1 marks an empty slot. The panel still pops up, but its fields
 					// keep whatever they last showed.

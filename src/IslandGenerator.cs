@@ -366,6 +366,8 @@ public class IslandGenerator : MonoBehaviour {
                                 {
                                     if (Mathf.Abs(pos.y - instance.LoadedTiles[j].transform.position.y) < 3f)
                                     {
+                                        // Untagged, so the tag search below does not reward it again.
+                                        instance.LoadedTiles[j].tag = "Untagged";
                                         GameObject.Destroy(instance.LoadedTiles[j]);
                                         instance.LoadedTiles.RemoveAt(j);
                                     }
@@ -679,7 +681,7 @@ public class IslandGenerator : MonoBehaviour {
     /// <summary>
     /// Tears the current place down before moving. Dropped items are destroyed unless they are
     /// parented to our ship. All tiles and child objects are destroyed. Non-team-0 crew that are
-    /// not shackled are flagged for removal.
+    /// neither shackled nor aboard our ship are flagged for removal.
     /// </summary>
     public void ClearSceneFromEnemies()
     {
@@ -689,6 +691,7 @@ public class IslandGenerator : MonoBehaviour {
             if (Engine.instance.DroppedItems[i] == null)
             {
                 Engine.instance.DroppedItems.RemoveAt(i);
+                i--;
                 continue;
             }
             // Items parented to the ship belong to the ship and survive the move.
@@ -711,7 +714,7 @@ public class IslandGenerator : MonoBehaviour {
         for (int c = 0; c < Engine.instance.OurShipDATA.Crew.size; c++)
         {
             Pirate pirate = Engine.instance.OurShipDATA.Crew[c];
-            if (pirate.STATS.TEAM != 0 && pirate.STATS.shacklepos == Vector3.zero && pirate.prefab.transform.parent != Engine.instance.OurShipDATA)
+            if (pirate.STATS.TEAM != 0 && pirate.STATS.shacklepos == Vector3.zero && pirate.prefab.transform.parent != Engine.instance.OurShipDATA.transform)
             {
                 pirate._remove = true;
             }

@@ -1597,6 +1597,8 @@ public class PauseMenu : MonoBehaviour {
 	/// walks the children by index.
 	/// </summary>
 	public void ClearPoint() {
+		// The map's texture is a copy made for each view.
+		if (mapbackinstance != null) Destroy(mapbackinstance.renderer.material.GetTexture("_MainTex"));
 		for (int i = 0; i < POINT.transform.GetChildCount(); i++) {
 			Destroy(POINT.transform.GetChild(i).gameObject);
 		}

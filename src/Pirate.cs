@@ -165,6 +165,7 @@ public class Pirate {
 						// counter reaches 0.
 						if(STATS.CONDITION_DATA[i] <= 0) {
 							STATS.RemoveCondition("paralyze");
+							i--;
 							MakeAwake();
 						}
 						else MakeSleep();
@@ -180,6 +181,7 @@ public class Pirate {
 						Engine.instance.OtherEffect(prefab.transform.position + new Vector3(0,0,0.5f), 52);
 						if(STATS.CONDITION_DATA[i] <= 0) {
 							STATS.RemoveCondition("ultimate");
+							i--;
 						}
 					}
 					else
@@ -187,6 +189,7 @@ public class Pirate {
 						Engine.instance.OtherEffect(prefab.transform.position + new Vector3(0,0,0.5f), 36);
 						if(STATS.CONDITION_DATA[i] <= 0) {
 							STATS.RemoveCondition("bleed");
+							i--;
 						}
 					}
 					
@@ -271,7 +274,7 @@ public class Pirate {
 		
 		STATS.TEAM = 2;
 		emblemtile._sprite = 1; 
-		STATS.GROUP = 2;
+		STATS.GROUP = 1;
 		if(prefab_index == 16) {
 			emblemtile._sprite = 18;
 			STATS.GROUP = 18;

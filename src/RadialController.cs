@@ -511,12 +511,7 @@ public class RadialController : MonoBehaviour
                 Engine.instance.OurShipDATA.SpawnCannon(loot[i], Vector3.zero, false, 1, 4.5f); // spawn at each loot location
             }
 
-            // Gold is credited only when at least one loot spot was rolled. With four items,
-            // (3/4)^4 ≈ 0.32 of plunders credit none.
-            if (loot.Count > 0)
-            {
-                Engine.instance.OurShipDATA.GOLD += totalPlunder; // add gold to the ship's gold
-            }
+            Engine.instance.OurShipDATA.GOLD += totalPlunder; // add gold to the ship's gold
 
             Simulation.instance.WriteQuarter("INFO", "PLUNDER1", "+[FFFF55]" + totalPlunder + "[-]金币已获得！"); // write a message that the gold has been acquired
             Simulation.instance.WriteQuarter("INFO", "PLUNDER2", "+[FFFF55]" + itemCount + "[-]部件已获得！"); // write a message that the items have been acquired

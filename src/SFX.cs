@@ -125,6 +125,9 @@ public class SFX : MonoBehaviour
 
 	IEnumerator FadeOut(AudioSource sourc)
 	{	
+		// The "-" name marks a fading or faded-out source, so the menu volume sync in Update
+		// leaves it to fall silent.
+		sourc.name = "-";
 		// Each step lowers volume by 0.01, so a fade from 1 takes about 100 steps and at least one
 		// second.
 		while (sourc.volume > 0f)
@@ -134,9 +137,6 @@ public class SFX : MonoBehaviour
 		yield return new WaitForSeconds(0.01f);
 		}
 
-		// The "-" name marks a faded-out source, so the menu volume sync in Update leaves it
-		// silent.
-		sourc.name = "-";
 		sourc.Stop();
 	}
 
@@ -208,10 +208,10 @@ public class SFX : MonoBehaviour
 				// A random pitch from 0.85 to 1.15 keeps repeated effects from sounding identical.
 				s.pitch = UnityEngine.Random.Range(0.85f, 1.15f);
 				
-				// pitch and vol are stored per slot so Update can rescale pitch and FadeClipTo can
-				// scale against the starting volume; both lists stay index-aligned with sources.
+				// pitch and vol are stored per slot so Update can rescale pitch and FadeClipTo and the
+				// menu sync can scale the clip's own volume; both lists stay index-aligned with sources.
 				pitch[ref2] = s.pitch;
-				vol[ref2] = s.volume;
+				vol[ref2] = CLIP[i].Volume;
 				s.Play();
 				break;
 			}
@@ -258,7 +258,7 @@ public class SFX : MonoBehaviour
 				s.pitch = _pitch;
 				
 				pitch[ref2] = s.pitch;
-				vol[ref2] = s.volume;
+				vol[ref2] = CLIP[i].Volume;
 				s.Play();
 				break;
 			}

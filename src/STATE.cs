@@ -429,10 +429,9 @@ public class STATE : MonoBehaviour {
             // played_time is written as a truncated int, so fractions of a second are lost on each
             // save.
             played_time = int.Parse(values[3]);
-            // SAIL_x and SAIL_y are parsed with int.Parse. A saved value with a fractional part
-            // would throw here.
-            Simulation.instance.SAIL_x = int.Parse(values[4]);
-            Simulation.instance.SAIL_y = int.Parse(values[5]);
+            // SAIL_x and SAIL_y are saved as floats.
+            Simulation.instance.SAIL_x = float.Parse(values[4]);
+            Simulation.instance.SAIL_y = float.Parse(values[5]);
             Simulation.instance.SAILING = int.Parse(values[6]);
             Simulation.instance.MINUTES_SAIL_CURRENT = int.Parse(values[7]);
             Engine.instance.OurShipDATA.GOLD = int.Parse(values[8]);
@@ -1091,9 +1090,9 @@ public class STATE : MonoBehaviour {
         Simulation.instance.SAIL_PATH.Clear();
         Relation_Empire = Relation_Dynasty = Relation_Republic = Relation_Order = Renown = 0;
 
-        // ShipItems must not be null here, or Length throws.
+        // ShipItems must not be null here, or Length throws. Its slots can be.
         for (int i = 0; i < Engine.instance.OurShipDATA.ShipItems.Length; i++) {
-            Destroy(Engine.instance.OurShipDATA.ShipItems[i].gameObject);
+            if (Engine.instance.OurShipDATA.ShipItems[i] != null) Destroy(Engine.instance.OurShipDATA.ShipItems[i].gameObject);
         }
         Engine.instance.OurShipDATA.ShipItems = null;
 
@@ -1653,6 +1652,8 @@ public class STATE : MonoBehaviour {
                 yield return new WaitForSeconds(0.01F);
             }
         }
+        // The copy was made only for its size.
+        Destroy(map);
         for (int i = 0; i < SHIPS.size; i++) {
             float rr = Mathf.Abs(Vector2.Distance(new Vector2(SHIPS[i].location.x, SHIPS[i].location.y), new Vector2(x_spawn, y_spawn)));
             SHIPS[i].dificulty = 1 + (int)(rr / 35F);

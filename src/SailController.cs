@@ -45,9 +45,9 @@ public class SailController : MonoBehaviour {
 		// The ray starts 60 above the plank at z 0 and reaches 100 down.
 		if(Physics.Raycast(new Vector3(plank.transform.position.x, plank.transform.position.y+60, 0), -Vector3.up, out hit, 100, (int)Engine.instance.blocklayermask)) {
 			for(int k = 0; k < 1; k++) {
-				// With Topplank at y 10 and ground at 3, |10-3+1| is 8, over 4, so the plank sits
+				// With Topplank at y 10 and ground at 3, |10-(3+1)| is 6, over 4, so the plank sits
 				// at 6.
-				if(Mathf.Abs(Topplank.transform.position.y - hit.point.y+1)>4) {
+				if(Mathf.Abs(Topplank.transform.position.y - (hit.point.y+1))>4) {
 					plank.transform.position = new Vector3(plank.transform.position.x, Topplank.transform.position.y-4, plank.transform.position.z);
 				} else {
 					plank.transform.position = new Vector3(plank.transform.position.x, hit.point.y+1, plank.transform.position.z);

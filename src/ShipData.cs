@@ -2773,6 +2773,7 @@ public class ShipData : MonoBehaviour
 
                 SFX.instance.PlaySound2("tomahawk", false, Vector3.zero, Random.Range(1.8f, 2.2f));
                 SpawnProjectile(attacker.STATS.TEAM, Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME, false, dmd, knp, attacker.prefab.transform.position, victim.prefab.transform.position, bow_arrow, 0.54f, 1.5f);
+                Destroy(bow_arrow);
             }
             else if (Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME.Contains("弩"))
             {
@@ -2781,6 +2782,7 @@ public class ShipData : MonoBehaviour
 
                 SFX.instance.PlaySound2("tomahawk", false, Vector3.zero, Random.Range(1.8f, 2.2f));
                 SpawnProjectile(attacker.STATS.TEAM, Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME, false, dmd, knp, attacker.prefab.transform.position, victim.prefab.transform.position, bow_arrow, 0.54f, 1.5f);
+                Destroy(bow_arrow);
             }
             else if (Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME.Contains("忍者镖"))
             {
@@ -2789,6 +2791,7 @@ public class ShipData : MonoBehaviour
 
                 SFX.instance.PlaySound2("tomahawk", false, Vector3.zero, Random.Range(2.8f, 3.2f));
                 SpawnProjectile(attacker.STATS.TEAM, Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME, false, dmd, knp, attacker.prefab.transform.position, victim.prefab.transform.position, bow_arrow, 0.54f, 1.5f);
+                Destroy(bow_arrow);
             }
             else if (Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME.Contains("回旅镖"))
             {
@@ -2932,6 +2935,7 @@ public class ShipData : MonoBehaviour
 
                 if (attacker.ultimate_name == "GUN FRENZY")
                 {
+                    attacker.STATS.RangedAttackDelay = 0f;
                     attacker.ultimate++;
                     attacker.Talk2("BANG!", 5f, 10f);
                     extra_delay = 0f;
@@ -3121,6 +3125,7 @@ public class ShipData : MonoBehaviour
             {
                 victim.MakeWeaponAnimation();
                 TakeDamage(attacker, victim);
+                if (attacker.STATS.LIFE <= 0) return;
             }
 
             if (lastUsedWeaponName.Contains("蜘蛛") && Random.Range(0, 100) <= 7)
@@ -3182,6 +3187,7 @@ public class ShipData : MonoBehaviour
 
                 Engine.instance.OtherEffect(go.transform.position + attacker.prefab.transform.right, 42);
                 DamageHull(go, 2f, get);
+                Destroy(go);
             }
 
             if (attacker.STATS.TEAM == 0 && attacker.STATS.GetSkillLV("THIEF") > 0 && victim.prefab_index == 0)
@@ -3420,7 +3426,7 @@ public class ShipData : MonoBehaviour
             // All first mates on the victim's team switch their target to the attacker.
             List<int> imps = Engine.instance.OurShipDATA.SIM_LOGIC.GetFirstMates(victim.STATS.TEAM);
 
-            if (imps.Count > 0)
+            if (imps.Count > 0 && attacker.STATS.LIFE > 0)
             {
                 for (int i = 0; i < imps.Count; i++)
                 {
@@ -3530,8 +3536,9 @@ public class ShipData : MonoBehaviour
     }
 
     /// <summary>
-    /// Closes the sheet when the dying pirate is the selected one. Must run before Crew.Remove,
-    /// because selected_pirate is a Crew index.
+    /// Closes the sheet when the dying pirate is the selected one, and steps the selection back
+    /// when the dying pirate comes before it. Must run before Crew.Remove, because
+    /// selected_pirate is a Crew index.
     /// </summary>
     private void ClosePirateMenu(Pirate victim)
     {
@@ -3543,6 +3550,8 @@ public class ShipData : MonoBehaviour
                 Engine.instance.CharSheet.GetComponent<TweenPosition>().Play(false);
                 Engine.instance.selected_pirate = -1;
             }
+            else if (Crew.IndexOf(victim) != -1 && Crew.IndexOf(victim) < Engine.instance.selected_pirate)
+                Engine.instance.selected_pirate--;
         }
     }
 
@@ -4430,9 +4439,11 @@ public class ShipData : MonoBehaviour
                         }
                     }
 
-                    TakeDamage(Crew[i], dmg, true);
+                    Pirate hit = Crew[i];
+                    TakeDamage(hit, dmg, true);
 
-                    if (_die)
+                    // A passive can keep a lethally hit pirate alive and in Crew.
+                    if (_die && (i >= Crew.size || Crew[i] != hit))
                     {
                         // After a removal the next pirate shifts into index i, so i is revisited.
                         i--;

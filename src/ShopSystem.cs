@@ -398,7 +398,7 @@ public class ShopSystem
 			{
 				if (Engine.instance.Equips.RangedWeapons[i].TAG == item)
 				{
-					if (Engine.instance.Equips.RangedWeapons[i].COST <= Engine.instance.OurShipDATA.GOLD)
+					if (Engine.instance.OurShipDATA.SIM_LOGIC.GetFinalShopPrice(Engine.instance.Equips.RangedWeapons[i].COST) <= Engine.instance.OurShipDATA.GOLD)
                     {
 						Engine.instance.Equips.GenerateWeapon(false, 1, 0, i);
 
@@ -410,7 +410,7 @@ public class ShopSystem
 						T.amount = 1;
 						Engine.instance.OurShipDATA.ITEMS.Add(T);
 							
-						Engine.instance.OurShipDATA.GOLD -= Engine.instance.Equips.RangedWeapons[i].COST;
+						Engine.instance.OurShipDATA.GOLD -= Engine.instance.OurShipDATA.SIM_LOGIC.GetFinalShopPrice(Engine.instance.Equips.RangedWeapons[i].COST);
 
                         OWN_GOLD.GetComponent<TweenScale>().Reset();
                         OWN_GOLD.GetComponent<TweenScale>().Play(true);

@@ -1142,7 +1142,7 @@ public class Simulation : MonoBehaviour
                                             pi.STATS.TEAM = 2;
                                             pi.STATS.MORALE = 0;
                                             pi.SetGroup(1);
-                                            pi.Talk(Engine.instance.LIBRARY.NegativeMessages[UnityEngine.Random.Range(0, Engine.instance.LIBRARY.CombatMessages.Count)], 15f, 30f);
+                                            pi.Talk(Engine.instance.LIBRARY.NegativeMessages[UnityEngine.Random.Range(0, Engine.instance.LIBRARY.NegativeMessages.Count)], 15f, 30f);
                                             AddAccuire("[ffff77]" + pi.name + "[-]背叛了你！");
                                         }
 
@@ -1949,10 +1949,11 @@ public class Simulation : MonoBehaviour
 
         // sail power
         int boost = 5 + (int)sail_speed;
-        boost = boost + (int)(boost / 100) * sail_extra;
+        boost = boost + (int)(boost / 100f * sail_extra);
 
-        // sail_speed is capped at 2 in the main loop, so boost is 5 to 7 and each tick adds 9 to
-        // 11 sail minutes. A 600-minute leg takes about 55 to 67 ticks.
+        // sail_speed is capped at 2 in the main loop, so boost is 5 to 7 before the crew's summed
+        // SAILING levels add their percent, and each tick adds 9 to 11 sail minutes with no such
+        // skill. A 600-minute leg then takes about 55 to 67 ticks.
         MINUTES_SAIL_CURRENT += boost + 4;
 
         if (PauseMenu.instance != null)
@@ -2646,7 +2647,7 @@ public class Simulation : MonoBehaviour
                 else
                 {
                     if (pi.STATS.TalkDelay - 5 < Time.time)
-                        pi.Talk(Engine.instance.LIBRARY.NegativeMessages[UnityEngine.Random.Range(0, Engine.instance.LIBRARY.AgreeMessages.Count)], 15f, 30f);
+                        pi.Talk(Engine.instance.LIBRARY.NegativeMessages[UnityEngine.Random.Range(0, Engine.instance.LIBRARY.NegativeMessages.Count)], 15f, 30f);
                 }
             }
             else if (shipitem.FOOD > 0 && shipitem.FOOD > shipitem.HP && shipitem.FOODSTOCK > 0 && !Engine.instance.Tiles[(int)shipitem.FOODSTOCK].AUTOPREPARE)
@@ -2704,7 +2705,7 @@ public class Simulation : MonoBehaviour
                 else
                 {
                     if (pi.STATS.TalkDelay - 5 < Time.time)
-                        pi.Talk(Engine.instance.LIBRARY.NegativeMessages[UnityEngine.Random.Range(0, Engine.instance.LIBRARY.AgreeMessages.Count)], 15f, 30f);
+                        pi.Talk(Engine.instance.LIBRARY.NegativeMessages[UnityEngine.Random.Range(0, Engine.instance.LIBRARY.NegativeMessages.Count)], 15f, 30f);
                 }
             }
             else
@@ -3174,7 +3175,7 @@ public class Simulation : MonoBehaviour
             else
             {
                 if (pi.STATS.TalkDelay - 5 < Time.time)
-                    pi.Talk(Engine.instance.LIBRARY.NegativeMessages[UnityEngine.Random.Range(0, Engine.instance.LIBRARY.AgreeMessages.Count)], 15f, 30f);
+                    pi.Talk(Engine.instance.LIBRARY.NegativeMessages[UnityEngine.Random.Range(0, Engine.instance.LIBRARY.NegativeMessages.Count)], 15f, 30f);
             }
         }
 
@@ -3438,7 +3439,7 @@ public class Simulation : MonoBehaviour
             // A web is tried 1 or 2 units below the item, only where there is no block, no nearby
             // web and a wall position was found.
             int deph = UnityEngine.Random.Range(1, 3);
-            if (!Engine.instance.HasBlockTileOnSpot(pos + new Vector3(0, -deph, 0)) && !Engine.instance.HasWebsNear(pos + new Vector3(0, -deph, 0)) && !Engine.instance.OurShipDATA.PiratesNear(new Vector3(0, -deph, 0), 8f, 2f))
+            if (!Engine.instance.HasBlockTileOnSpot(pos + new Vector3(0, -deph, 0)) && !Engine.instance.HasWebsNear(pos + new Vector3(0, -deph, 0)) && !Engine.instance.OurShipDATA.PiratesNear(pos + new Vector3(0, -deph, 0), 8f, 2f))
             {
                 Vector3 sp = Engine.instance.GetPostionOfWall(pos + new Vector3(0, -deph, 0));
 
@@ -4282,7 +4283,7 @@ public class Simulation : MonoBehaviour
                         ite.transform.FindChild("BUY").FindChild("text").GetComponent<UILabel>().text = "出售";
 
                         examineoffsetsecond++;
-                        if (examineoffsetsecond > 4)
+                        if (examineoffsetsecond > 7)
                         {
                             examineoffsetsecond = 0;
                             examineoffsetfirst++;

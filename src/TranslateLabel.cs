@@ -15,7 +15,8 @@ public class TranslateLabel : MonoBehaviour {
         lab = this.GetComponent<UILabel>();
         if(lab !=null)
         {
-            // Restored whenever the language is English, whatever translation was applied.
+            // Restored whenever the language is English, whatever translation was applied. An
+            // outside edit replaces it.
             original = lab.text;
          
         }
@@ -31,12 +32,15 @@ public class TranslateLabel : MonoBehaviour {
 			// another lookup. Only outside edits or a language change do.
 			if(oldtext!= lab.text || lang != Engine.instance.LIBRARY.LANGUAGE)
             {
+                 // An outside edit is the new source text; a language change translates the
+                 // source text again, not the last translation.
+                 if(oldtext!= lab.text) original = lab.text;
                  Translation T =  Engine.instance.LIBRARY.currentlang();
                  if( T != null)
                  {
-                         if(T.letter.ContainsKey(lab.text) )
+                         if(T.letter.ContainsKey(original) )
                                   {
-                                       lab.text = T.letter[lab.text];
+                                       lab.text = T.letter[original];
                                   } 
                        
                  }

@@ -320,7 +320,7 @@ public class ShipLibrary : MonoBehaviour
 
 					// Only floor-type tiles at least 3 columns from either edge become spawn
 					// spots. positions_end is limited to the lowest 4 rows.
-					if(ID==2 || ID==47 || ID==3 || ID==69 ||ID==70|| ID==79 || ID==80|| ID==81|| ID==82|| ID==83|| ID==84)
+					if(ID==2 || ID==47 || ID==3 || ID==69 ||ID==70|| ID==78 || ID==79 || ID==80|| ID==81|| ID==82|| ID==83|| ID==84)
 					{
 						if((x-2)>x_range_neg && (x+2)<x_range)
 						{
@@ -461,8 +461,8 @@ public class ShipLibrary : MonoBehaviour
 								tile = Engine.instance.ConstructTile(pos, CANNON,false,true);
 								ProcessTile(tile,ship,CANNON,pos);
 								
-								positions_end.Remove(pos);
-								positions.Remove(pos);
+								positions_end.Remove(new Vector3(pos.x,pos.y,2));
+								positions.Remove(new Vector3(pos.x,pos.y,2));
 							}
 						}
 					}

@@ -155,6 +155,12 @@ public class CombatTests
         Assert.False(InCrew(enemy));
         Assert.Null(enemy.prefab.GetComponent<ShipItemData>());
         Assert.Contains(Engine.instance.DroppedItems, d => d != null && d.name.StartsWith("Coin_"));
+
+        // A death before the selected pirate in the crew list keeps the selection on him.
+        Pirate before = Add("敌人", 0, 2, p + new Vector3(3f, 0f, 0f)), mate = Add("水手", 0, 0, p);
+        Engine.instance.selected_pirate = Ship.Crew.size - 1;
+        Ship.TakeDamage(before, 1000, false);
+        Assert.Same(mate, Captain);
         Assert.Equal(0, Host.exceptions);
     }
 
@@ -210,6 +216,17 @@ public class CombatTests
         Ship.SpawnCannon(new Vector3(-25f, -3f, 0f), new Vector3(-15f, -6.5f, 0f), true, 4, 4.5f);
         Assert.True(plank.HP < hp);
         Assert.True(enemy.STATS.LIFE < life || !InCrew(enemy));
+
+        // A lethal blast on a pirate whose passive keeps him at 1 life hits him once.
+        Pirate lucky = Add("幸运", 0, 2, new Vector3(-15f, -6f, 0f));
+        Engine.instance.Equips.ITEMS.Add(new PirateEquip { passive = 1 });
+        lucky.STATS.EQUIP3 = Engine.instance.Equips.ITEMS.Count - 1;
+        lucky.STATS.LIFE = 5f;
+        var blast = new GameObject("blast");
+        blast.transform.position = lucky.prefab.transform.position;
+        Ship.DamageHull(blast, 0.5f, 20);
+        Assert.True(InCrew(lucky));
+        Assert.Equal(1f, lucky.STATS.LIFE);
     }
 
     [Fact]
@@ -280,6 +297,11 @@ public class CombatTests
         Vector3 world = main.ScreenToWorldPoint(new Vector3(screen.x, screen.y, 10f));
         Mouse(world);
         Assert.Equal("I am in great condition!", Engine.instance.InfoLabelCharSheet.text);
+        // Resting on a weapon slot, its panel pops up to full size.
+        screen = Engine.instance.NGUICamera.WorldToScreenPoint(Engine.instance.CharSheet.transform.Find("CREW SHEET/equip1").position);
+        Mouse(main.ScreenToWorldPoint(new Vector3(screen.x, screen.y, 10f)));
+        Program.Command("frames 90");
+        Assert.Equal(Vector3.one, Engine.instance.CharSheet.transform.Find("CREW SHEET/EQUIP INFO").localScale);
 
         BuildDeck(-18, -13, -7, 1);
         Program.Command("frames 10");

@@ -59,6 +59,14 @@ public class MenuSavesTests
         Program.Command("send STATE SetLanguage LANGUAGE");
         Assert.Equal("中文", PlayerPrefs.GetString("language"));
         Assert.Equal("新游戏", GameObject.Find("NEW GAME").GetComponent<UILabel>().text);
+
+        // Straight on to another translation, a label is looked up by its source text again.
+        var pirate = new Translation { trans = "PIRATE" };
+        pirate.letter["NEW GAME"] = "NEW VOYAGE";
+        List<Translation> all = Engine.instance.LIBRARY.TranslationsSystem;
+        all.Insert(all.FindIndex(t => t.trans == "中文") + 1, pirate);
+        Program.Command("send STATE SetLanguage LANGUAGE");
+        Assert.Equal("NEW VOYAGE", GameObject.Find("NEW GAME").GetComponent<UILabel>().text);
     }
 
     [Fact]

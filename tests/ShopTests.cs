@@ -163,6 +163,8 @@ public class ShopTests
     public void AShopSignOpensTheListWhoseRowsBuySellAndScrollAndASecondClickClosesIt()
     {
         NewGame();
+        // The captain's trade skill lowers the prices shown, and what is paid.
+        Captain.STATS.AddSkill("MERCHANT", 4);
         ShopActivator sign = Sign("weapon_shop");
         ClickAt(sign.transform.position);
         Assert.True(sign.open);
@@ -177,6 +179,10 @@ public class ShopTests
         ClickAt(row.BUY.transform.position);
         Assert.Equal(gold - price, Ship.GOLD);
         Assert.Equal(items + 1, Ship.ITEMS.size);
+        ShopItem ranged = ShopSystem.instance.ShopItems.Find(r => Engine.instance.Equips.RangedWeapons.Exists(w => w.TAG == r.INFO.text));
+        int shown = int.Parse(ranged.PRICE.text);
+        ClickAt(ranged.BUY.transform.position);
+        Assert.Equal(gold - price - shown, Ship.GOLD);
 
         // Dragging the background 4 up scrolls the rows 1.5 times the travel after the first step.
         float y = row.transform.position.y;
@@ -190,8 +196,8 @@ public class ShopTests
         ShopItem bought = ShopSystem.instance.ShopItems[items];
         int sale = int.Parse(bought.PRICE.text);
         ClickAt(bought.BUY.transform.position);
-        Assert.Equal(gold - price + sale, Ship.GOLD);
-        Assert.Equal(items, Ship.ITEMS.size);
+        Assert.Equal(gold - price - shown + sale, Ship.GOLD);
+        Assert.Equal(items + 1, Ship.ITEMS.size);
 
         ClickAt(sign.transform.position);
         Assert.False(sign.open);

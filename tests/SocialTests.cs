@@ -158,6 +158,12 @@ public class SocialTests : IClassFixture<SocialGame>
         Boot.Frames(70);
         Assert.False(web);
 
+        // A sail on the deck (its top 4.5 above the deck's surface) rests its plank 1 above that surface.
+        for (int x = -19; x <= -17; x++) Engine.instance.ConstructTile(new Vector3(x, -7, Engine.instance.Tiles[1].LAYER), 1, false, false);
+        SailController sail = Engine.instance.ConstructTile(new Vector3(-18, -6, Engine.instance.Tiles[16].LAYER), 16, false, false).GetComponentInChildren<SailController>();
+        Boot.Frames(2);
+        Assert.Equal(-5.5f, sail.plank.transform.position.y, 3);
+
         UILabel morale = Engine.instance.CharSheet.GetComponent<CharSheet>().STAT_TEXT_MORALE;
         captain.STATS.MORALE = captain.STATS.MORALE_MAX * 0.2f;
         Boot.Frames(2);

@@ -189,6 +189,8 @@ public class WorldTests
         int gold = Ship.GOLD;
         Interact();
         Assert.False(chest);
+        // One reward: the chest is not found again by its tag.
+        Assert.Single(SFX.instance.sources, s => s.isPlaying && s.clip.name == "chest");
         Assert.Contains(Engine.instance.DroppedItems, d => d != null && d.name.StartsWith("Coin_"));
         // The drops come to rest on the island, where the captain, ordered to stay by them, picks them up.
         Program.Command("send Engine SelectGeneralCommand command_move");
@@ -323,7 +325,7 @@ public class WorldTests
         Assert.InRange(STATE.instance.Renown, 40, 50);
         Assert.True(Sim.SAILING > 0);
 
-        // Capture waits for a ship with nobody but our own aboard: the sea's beasts too are gone. Removals leave the selected index behind.
+        // Capture waits for a ship with nobody but our own aboard: the sea's beasts too are gone.
         for (int i = Ship.Crew.size - 1; i >= 0; i--)
             if (Ship.Crew[i].STATS.TEAM != 0) Ship.KillPirate(Ship.Crew[i]);
         Engine.instance.selected_pirate = System.Array.IndexOf(Ship.Crew.buffer, captain);
@@ -419,6 +421,16 @@ public class WorldTests
 
         STATE.instance.Encounter(-1);
         Assert.Contains(Engine.instance.LIBRARY.StopSailMessages, m => Shown(m));
+
+        // An Order ship's crew is set on its inner deck too, not on the top deck alone.
+        STATE.instance.SHIPS.Add(new MapShip { location = new Vector2(Sim.X - 16, Sim.Y), dificulty = 3, crew_name = "Order" });
+        library.temp_ship_encounter_id = STATE.instance.SHIPS.size - 1;
+        crew = Ship.Crew.size;
+        STATE.instance.PirateStory(1000);
+        Program.Command("send STORY Answer answer1");
+        var decks = new HashSet<float>();
+        for (int i = crew; i < Ship.Crew.size; i++) decks.Add(Mathf.Round(Ship.Crew[i].prefab.transform.position.y));
+        Assert.True(decks.Count > 1);
         Assert.Equal(0, Host.exceptions);
     }
 

@@ -21,6 +21,15 @@ public class BetterList<T>
         buffer[size++] = item;
     }
 
+    public int IndexOf(T item)
+    {
+        for (int i = 0; i < size; i++)
+        {
+            if (EqualityComparer<T>.Default.Equals(buffer[i], item)) return i;
+        }
+        return -1;
+    }
+
     public bool Remove(T item)
     {
         for (int i = 0; i < size; i++)

@@ -32,15 +32,10 @@ public class BetterList<T>
 
     public bool Remove(T item)
     {
-        for (int i = 0; i < size; i++)
-        {
-            if (EqualityComparer<T>.Default.Equals(buffer[i], item))
-            {
-                RemoveAt(i);
-                return true;
-            }
-        }
-        return false;
+        int i = IndexOf(item);
+        if (i == -1) return false;
+        RemoveAt(i);
+        return true;
     }
 
     public void RemoveAt(int index)

@@ -3504,7 +3504,7 @@ public class ShipData : MonoBehaviour
         if (Random.Range(1, 10) < 8)
         {
             // SPAWN CUBE OF BLOOD
-            Engine.instance.SpawnBloodCube(victim.prefab.transform.position, (victim.prefab.transform.right + new Vector3(0f, 0.35f, 0)) * (float)Random.Range(300, 550), this);
+            Engine.instance.SpawnBloodCube(victim.prefab.transform.position, (victim.prefab.transform.right + new Vector3(0f, 0.35f, 0)) * Random.Range(300, 550), this);
         }
 
         if (victim.STATS.LIFE <= 0)
@@ -3529,7 +3529,7 @@ public class ShipData : MonoBehaviour
 
         if (!victim.STATS.TakingDamage && !Engine.instance.Pirates[victim.prefab_index].immobile)
         {
-            victim.prefab.rigidbody.AddForce((victim.prefab.transform.right + new Vector3(0f, 0.35f, 0f)) * (float)Random.Range(300, 550), ForceMode.Force);
+            victim.prefab.rigidbody.AddForce((victim.prefab.transform.right + new Vector3(0f, 0.35f, 0f)) * Random.Range(300, 550), ForceMode.Force);
         }
 
         StartCoroutine(victim.DamageEffect());
@@ -4425,7 +4425,7 @@ public class ShipData : MonoBehaviour
                     // Crew.
                     if (Crew[i].STATS.LIFE <= dmg)
                     {
-                        Crew[i].prefab.rigidbody.AddForce(new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), 0f) * ((float)Random.Range(200, 550)), ForceMode.Force);
+                        Crew[i].prefab.rigidbody.AddForce(new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), 0f) * Random.Range(200, 550), ForceMode.Force);
                         _die = true;
                     }
                     else
@@ -4471,7 +4471,7 @@ public class ShipData : MonoBehaviour
                 // FIND A GOOD LOCATION FOR PIRATE TO JUMP ON
                 for (int i = 0; i < 15; i++)
                 {
-                    ship_end = Engine.instance.OurShipDATA.IslandCenter(0f + ((float)i) / 50f);
+                    ship_end = Engine.instance.OurShipDATA.IslandCenter(0f + i / 50f);
 
                     if (Engine.instance.OurShipDATA.CanTravelTo(Engine.instance.OurShipDATA.Crew[ind].prefab.transform.position, ship_end))
                     {

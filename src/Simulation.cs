@@ -113,8 +113,8 @@ public class Simulation : MonoBehaviour
         selected_shop = string.Empty;
         // Base tint colors are cached so each tick can scale the original alpha instead of its own
         // previous result.
-        alphaStars = ((Component)Stars).renderer.material.GetColor("_TintColor");
-        alphacloud = ((Component)Clouds).renderer.material.GetColor("_TintColor");
+        alphaStars = Stars.renderer.material.GetColor("_TintColor");
+        alphacloud = Clouds.renderer.material.GetColor("_TintColor");
         alphanight = Night.renderer.material.GetColor("_TintColor");
         defaultdaycolor = SunLight.LightColor;
         defaultcolorradius = SunLight.LightRadius;
@@ -669,11 +669,11 @@ public class Simulation : MonoBehaviour
 
             Engine.instance.MAINCAMERA_PHOTOFILTER.color = col;
 
-            ((Component)Clouds).renderer.material.SetColor("_TintColor", new Color(alphacloud.r, alphacloud.g, alphacloud.b, alphacloud.a * light));
+            Clouds.renderer.material.SetColor("_TintColor", new Color(alphacloud.r, alphacloud.g, alphacloud.b, alphacloud.a * light));
 
             SunLight.LightColor = new Color(SunLight.LightColor.r, SunLight.LightColor.g, SunLight.LightColor.b, SunLight.LightColor.a);
 
-            ((Component)Stars).renderer.material.SetColor("_TintColor", new Color(alphaStars.r, alphaStars.g, alphaStars.b, alphaStars.a * (1f - light * 4f)));
+            Stars.renderer.material.SetColor("_TintColor", new Color(alphaStars.r, alphaStars.g, alphaStars.b, alphaStars.a * (1f - light * 4f)));
             // The night overlay has a fixed 0.3 peak alpha instead of the cached material alpha,
             // and follows the same 1 − 4·light curve as the stars.
             Night.renderer.material.SetColor("_TintColor", new Color(alphanight.r, alphanight.g, alphanight.b, 0.3f * (1f - light * 4f)));
@@ -686,7 +686,7 @@ public class Simulation : MonoBehaviour
 
             // The sun angle advances 2 radians per game day, from 9.9 at 00:00 to 11.9 at 24:00,
             // so the sun covers only part of the ellipse.
-            float alp = ((hour + (float)minute / 60f) / 12f) + 9.9f;
+            float alp = ((hour + minute / 60f) / 12f) + 9.9f;
             float xx = center.x + semi_major * Mathf.Cos(alp);
             float yy = center.y + semi_minor * Mathf.Sin(alp);
 
@@ -703,7 +703,7 @@ public class Simulation : MonoBehaviour
 
             // The moon angle advances 6 radians per day, from −2.31 at 00:00 to 3.69 at 24:00,
             // nearly a full turn.
-            alp = (((float)hour + (float)minute / 60f) / 12f) * 3f - 2.31f;
+            alp = ((hour + minute / 60f) / 12f) * 3f - 2.31f;
             xx = center.x + semi_major * Mathf.Cos(alp);
             yy = center.y + semi_minor * Mathf.Sin(alp);
             MoonTween.from = Moon.transform.localPosition;
@@ -719,7 +719,7 @@ public class Simulation : MonoBehaviour
                 if (UnityEngine.Random.Range(1, 200) < 5 && !menu || UnityEngine.Random.Range(1, 200) < 100 && menu)
                 {
                     GameObject newobj = Instantiate(Comet, new Vector3(40f, UnityEngine.Random.Range(4f, 10f), 0f), new Quaternion(0f, 0f, 0f, 0f)) as GameObject;
-                    newobj.rigidbody.AddForce(new Vector3((float)(-UnityEngine.Random.Range(60, 100)), 5f, 0f), ForceMode.Impulse);
+                    newobj.rigidbody.AddForce(new Vector3(-UnityEngine.Random.Range(60, 100), 5f, 0f), ForceMode.Impulse);
                 }
             }
 
@@ -1567,7 +1567,7 @@ public class Simulation : MonoBehaviour
                                     // by FAST LEARNER level / 10 of that. For example, roll 7 with
                                     // DEX 20 gives 9, and level 3 adds 2.7 for 11.7.
                                     float totals = UnityEngine.Random.Range(5, 10) + pi.STATS.DEX / 10f;
-                                    totals += (float)pi.STATS.GetSkillLV("FAST LEARNER") / 10f * totals;
+                                    totals += pi.STATS.GetSkillLV("FAST LEARNER") / 10f * totals;
 
                                     pi.STATS.XP = pi.STATS.XP + totals;
                                 }
@@ -1681,15 +1681,15 @@ public class Simulation : MonoBehaviour
                     {
                         afterdeathdelay = 0f;
 
-                        if (((Component)Engine.instance.CharSheet).GetComponent<TweenPosition>().direction == AnimationOrTween.Direction.Reverse && instance.gameover == 0f)
+                        if (Engine.instance.CharSheet.GetComponent<TweenPosition>().direction == AnimationOrTween.Direction.Reverse && instance.gameover == 0f)
                         {
-                            ((Component)Engine.instance.CharSheet).GetComponent<TweenPosition>().Reset();
-                            ((Component)Engine.instance.CharSheet).GetComponent<TweenPosition>().enabled = true;
-                            ((Component)Engine.instance.CharSheet).GetComponent<TweenPosition>().Play(true);
+                            Engine.instance.CharSheet.GetComponent<TweenPosition>().Reset();
+                            Engine.instance.CharSheet.GetComponent<TweenPosition>().enabled = true;
+                            Engine.instance.CharSheet.GetComponent<TweenPosition>().Play(true);
                         }
                         else
                         {
-                            ((Component)Engine.instance.CharSheet).transform.localPosition = ((Component)Engine.instance.CharSheet).GetComponent<TweenPosition>().to;
+                            Engine.instance.CharSheet.transform.localPosition = Engine.instance.CharSheet.GetComponent<TweenPosition>().to;
                         }
                     }
                 }
@@ -1945,7 +1945,7 @@ public class Simulation : MonoBehaviour
 
         // Route progress in percent. For example, a 5-point SAIL_PATH on leg SAILING 2 with 300 of
         // 600 minutes done gives (0.5 + 1) / 4 * 100 = 37.
-        int currentpath = (int)(((float)MINUTES_SAIL_CURRENT / (float)MINUTES_SAIL + (instance.SAILING - 1)) / (instance.SAIL_PATH.Count - 1) * 100f);
+        int currentpath = (int)((MINUTES_SAIL_CURRENT / (float)MINUTES_SAIL + (instance.SAILING - 1)) / (instance.SAIL_PATH.Count - 1) * 100f);
 
         // sail power
         int boost = 5 + (int)sail_speed;
@@ -2158,7 +2158,7 @@ public class Simulation : MonoBehaviour
                             // Morale and healing items spawn a carried tile 60 with HP 4. Plain
                             // food spawns tile 59 with HP 1. The carried object is unparented so
                             // it moves with the pirate, not the ship.
-                            pi.DragObject = Engine.instance.ConstructTile(pi.prefab.transform.position + new Vector3(0, 0.1f, (float)Engine.instance.Tiles[60].LAYER), 60, false, false).GetComponent<ShipItemData>();
+                            pi.DragObject = Engine.instance.ConstructTile(pi.prefab.transform.position + new Vector3(0, 0.1f, Engine.instance.Tiles[60].LAYER), 60, false, false).GetComponent<ShipItemData>();
 
                             pi.DragObject.HP = 4f;
                             if (Engine.instance.Tiles[shipitem.TILE_INDEX].NAME == "药瓶")
@@ -2169,7 +2169,7 @@ public class Simulation : MonoBehaviour
                         else
                         {
 
-                            pi.DragObject = Engine.instance.ConstructTile(pi.prefab.transform.position + new Vector3(0, 0.1f, (float)Engine.instance.Tiles[59].LAYER), 59, false, false).GetComponent<ShipItemData>();
+                            pi.DragObject = Engine.instance.ConstructTile(pi.prefab.transform.position + new Vector3(0, 0.1f, Engine.instance.Tiles[59].LAYER), 59, false, false).GetComponent<ShipItemData>();
                             pi.DragObject.HP = 1f;
 
 
@@ -2234,7 +2234,7 @@ public class Simulation : MonoBehaviour
 
                         if (Engine.instance.Tiles[(int)shipitem.FOODSTOCK].MORALE)
                         {
-                            pi.DragObject = Engine.instance.ConstructTile(pi.prefab.transform.position + new Vector3(0, 0.1f, (float)Engine.instance.Tiles[60].LAYER), 60, false, false).GetComponent<ShipItemData>();
+                            pi.DragObject = Engine.instance.ConstructTile(pi.prefab.transform.position + new Vector3(0, 0.1f, Engine.instance.Tiles[60].LAYER), 60, false, false).GetComponent<ShipItemData>();
 
                             pi.DragObject.HP = 4f;
                             if (Engine.instance.Tiles[(int)shipitem.FOODSTOCK].NAME == "药瓶")
@@ -2245,7 +2245,7 @@ public class Simulation : MonoBehaviour
                         else
                         {
 
-                            pi.DragObject = Engine.instance.ConstructTile(pi.prefab.transform.position + new Vector3(0, 0.1f, (float)Engine.instance.Tiles[59].LAYER), 59, false, false).GetComponent<ShipItemData>();
+                            pi.DragObject = Engine.instance.ConstructTile(pi.prefab.transform.position + new Vector3(0, 0.1f, Engine.instance.Tiles[59].LAYER), 59, false, false).GetComponent<ShipItemData>();
                             pi.DragObject.HP = 1f;
                         }
                         pi.DragObject.transform.parent = null;
@@ -2295,7 +2295,7 @@ public class Simulation : MonoBehaviour
                     }
                     else
                     {
-                        pi.DragObject = Engine.instance.ConstructTile(pi.prefab.transform.position + new Vector3(0, 0.1f, (float)Engine.instance.Tiles[59].LAYER), 59, false, false).GetComponent<ShipItemData>();
+                        pi.DragObject = Engine.instance.ConstructTile(pi.prefab.transform.position + new Vector3(0, 0.1f, Engine.instance.Tiles[59].LAYER), 59, false, false).GetComponent<ShipItemData>();
                         pi.DragObject.HP = 1f;
                         pi.DragObject.INUSEBY = i;
                         pi.DragObject.transform.parent = null;
@@ -3106,7 +3106,7 @@ public class Simulation : MonoBehaviour
                     Engine.instance.OtherEffect(pi.emblem.transform.position, 22);
 
                     if (pi.STATS.PassiveID() != 119)
-                        Engine.instance.ConstructTile(pi.prefab.transform.position + new Vector3(0, -0.1f, (float)Engine.instance.Tiles[54].LAYER), 54, false, false);
+                        Engine.instance.ConstructTile(pi.prefab.transform.position + new Vector3(0, -0.1f, Engine.instance.Tiles[54].LAYER), 54, false, false);
                 }
                 else
                 {
@@ -3484,13 +3484,13 @@ public class Simulation : MonoBehaviour
         {
             if (Engine.instance.OurShipDATA.Crew[i].STATS.TEAM == 0)
             {
-                ((Component)Engine.instance.OurShipDATA.Crew[i].SPRITE_SLICE).gameObject.layer = id;
-                ((Component)Engine.instance.OurShipDATA.Crew[i].emblemtile).gameObject.layer = id;
+                Engine.instance.OurShipDATA.Crew[i].SPRITE_SLICE.gameObject.layer = id;
+                Engine.instance.OurShipDATA.Crew[i].emblemtile.gameObject.layer = id;
 
                 if (id == 18)
                 {
-                    ((Component)Engine.instance.OurShipDATA.Crew[i].SPRITE_SLICE).gameObject.GetComponent<TweenScale>().Reset();
-                    ((Component)Engine.instance.OurShipDATA.Crew[i].SPRITE_SLICE).gameObject.GetComponent<TweenScale>().Play(true);
+                    Engine.instance.OurShipDATA.Crew[i].SPRITE_SLICE.gameObject.GetComponent<TweenScale>().Reset();
+                    Engine.instance.OurShipDATA.Crew[i].SPRITE_SLICE.gameObject.GetComponent<TweenScale>().Play(true);
                 }
             }
         }
@@ -3499,11 +3499,11 @@ public class Simulation : MonoBehaviour
     internal void MessageMid(string message)
     {
         // Text is placed at screen center in UI camera space and shrunk to 1/9 of its size.
-        Vector3 middle = ((Component)Engine.instance.UICAMERA).camera.ScreenToWorldPoint(new Vector3((float)(Screen.width / 2), (float)(Screen.height / 2), 0.0f));
+        Vector3 middle = Engine.instance.UICAMERA.camera.ScreenToWorldPoint(new Vector3(Screen.width / 2, Screen.height / 2, 0.0f));
         int off = 2;
         float delay = 7;
         float dur = 4f;
-        GameObject entry = Engine.instance.DisplayText(Color.white, message.ToUpper(), delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, (float)off, 0.0f));
+        GameObject entry = Engine.instance.DisplayText(Color.white, message.ToUpper(), delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, off, 0.0f));
         entry.transform.localScale /= 9f;
     }
 
@@ -3516,161 +3516,161 @@ public class Simulation : MonoBehaviour
         if (!menu && STATE.instance.tutorial)
         {
 
-            Vector3 middle = ((Component)Engine.instance.UICAMERA).camera.ScreenToWorldPoint(new Vector3((float)(Screen.width / 2), (float)(Screen.height / 2), 0.0f));
+            Vector3 middle = Engine.instance.UICAMERA.camera.ScreenToWorldPoint(new Vector3(Screen.width / 2, Screen.height / 2, 0.0f));
             int off = 2;
             float delay = 7;
             float dur = 8f;
 
             if (STATE.instance.tutorial_stage == 0 && tutdelay < Time.time)
             {
-                GameObject entry = Engine.instance.DisplayText(Color.white, "头上有[FFFF55]C[-]标记的海盗是你的船长！", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, (float)off, 0.0f));
+                GameObject entry = Engine.instance.DisplayText(Color.white, "头上有[FFFF55]C[-]标记的海盗是你的船长！", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, off, 0.0f));
                 entry.transform.localScale /= 9f;
                 tutdelay = Time.time + dur;
                 STATE.instance.tutorial_stage += 1;
             }
             else if (STATE.instance.tutorial_stage == 1 && tutdelay < Time.time)
             {
-                GameObject entry = Engine.instance.DisplayText(Color.white, "如果你的船长死了，游戏就即结束！", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, (float)off, 0.0f));
+                GameObject entry = Engine.instance.DisplayText(Color.white, "如果你的船长死了，游戏就即结束！", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, off, 0.0f));
                 entry.transform.localScale /= 9f;
                 tutdelay = Time.time + dur;
                 STATE.instance.tutorial_stage += 1;
             }
             else if (STATE.instance.tutorial_stage == 2 && tutdelay < Time.time)
             {
-                GameObject entry = Engine.instance.DisplayText(Color.white, "你可以点击鼠标[FF6666]左键[-]移动你的船长！", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, (float)off, 0.0f));
+                GameObject entry = Engine.instance.DisplayText(Color.white, "你可以点击鼠标[FF6666]左键[-]移动你的船长！", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, off, 0.0f));
                 entry.transform.localScale /= 9f;
                 tutdelay = Time.time + dur;
                 STATE.instance.tutorial_stage += 1;
             }
             else if (STATE.instance.tutorial_stage == 3 && tutdelay < Time.time)
             {
-                GameObject entry = Engine.instance.DisplayText(Color.white, "你也可以按键盘上的[FF6666]A/D/左箭头/右箭头[-]来移动视角！", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, (float)off, 0.0f));
+                GameObject entry = Engine.instance.DisplayText(Color.white, "你也可以按键盘上的[FF6666]A/D/左箭头/右箭头[-]来移动视角！", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, off, 0.0f));
                 entry.transform.localScale /= 9f;
                 tutdelay = Time.time + dur;
                 STATE.instance.tutorial_stage += 1;
             }
             else if (STATE.instance.tutorial_stage == 4 && tutdelay < Time.time)
             {
-                GameObject entry = Engine.instance.DisplayText(Color.white, "你可以按[FF6666]空格键[-]打开游戏菜单！", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, (float)off, 0.0f));
+                GameObject entry = Engine.instance.DisplayText(Color.white, "你可以按[FF6666]空格键[-]打开游戏菜单！", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, off, 0.0f));
                 entry.transform.localScale /= 9f;
                 tutdelay = Time.time + dur;
                 STATE.instance.tutorial_stage += 1;
             }
             else if (STATE.instance.tutorial_stage == 5 && tutdelay < Time.time)
             {
-                GameObject entry = Engine.instance.DisplayText(Color.white, "你可以通过游戏菜单建造你的海盗船或做其他事情！", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, (float)off, 0.0f));
+                GameObject entry = Engine.instance.DisplayText(Color.white, "你可以通过游戏菜单建造你的海盗船或做其他事情！", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, off, 0.0f));
                 entry.transform.localScale /= 9f;
                 tutdelay = Time.time + dur;
                 STATE.instance.tutorial_stage += 1;
             }
             else if (STATE.instance.tutorial_stage == 6 && tutdelay < Time.time)
             {
-                GameObject entry = Engine.instance.DisplayText(Color.white, "你也可以储存补给品、雇佣新的海盗，甚至在城镇中购买新的船只零件或武器！", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, (float)off, 0.0f));
+                GameObject entry = Engine.instance.DisplayText(Color.white, "你也可以储存补给品、雇佣新的海盗，甚至在城镇中购买新的船只零件或武器！", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, off, 0.0f));
                 entry.transform.localScale /= 9f;
                 tutdelay = Time.time + dur;
                 STATE.instance.tutorial_stage += 1;
             }
             else if (STATE.instance.tutorial_stage == 7 && tutdelay < Time.time)
             {
-                GameObject entry = Engine.instance.DisplayText(Color.white, "比如可以尝试雇佣一个厨子！", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, (float)off, 0.0f));
+                GameObject entry = Engine.instance.DisplayText(Color.white, "比如可以尝试雇佣一个厨子！", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, off, 0.0f));
                 entry.transform.localScale /= 9f;
                 tutdelay = Time.time + dur;
                 STATE.instance.tutorial_stage += 1;
             }
             else if (STATE.instance.tutorial_stage == 8 && tutdelay < Time.time)
             {
-                GameObject entry = Engine.instance.DisplayText(Color.white, "没有厨子和食物，你的船员会饿死！", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, (float)off, 0.0f));
+                GameObject entry = Engine.instance.DisplayText(Color.white, "没有厨子和食物，你的船员会饿死！", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, off, 0.0f));
                 entry.transform.localScale /= 9f;
                 tutdelay = Time.time + dur;
                 STATE.instance.tutorial_stage += 1;
             }
             else if (STATE.instance.tutorial_stage == 9 && tutdelay < Time.time)
             {
-                GameObject entry = Engine.instance.DisplayText(Color.white, "你可以按鼠标[FF6666]右键[-]控制其他海盗！", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, (float)off, 0.0f));
+                GameObject entry = Engine.instance.DisplayText(Color.white, "你可以按鼠标[FF6666]右键[-]控制其他海盗！", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, off, 0.0f));
                 entry.transform.localScale /= 9f;
                 tutdelay = Time.time + dur;
                 STATE.instance.tutorial_stage += 1;
             }
             else if (STATE.instance.tutorial_stage == 10 && tutdelay < Time.time)
             {
-                GameObject entry = Engine.instance.DisplayText(Color.white, "这样会打开一个有不同指令的菜单，你可以向船员们下达！", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, (float)off, 0.0f));
+                GameObject entry = Engine.instance.DisplayText(Color.white, "这样会打开一个有不同指令的菜单，你可以向船员们下达！", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, off, 0.0f));
                 entry.transform.localScale /= 9f;
                 tutdelay = Time.time + dur;
                 STATE.instance.tutorial_stage += 1;
             }
             else if (STATE.instance.tutorial_stage == 11 && tutdelay < Time.time)
             {
-                GameObject entry = Engine.instance.DisplayText(Color.white, "建好一艘船后，把你的海盗抓回到船上去", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, (float)off, 0.0f));
+                GameObject entry = Engine.instance.DisplayText(Color.white, "建好一艘船后，把你的海盗抓回到船上去", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, off, 0.0f));
                 entry.transform.localScale /= 9f;
                 tutdelay = Time.time + dur;
                 STATE.instance.tutorial_stage += 1;
             }
             else if (STATE.instance.tutorial_stage == 12 && tutdelay < Time.time)
             {
-                GameObject entry = Engine.instance.DisplayText(Color.white, "然后按[FF6666]一般操作[-]和 [FF6666]抓钩[-]键", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, (float)off, 0.0f));
+                GameObject entry = Engine.instance.DisplayText(Color.white, "然后按[FF6666]一般操作[-]和 [FF6666]抓钩[-]键", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, off, 0.0f));
                 entry.transform.localScale /= 9f;
                 tutdelay = Time.time + dur;
                 STATE.instance.tutorial_stage += 1;
             }
             else if (STATE.instance.tutorial_stage == 13 && tutdelay < Time.time)
             {
-                GameObject entry = Engine.instance.DisplayText(Color.white, "然后按[FF6666]一般操作[-]和 [FF6666]抓钩[-]键", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, (float)off, 0.0f));
+                GameObject entry = Engine.instance.DisplayText(Color.white, "然后按[FF6666]一般操作[-]和 [FF6666]抓钩[-]键", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, off, 0.0f));
                 entry.transform.localScale /= 9f;
                 tutdelay = Time.time + dur;
                 STATE.instance.tutorial_stage += 1;
             }
             else if (STATE.instance.tutorial_stage == 14 && tutdelay < Time.time)
             {
-                GameObject entry = Engine.instance.DisplayText(Color.white, "具有[FF6666]较高士气[-]的海盗会服从你的命令", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, (float)off, 0.0f));
+                GameObject entry = Engine.instance.DisplayText(Color.white, "具有[FF6666]较高士气[-]的海盗会服从你的命令", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, off, 0.0f));
                 entry.transform.localScale /= 9f;
                 tutdelay = Time.time + dur;
                 STATE.instance.tutorial_stage += 1;
             }
             else if (STATE.instance.tutorial_stage == 15 && tutdelay < Time.time)
             {
-                GameObject entry = Engine.instance.DisplayText(Color.white, "[FF6666]士气较低[-]的海盗不服从你的命令，甚至会背叛你！", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, (float)off, 0.0f));
+                GameObject entry = Engine.instance.DisplayText(Color.white, "[FF6666]士气较低[-]的海盗不服从你的命令，甚至会背叛你！", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, off, 0.0f));
                 entry.transform.localScale /= 9f;
                 tutdelay = Time.time + dur;
                 STATE.instance.tutorial_stage += 1;
             }
             else if (STATE.instance.tutorial_stage == 16 && tutdelay < Time.time)
             {
-                GameObject entry = Engine.instance.DisplayText(Color.white, "在建造一艘船时，尝试建造带有墙壁和船体的真实船只", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, (float)off, 0.0f));
+                GameObject entry = Engine.instance.DisplayText(Color.white, "在建造一艘船时，尝试建造带有墙壁和船体的真实船只", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, off, 0.0f));
                 entry.transform.localScale /= 9f;
                 tutdelay = Time.time + dur;
                 STATE.instance.tutorial_stage += 1;
             }
             else if (STATE.instance.tutorial_stage == 17 && tutdelay < Time.time)
             {
-                GameObject entry = Engine.instance.DisplayText(Color.white, "当你有一定经验时，将获得更高的自由度。", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, (float)off, 0.0f));
+                GameObject entry = Engine.instance.DisplayText(Color.white, "当你有一定经验时，将获得更高的自由度。", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, off, 0.0f));
                 entry.transform.localScale /= 9f;
                 tutdelay = Time.time + dur;
                 STATE.instance.tutorial_stage += 1;
             }
             else if (STATE.instance.tutorial_stage == 18 && tutdelay < Time.time)
             {
-                GameObject entry = Engine.instance.DisplayText(Color.white, "现在应该已经足够了……", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, (float)off, 0.0f));
+                GameObject entry = Engine.instance.DisplayText(Color.white, "现在应该已经足够了……", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, off, 0.0f));
                 entry.transform.localScale /= 9f;
                 tutdelay = Time.time + dur;
                 STATE.instance.tutorial_stage += 1;
             }
             else if (STATE.instance.tutorial_stage == 19 && tutdelay < Time.time)
             {
-                GameObject entry = Engine.instance.DisplayText(Color.white, "我打赌你在公海上不能存活一天时间", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, (float)off, 0.0f));
+                GameObject entry = Engine.instance.DisplayText(Color.white, "我打赌你在公海上不能存活一天时间", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, off, 0.0f));
                 entry.transform.localScale /= 9f;
                 tutdelay = Time.time + dur;
                 STATE.instance.tutorial_stage += 1;
             }
             else if (STATE.instance.tutorial_stage == 20 && tutdelay < Time.time)
             {
-                GameObject entry = Engine.instance.DisplayText(Color.white, "不过嘛……现在已经不关我的事了！", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, (float)off, 0.0f));
+                GameObject entry = Engine.instance.DisplayText(Color.white, "不过嘛……现在已经不关我的事了！", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, off, 0.0f));
                 entry.transform.localScale /= 9f;
                 tutdelay = Time.time + dur;
                 STATE.instance.tutorial_stage += 1;
             }
             else if (STATE.instance.tutorial_stage == 21 && tutdelay < Time.time)
             {
-                GameObject entry = Engine.instance.DisplayText(Color.white, "祝你好运！", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, (float)off, 0.0f));
+                GameObject entry = Engine.instance.DisplayText(Color.white, "祝你好运！", delay, new Vector3(middle.x, middle.y, 0.0f), new Vector3(0.0f, off, 0.0f));
                 entry.transform.localScale /= 9f;
                 tutdelay = Time.time + dur;
                 STATE.instance.tutorial_stage += 1;
@@ -4054,10 +4054,10 @@ public class Simulation : MonoBehaviour
             if (STATE.instance.ui_golddisplay.text != Engine.instance.OurShipDATA.lastgold)
             {
                 Engine.instance.OurShipDATA.lastgold = STATE.instance.ui_golddisplay.text;
-                ((Component)STATE.instance.ui_golddisplay).GetComponent<TweenScale>().Reset();
-                ((Component)STATE.instance.ui_golddisplay).GetComponent<TweenScale>().Play(true);
-                ((Component)STATE.instance.ui_golddisplay).GetComponent<TweenColor>().Reset();
-                ((Component)STATE.instance.ui_golddisplay).GetComponent<TweenColor>().Play(true);
+                STATE.instance.ui_golddisplay.GetComponent<TweenScale>().Reset();
+                STATE.instance.ui_golddisplay.GetComponent<TweenScale>().Play(true);
+                STATE.instance.ui_golddisplay.GetComponent<TweenColor>().Reset();
+                STATE.instance.ui_golddisplay.GetComponent<TweenColor>().Play(true);
             }
 
 
@@ -4190,10 +4190,10 @@ public class Simulation : MonoBehaviour
             if (STATE.instance.ui_golddisplay.text != Engine.instance.OurShipDATA.lastgold)
             {
                 Engine.instance.OurShipDATA.lastgold = STATE.instance.ui_golddisplay.text;
-                ((Component)STATE.instance.ui_golddisplay).GetComponent<TweenScale>().Reset();
-                ((Component)STATE.instance.ui_golddisplay).GetComponent<TweenScale>().Play(true);
-                ((Component)STATE.instance.ui_golddisplay).GetComponent<TweenColor>().Reset();
-                ((Component)STATE.instance.ui_golddisplay).GetComponent<TweenColor>().Play(true);
+                STATE.instance.ui_golddisplay.GetComponent<TweenScale>().Reset();
+                STATE.instance.ui_golddisplay.GetComponent<TweenScale>().Play(true);
+                STATE.instance.ui_golddisplay.GetComponent<TweenColor>().Reset();
+                STATE.instance.ui_golddisplay.GetComponent<TweenColor>().Play(true);
             }
 
 
@@ -4517,28 +4517,28 @@ public class Simulation : MonoBehaviour
 
         // Whenever the play camera is zoomed in below 12 and tilted, it is reset to level and size
         // 12, and the depth or blur effect is set to match.
-        if (!menu && Engine.instance.MainCamera.orthographicSize < 12 && ((Component)Engine.instance.MainCamera).transform.eulerAngles != Vector3.zero)
+        if (!menu && Engine.instance.MainCamera.orthographicSize < 12 && Engine.instance.MainCamera.transform.eulerAngles != Vector3.zero)
         {
 
-            ((Component)Engine.instance.MainCamera).transform.eulerAngles = new Vector3(0f, 0f, 0f);
+            Engine.instance.MainCamera.transform.eulerAngles = new Vector3(0f, 0f, 0f);
             Engine.instance.MainCamera.orthographicSize = 12;
 
             if (Engine.instance.DEPTH)
             {
-                ((Component)Camera.mainCamera).GetComponent<DepthOfField34>().enabled = true;
-                ((Component)Camera.mainCamera).GetComponent<DepthOfField34>().focalPoint = 140f;
-                ((Component)Camera.mainCamera).GetComponent<DepthOfField34>().focalSize = 5f;
+                Camera.mainCamera.GetComponent<DepthOfField34>().enabled = true;
+                Camera.mainCamera.GetComponent<DepthOfField34>().focalPoint = 140f;
+                Camera.mainCamera.GetComponent<DepthOfField34>().focalSize = 5f;
             }
             else
             {
-                ((Component)Camera.mainCamera).GetComponent<MotionBlur>().enabled = false;
+                Camera.mainCamera.GetComponent<MotionBlur>().enabled = false;
             }
         }
 
         // The grayscale effect is looked up once and reused by PauseManual.
         if (Engine.instance.MainCamera != null && gray == null)
         {
-            gray = ((Component)Engine.instance.MainCamera).GetComponent<CC_Grayscale>();
+            gray = Engine.instance.MainCamera.GetComponent<CC_Grayscale>();
         }
 
         if (!menu)
@@ -4612,7 +4612,7 @@ public class Simulation : MonoBehaviour
 
             if (pause)
             {
-                ((Component)Engine.instance.CharSheet).GetComponent<TweenPosition>().Play(false);
+                Engine.instance.CharSheet.GetComponent<TweenPosition>().Play(false);
                 Engine.instance.CharSheet.DrawUpdate();
             }
 
@@ -4634,27 +4634,27 @@ public class Simulation : MonoBehaviour
         // plays the sound.
         if (pause && gameover == 0f)
         {
-            ((Behaviour)gray).enabled = false;
+            gray.enabled = false;
             gray.amount = 0;
-            ((Component)Engine.instance.PauseCamera).gameObject.SetActive(false);
+            Engine.instance.PauseCamera.gameObject.SetActive(false);
             // Layer 9 is restored for our crew on unpause. Layer 18, set when pausing, also plays
             // the sprite scale tween in SetOurLayerTo.
             SetOurLayerTo(9);
             STATE.instance.CloseSeperators();
-            ((Component)STATE.instance.InGameAnchors[4].transform.GetChild(0)).GetComponent<TweenPosition>().Play(false);
+            STATE.instance.InGameAnchors[4].transform.GetChild(0).GetComponent<TweenPosition>().Play(false);
             pause = false;
             PauseMenu.instance.ClearPoint();
             STATE.instance.MeleeEquip.Play(false);
             SFX.instance.FadeClipTo(SFX.instance.GetLoopSong(), PlayerPrefs.GetFloat("options_music"), false);
-            ((Component)Engine.instance.CharOverlay2).transform.position = new Vector3(1000f, 1000f, 1000f);
+            Engine.instance.CharOverlay2.transform.position = new Vector3(1000f, 1000f, 1000f);
             Engine.instance.CharOverlay2.DrawUpdate();
-            ((Component)Engine.instance.MapOverlay).transform.position = new Vector3(1000f, 1000f, 1000f);
+            Engine.instance.MapOverlay.transform.position = new Vector3(1000f, 1000f, 1000f);
             Engine.instance.ClearAllowedAreas();
             TweenPosition tweenp = GameObject.Find("MAP.SAIL").GetComponent<TweenPosition>();
             tweenp.Play(false);
 
             UICommands.instance.HideInfo(null);
-            ((Component)PauseMenu.instance.SHIPBUILD_INFOLABEL).transform.parent.transform.position = new Vector3(1000f, 1000f, 1000f);
+            PauseMenu.instance.SHIPBUILD_INFOLABEL.transform.parent.transform.position = new Vector3(1000f, 1000f, 1000f);
 
             Engine.instance.HITZONE.transform.position = new Vector3(Engine.instance.HITZONE.transform.position.x,
                                                                      Engine.instance.HITZONE.transform.position.y,
@@ -4673,28 +4673,28 @@ public class Simulation : MonoBehaviour
 
             Engine.instance.point = Vector3.zero;
 
-            ((Component)STATE.instance.InGameAnchors[4].transform.GetChild(0)).GetComponent<TweenPosition>().Play(true);
+            STATE.instance.InGameAnchors[4].transform.GetChild(0).GetComponent<TweenPosition>().Play(true);
 
             if (Screen.fullScreen)
             {
             }
-            ((Behaviour)gray).enabled = true;
+            gray.enabled = true;
             SetOurLayerTo(18);
             gray.amount = 0.65f;
             pause = true;
             SFX.instance.FadeClipTo(SFX.instance.GetLoopSong(), 0.1f, false);
             // The camera holder position is saved on pause.
-            Engine.instance.old_camera_holder_pos = ((Component)Engine.instance.CAMERA_HOLDER).transform.localPosition;
+            Engine.instance.old_camera_holder_pos = Engine.instance.CAMERA_HOLDER.transform.localPosition;
             // Played time is the stored total plus this session's seconds. For example, 3725
             // seconds shows as 01:02:05.
-            int time = (int)((float)STATE.instance.played_time + (Time.time - STATE.instance.this_session_played_time));
+            int time = (int)(STATE.instance.played_time + (Time.time - STATE.instance.this_session_played_time));
             int sec = time;
             int hours = sec / 3600;
             int minutes = (sec / 60) % 60;
             int seconds = sec % 60;
             string answer = string.Format("{0:00}:{1:00}:{2:00}", hours, minutes, seconds);
-            ((Component)PauseMenu.instance.PauseStats.transform.FindChild("TIME")).GetComponent<UILabel>().text = answer;
-            ((Component)PauseMenu.instance.PauseStats.transform.FindChild("DAY")).GetComponent<UILabel>().text = instance.day.ToString();
+            PauseMenu.instance.PauseStats.transform.FindChild("TIME").GetComponent<UILabel>().text = answer;
+            PauseMenu.instance.PauseStats.transform.FindChild("DAY").GetComponent<UILabel>().text = instance.day.ToString();
             PauseMenu.instance.PauseStats.GetComponent<TweenPosition>().Play(true);
             // OpenShop sets or clears the shop panel first. Tactical health overlays are built
             // only when no shop is selected.

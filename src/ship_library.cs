@@ -81,9 +81,9 @@ public class ShipLibrary : MonoBehaviour
 		List<Vector3> positions_end = new List<Vector3>();
 		
 		List<int> waterTileGOs = new List<int>();
-		waterTileGOs.Add((int)19);
-		waterTileGOs.Add((int)20);
-		waterTileGOs.Add((int)21);
+		waterTileGOs.Add(19);
+		waterTileGOs.Add(20);
+		waterTileGOs.Add(21);
 	
 		// Small ships get a longer deck instead of more rows. Difficulty 2 gives ship_add 8 and
 		// ship_sub -1, which makes a hull 2 rows high whose bottom row spans x 0..12.
@@ -350,7 +350,7 @@ public class ShipLibrary : MonoBehaviour
 									{
 										//BOXES
 										pos=pos+new Vector3(0,0,-1);
-										tile = Engine.instance.ConstructTile(pos, waterTileGOs[(int)Random.Range(0,waterTileGOs.Count)],false,true);
+										tile = Engine.instance.ConstructTile(pos, waterTileGOs[Random.Range(0,waterTileGOs.Count)],false,true);
 										ProcessTile(tile,ship,ID,pos);
 									}
 								}
@@ -779,7 +779,7 @@ public class ShipLibrary : MonoBehaviour
 				pos2 = new Vector3(pos2.x,pos2.y,-2);
 				
 				int chest = UnityEngine.Random.Range(0,IslandGenerator.instance.IslandTile[9].Prefab.Count);
-				GameObject gObj = (GameObject)Instantiate(IslandGenerator.instance.IslandTile[9].Prefab[chest]) as GameObject;
+				GameObject gObj = (GameObject)Instantiate(IslandGenerator.instance.IslandTile[9].Prefab[chest]);
 				gObj.transform.parent = transform;
 				gObj.transform.rotation = Quaternion.identity;
 				gObj.transform.localRotation = Quaternion.identity;

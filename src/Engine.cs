@@ -366,7 +366,7 @@ public class Engine : MonoBehaviour
                                 // The int counts are cast to float. Without the casts, integer
                                 // division would make every partial bar zero, e.g. 3/4 would give
                                 // 0 instead of 1.885.
-                                float ffa = (((float)OurShipDATA.ShipItems[i].CANNONS / (float)OurShipDATA.ShipItems[i].CANNONS_MAX) * 2.5f) + 0.01f;
+                                float ffa = ((OurShipDATA.ShipItems[i].CANNONS / (float)OurShipDATA.ShipItems[i].CANNONS_MAX) * 2.5f) + 0.01f;
                                 over.Life.transform.localScale = new Vector3(ffa, over.Life.transform.localScale.y, over.Life.transform.localScale.z);
                                 if (instance.CharOverlay.enabled == false)
                                 {
@@ -572,7 +572,7 @@ public class Engine : MonoBehaviour
                                 {
                                     if (commandpre != null)
                                     {
-                                        OtherEffect(mouseposition + new Vector3(0, 0, -17), (int)18);
+                                        OtherEffect(mouseposition + new Vector3(0, 0, -17), 18);
                                         Destroy(commandpre);
                                         commandpre = null;
                                     }
@@ -611,7 +611,7 @@ public class Engine : MonoBehaviour
                         else
                             if (commandpre != null)
                             {
-                                OtherEffect(mouseposition + new Vector3(0, 0, -17), (int)18);
+                                OtherEffect(mouseposition + new Vector3(0, 0, -17), 18);
                                 Destroy(commandpre);
                                 commandpre = null;
                                 // The order matters: the grapple command is issued before the

@@ -81,7 +81,7 @@ public class InfoLabel : MonoBehaviour {
 						var picID = Engine.instance.Equips.ITEMS[id].SKIN;
 						// SKIN indexes WeaponSkins, and the entry is cast to Texture before it is
 						// applied to the preview model.
-						maWeapon.renderer.material.SetTexture("_MainTex", (Texture)Engine.instance.Equips.WeaponSkins[picID]);
+						maWeapon.renderer.material.SetTexture("_MainTex", Engine.instance.Equips.WeaponSkins[picID]);
 
 						// All six stars are cleared first. Otherwise stars lit for a previously
 						// hovered weapon with a higher upgrade would stay yellow.

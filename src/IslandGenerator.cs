@@ -133,7 +133,7 @@ public class IslandGenerator : MonoBehaviour {
                 // Every added crew member gets a slightly different depth that grows with crew
                 // size, so sprites spawned together do not share a z. For example, with 5 crew the
                 // depth is -2 + 5/1000 = -1.995.
-                m = -2f + (float)Engine.instance.OurShipDATA.Crew.size / 1000f;
+                m = -2f + Engine.instance.OurShipDATA.Crew.size / 1000f;
                 Pirate pirate = Engine.instance.OurShipDATA.AddCrew("Ally", 0, 0, new Vector3(UnityEngine.Random.Range(start.x, end.x), start.y - 2.1f, m), true);
                 pirate.prefab.transform.parent = this.transform;
                 pirate.SetGroup(2);
@@ -268,7 +268,7 @@ public class IslandGenerator : MonoBehaviour {
                             }
                             for (int n = 0; n < UnityEngine.Random.Range(1, 4); n++)
                             {
-                                float m = -2f + (float)Engine.instance.OurShipDATA.Crew.size / 1000f;
+                                float m = -2f + Engine.instance.OurShipDATA.Crew.size / 1000f;
                                 banana_pos = new Vector3(banana_pos.x, banana_pos.y + 0.5f, m);
                                 // The spawn name carries the tile's list index, so allies summoned
                                 // from different statues get different names.
@@ -290,7 +290,7 @@ public class IslandGenerator : MonoBehaviour {
                             SFX.instance.PlaySound2("fantasy", false, Vector3.zero, UnityEngine.Random.Range(1.4f, 1.7f));
                             for (int n = 0; n < UnityEngine.Random.Range(2, 7); n++)
                             {
-                                float m = -2f + (float)Engine.instance.OurShipDATA.Crew.size / 1000f;
+                                float m = -2f + Engine.instance.OurShipDATA.Crew.size / 1000f;
                                 banana_pos = new Vector3(banana_pos.x, banana_pos.y + 0.5f, m);
                                 Pirate pirate = Engine.instance.OurShipDATA.AddCrew("Butchers Tribe " + x, 21, 2, banana_pos + new Vector3(UnityEngine.Random.Range(-3f, 3f) * 2f, 0, 0), true);
                                 Engine.instance.OtherEffect(pirate.prefab.transform.position + new Vector3(0, 0, -1), 54);
@@ -412,7 +412,7 @@ public class IslandGenerator : MonoBehaviour {
                 // The base value is 10..50 in steps of 10. Each team 0 crew member then adds 5 %
                 // per "TREASURE COINS" level, applied in turn to the running total. For example,
                 // 30 coins with one member at level 4 gives 30 + 6 = 36.
-                int coin = (int)(UnityEngine.Random.Range(1, 6) * 10);
+                int coin = UnityEngine.Random.Range(1, 6) * 10;
                 for (int c = 0; c < Engine.instance.OurShipDATA.Crew.size; c++)
                 {
                     if (Engine.instance.OurShipDATA.Crew[c].STATS.TEAM == 0)
@@ -1203,7 +1203,7 @@ public class IslandGenerator : MonoBehaviour {
         s_end = Engine.instance.OurShipDATA.IslandCenter(0.9f);
         for (int i = 0; i < 1; i++)
         {
-            float m = -2f + (float)Engine.instance.OurShipDATA.Crew.size / 1000f;
+            float m = -2f + Engine.instance.OurShipDATA.Crew.size / 1000f;
             Vector3 pos = new Vector3(Mathf.Lerp(s_start.x, s_end.x, UnityEngine.Random.Range(0f, 1f)), 1f, m);
             p = Engine.instance.OurShipDATA.AddCrew("Parrot", 2, 1, pos, true);
             p.STATS.GROUP = 11;
@@ -1228,7 +1228,7 @@ public class IslandGenerator : MonoBehaviour {
         // Spawns allies + 1 or allies + 2 dogs, so the pack grows with the crew.
         for (int i = 0; i < Engine.instance.OurShipDATA.allies + UnityEngine.Random.Range(1, 3); i++)
         {
-            float m = -2f + (float)Engine.instance.OurShipDATA.Crew.size / 1000f;
+            float m = -2f + Engine.instance.OurShipDATA.Crew.size / 1000f;
             Vector3 pos = new Vector3(Mathf.Lerp(s_start.x, s_end.x, UnityEngine.Random.Range(0f, 1f)), -4f, m);
             p = Engine.instance.OurShipDATA.AddCrew("Dog " + i, 3, 2, pos, true);
             p.STATS.GROUP = 13;
@@ -1251,7 +1251,7 @@ public class IslandGenerator : MonoBehaviour {
         s_end = Engine.instance.OurShipDATA.IslandCenter(0.30f);
 		for (int i = 0; i < UnityEngine.Random.Range(2,5); i++)
 		{
-			float m = -2f + (float)Engine.instance.OurShipDATA.Crew.size / 1000f;
+			float m = -2f + Engine.instance.OurShipDATA.Crew.size / 1000f;
 			Vector3 pos = new Vector3(Mathf.Lerp(s_start.x, s_end.x, UnityEngine.Random.Range(0f, 1f)), -4f, m);
 			p = Engine.instance.OurShipDATA.AddCrew("Crab " + i, 9, 2, pos, true);
 			p.STATS.GROUP = 13;
@@ -1274,7 +1274,7 @@ public class IslandGenerator : MonoBehaviour {
         s_end = Engine.instance.OurShipDATA.IslandCenter(0.99f);
 		for (int i = 0; i < UnityEngine.Random.Range(1, 5); i++)
 		{
-			float m = -2f + (float)Engine.instance.OurShipDATA.Crew.size / 1000f;
+			float m = -2f + Engine.instance.OurShipDATA.Crew.size / 1000f;
 			Vector3 pos = new Vector3(Mathf.Lerp(s_start.x, s_end.x, UnityEngine.Random.Range(0f, 1f)), -4f, m);
 			p = Engine.instance.OurShipDATA.AddCrew("Oyster " + i, 10, 2, pos, true);
 			p.STATS.GROUP = 13;
@@ -1296,7 +1296,7 @@ public class IslandGenerator : MonoBehaviour {
         s_end = Engine.instance.OurShipDATA.IslandCenter(0.97f);
         for (int i = 0; i < 1; i++)
         {
-            float m = -2f + (float)Engine.instance.OurShipDATA.Crew.size / 1000f;
+            float m = -2f + Engine.instance.OurShipDATA.Crew.size / 1000f;
             Vector3 pos = new Vector3(Mathf.Lerp(s_start.x, s_end.x, UnityEngine.Random.Range(0f, 1f)), -4f, m);
             p = Engine.instance.OurShipDATA.AddCrew("Cat " + i, 13, 2, pos, true);
             p.STATS.GROUP = 17;
@@ -1318,7 +1318,7 @@ public class IslandGenerator : MonoBehaviour {
         s_end = Engine.instance.OurShipDATA.IslandCenter(0.37f);
         for (int i = 0; i < 1; i++)
         {
-            float m = -2f + (float)Engine.instance.OurShipDATA.Crew.size / 1000f;
+            float m = -2f + Engine.instance.OurShipDATA.Crew.size / 1000f;
             Vector3 pos = new Vector3(Mathf.Lerp(s_start.x, s_end.x, UnityEngine.Random.Range(0f, 1f)), -4f, m);
             p = Engine.instance.OurShipDATA.AddCrew("Tortoise " + i, 18, 2, pos, true);
             p.STATS.GROUP = 17;
@@ -1340,7 +1340,7 @@ public class IslandGenerator : MonoBehaviour {
         s_end = Engine.instance.OurShipDATA.IslandCenter(0.8f);
         for (int i = 0; i < UnityEngine.Random.Range(3,6); i++)
         {
-            float m = -2f + (float)Engine.instance.OurShipDATA.Crew.size / 1000f;
+            float m = -2f + Engine.instance.OurShipDATA.Crew.size / 1000f;
             Vector3 pos = new Vector3(Mathf.Lerp(s_start.x, s_end.x, UnityEngine.Random.Range(0f, 1f)), -4f, m);
             p = Engine.instance.OurShipDATA.AddCrew("Chicken " + i, 15, 2, pos, true);
             p.STATS.GROUP = 17;
@@ -1362,7 +1362,7 @@ public class IslandGenerator : MonoBehaviour {
         s_end = Engine.instance.OurShipDATA.IslandCenter(0.8f);
         for (int i = 0; i < UnityEngine.Random.Range(2,7); i++)
         {
-            float m = -2f + (float)Engine.instance.OurShipDATA.Crew.size / 1000f;
+            float m = -2f + Engine.instance.OurShipDATA.Crew.size / 1000f;
             Vector3 pos = new Vector3(Mathf.Lerp(s_start.x, s_end.x, UnityEngine.Random.Range(0f, 1f)), -4f, m);
             p = Engine.instance.OurShipDATA.AddCrew("Hobo " + i, 19, 2, pos, true);
             p.STATS.GROUP = 13;
@@ -1384,7 +1384,7 @@ public class IslandGenerator : MonoBehaviour {
         s_end = Engine.instance.OurShipDATA.IslandCenter(0.89f);
         for (int i = 0; i < UnityEngine.Random.Range(1, 5); i++)
         {
-            float m = -2f + (float)Engine.instance.OurShipDATA.Crew.size / 1000f;
+            float m = -2f + Engine.instance.OurShipDATA.Crew.size / 1000f;
             Vector3 pos = new Vector3(Mathf.Lerp(s_start.x, s_end.x, UnityEngine.Random.Range(0f, 1f)), -4f, m);
             p = Engine.instance.OurShipDATA.AddCrew("Crate", 11, 2, pos, true);
             p.STATS.GROUP = 13;
@@ -1407,7 +1407,7 @@ public class IslandGenerator : MonoBehaviour {
         // Spawns one boar fewer than the ally count, or none when allies is 1 or less.
         for (int i = 0; i < Engine.instance.OurShipDATA.allies-1; i++)
         {
-            float m = -2f + (float)Engine.instance.OurShipDATA.Crew.size / 1000f;
+            float m = -2f + Engine.instance.OurShipDATA.Crew.size / 1000f;
             Vector3 pos = new Vector3(Mathf.Lerp(s_start.x, s_end.x, UnityEngine.Random.Range(0f, 1f)), -4f, m);
             p = Engine.instance.OurShipDATA.AddCrew("Wild Boar", 8, 2, pos, true);
             p.STATS.GROUP = 13;
@@ -1430,7 +1430,7 @@ public class IslandGenerator : MonoBehaviour {
         s_end = Engine.instance.OurShipDATA.IslandCenter(0.6f);
         for (int i = 0; i < UnityEngine.Random.Range(2,7); i++)
         {
-            float m = -2f + (float)Engine.instance.OurShipDATA.Crew.size / 1000f;
+            float m = -2f + Engine.instance.OurShipDATA.Crew.size / 1000f;
             Vector3 pos = new Vector3(Mathf.Lerp(s_start.x, s_end.x, UnityEngine.Random.Range(0f, 1f)), -4f, m);
             p = Engine.instance.OurShipDATA.AddCrew("Monkey " + Engine.instance.LIBRARY.GenerateRandomSingleName(), 20, 2, pos, true);
             // Monkeys are armed with a generated ranged weapon and switched to it at once, so they
@@ -1458,7 +1458,7 @@ public class IslandGenerator : MonoBehaviour {
         // Spawns allies - 1 or allies spiders, about a third of them big.
         for (int i = 0; i < Engine.instance.OurShipDATA.allies + UnityEngine.Random.Range(-1, 1); i++)
         {
-            float m = -2f + (float)Engine.instance.OurShipDATA.Crew.size / 1000f;
+            float m = -2f + Engine.instance.OurShipDATA.Crew.size / 1000f;
             Vector3 pos = new Vector3(Mathf.Lerp(s_start.x, s_end.x, UnityEngine.Random.Range(0f, 1f)), -4f, m);
             if (UnityEngine.Random.Range(1, 4) == 1)
             {
@@ -1495,7 +1495,7 @@ public class IslandGenerator : MonoBehaviour {
         // the registry stays "" and is reset to "empty" later.
         for (int i = 0; i < Engine.instance.OurShipDATA.allies + UnityEngine.Random.Range(-1,4); i++)
         {
-            float m = -2f + (float)Engine.instance.OurShipDATA.Crew.size / 1000f;
+            float m = -2f + Engine.instance.OurShipDATA.Crew.size / 1000f;
             Vector3 pos = new Vector3(Mathf.Lerp(s_start.x, s_end.x, UnityEngine.Random.Range(0f, 1f)), -4f, m);
             p = Engine.instance.OurShipDATA.AddCrew("Skeleton " + i.ToString(), 4, 2, pos, true);
             data_block += STATE.instance.GeneratePirateBlueprint(p, "&") + "?";
@@ -1514,7 +1514,7 @@ public class IslandGenerator : MonoBehaviour {
         // Spawns allies - 3 up to allies + 1 pirates.
         for (int i = 0; i < Engine.instance.OurShipDATA.allies + UnityEngine.Random.Range(-3,2); i++)
         {
-            float m = -2f + (float)Engine.instance.OurShipDATA.Crew.size / 1000f;
+            float m = -2f + Engine.instance.OurShipDATA.Crew.size / 1000f;
             Vector3 pos = new Vector3(Mathf.Lerp(s_start.x, s_end.x, UnityEngine.Random.Range(0f, 1f)), -4f, m);
             p = Engine.instance.OurShipDATA.AddCrew("Pirate " + Engine.instance.LIBRARY.GenerateRandomSingleName(), 0, 2, pos, true);
             data_block += STATE.instance.GeneratePirateBlueprint(p, "&") + "?";
@@ -1531,7 +1531,7 @@ public class IslandGenerator : MonoBehaviour {
         s_end = Engine.instance.OurShipDATA.IslandCenter(0.9f);
         for (int i = 0; i < Engine.instance.OurShipDATA.allies + UnityEngine.Random.Range(-2, 1); i++)
         {
-            float m = -2f + (float)Engine.instance.OurShipDATA.Crew.size / 1000f;
+            float m = -2f + Engine.instance.OurShipDATA.Crew.size / 1000f;
             Vector3 pos = new Vector3(Mathf.Lerp(s_start.x, s_end.x, UnityEngine.Random.Range(0f, 1f)), -4f, m);
             p = Engine.instance.OurShipDATA.AddCrew("Tribal " + Engine.instance.LIBRARY.GenerateRandomSingleName(), 1, 2, pos, true);
             // About one tribal in four gets a generated ranged weapon.
@@ -1554,7 +1554,7 @@ public class IslandGenerator : MonoBehaviour {
         s_end = Engine.instance.OurShipDATA.IslandCenter(0.9f);
         for (int i = 0; i < UnityEngine.Random.Range(2, 4); i++)
         {
-            float m = -2f + (float)Engine.instance.OurShipDATA.Crew.size / 1000f;
+            float m = -2f + Engine.instance.OurShipDATA.Crew.size / 1000f;
             Vector3 pos = new Vector3(Mathf.Lerp(s_start.x, s_end.x, UnityEngine.Random.Range(0f, 1f)), -4f, m);
             p = Engine.instance.OurShipDATA.AddCrew("Klamath Tribe " + Engine.instance.LIBRARY.GenerateRandomSingleName(), 14, 2, pos, true);
             if (UnityEngine.Random.Range(1, 4) == 3)
@@ -2122,7 +2122,7 @@ public class IslandGenerator : MonoBehaviour {
                 return;
             }
             for (int i = 0; i < househelper.HouseType.Count; i++) {
-                float m = -2f + (float)Engine.instance.OurShipDATA.Crew.size / 1000f;
+                float m = -2f + Engine.instance.OurShipDATA.Crew.size / 1000f;
                 Vector3 pos = new Vector3((househelper.Location_A[i].x + (househelper.Location_B[i].x - househelper.Location_A[i].x) / 2), househelper.Location_A[i].y + 1, m);
                 p = Engine.instance.OurShipDATA.AddCrew(Engine.instance.LIBRARY.GenerateRandomName(), 0, 1, pos, true);
                 p.prefab.rigidbody.useGravity = false;

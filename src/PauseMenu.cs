@@ -233,7 +233,7 @@ public class PauseMenu : MonoBehaviour {
 		OBJ.transform.FindChild("name").GetComponent<UILabel>().text = pi.name.ToUpper();
 		OBJ.transform.FindChild("name").GetComponent<UIInput>().eventReceiver = Engine.instance.gameObject;
 		
-		OBJ.transform.FindChild("stat_LV").FindChild("value").transform.localScale = new Vector3((pi.STATS.AGE)/(float)99 * 4f,0.1f,1f);
+		OBJ.transform.FindChild("stat_LV").FindChild("value").transform.localScale = new Vector3((pi.STATS.AGE)/99 * 4f,0.1f,1f);
 		OBJ.transform.FindChild("stat_LV").FindChild("txt_value").GetComponent<UILabel>().text = ((int)pi.STATS.AGE).ToString();
 		
 		// TP bar is full at AGE*3 points and capped at width 4.
@@ -614,7 +614,7 @@ public class PauseMenu : MonoBehaviour {
 			// Grid cell to map-local position: x*0.00777-0.08348244 and -y*0.00777+0.084683. Y is
 			// negated so row numbers grow downward. For cell (10,5) this gives (-0.0058, 0.0458).
 			// Every marker, path start and path end uses this same mapping.
-			OBJ.transform.localPosition = new Vector3((float)STATE.instance.SeaPoints[i].x*0.00777f-0.08348244f, -(float)STATE.instance.SeaPoints[i].y*0.00777f+0.084683f, -1f);
+			OBJ.transform.localPosition = new Vector3(STATE.instance.SeaPoints[i].x*0.00777f-0.08348244f, -STATE.instance.SeaPoints[i].y*0.00777f+0.084683f, -1f);
 			// The name "x_y" is the key that OnPathComplete writes into SAIL_PATH.
 			OBJ.transform.name = STATE.instance.SeaPoints[i].x+"_"+STATE.instance.SeaPoints[i].y;
 
@@ -732,13 +732,13 @@ public class PauseMenu : MonoBehaviour {
 		
 		
 		for (int i = 0; i < STATE.instance.SHIPS.size; i++) {
-			float[] position = new float[] {(float)STATE.instance.SHIPS[i].location.x,(float)STATE.instance.SHIPS[i].location.y};
+			float[] position = new float[] {STATE.instance.SHIPS[i].location.x,STATE.instance.SHIPS[i].location.y};
 			// Ships inside the sight square are drawn, and so are ships with difficulty above 999
 			// at any distance.
 			if (Mathf.Abs(Simulation.instance.X - position[0]) < asja && Mathf.Abs(Simulation.instance.Y - position[1]) < asja || STATE.instance.SHIPS[i].dificulty > 999) {
 				OBJ = (GameObject)Instantiate(WorldMapTiles[0]);
 				OBJ.transform.parent = POINT2.transform;
-				OBJ.transform.localPosition = new Vector3((float)position[0]*0.00777f-0.08348244f, -(float)position[1]*0.00777f+0.084683f, -2f);
+				OBJ.transform.localPosition = new Vector3(position[0]*0.00777f-0.08348244f, -position[1]*0.00777f+0.084683f, -2f);
 				OBJ.transform.localScale = new Vector3(0.085f,0.085f,0.05f);
 				OBJ.GetComponentInChildren<AnimateTiledTexture>()._sprite = 1;
 				
@@ -830,10 +830,10 @@ public class PauseMenu : MonoBehaviour {
 		AstarPath.active.Scan();
 		if (Simulation.instance.X > 0 && Simulation.instance.Y > 0 && Simulation.instance.SAIL_y > 0 && Simulation.instance.SAIL_x > 0 && mapbackinstance != null) {
 			Seeker seeker = GetComponent<Seeker>();
-			seeker.StartPath (POINT2.transform.position + new Vector3((float)Simulation.instance.X*0.00777f-0.08348244f, 
-			-(float)Simulation.instance.Y*0.00777f+0.084683f, -1f)-(mapbackinstance.transform.localPosition-corepo), 
-			POINT2.transform.position + new Vector3((float)Simulation.instance.SAIL_x*0.00777f-0.08348244f, 
-			-(float)Simulation.instance.SAIL_y*0.00777f+0.084683f, -1f)-(mapbackinstance.transform.localPosition-corepo), OnPathComplete);
+			seeker.StartPath (POINT2.transform.position + new Vector3(Simulation.instance.X*0.00777f-0.08348244f, 
+			-Simulation.instance.Y*0.00777f+0.084683f, -1f)-(mapbackinstance.transform.localPosition-corepo), 
+			POINT2.transform.position + new Vector3(Simulation.instance.SAIL_x*0.00777f-0.08348244f, 
+			-Simulation.instance.SAIL_y*0.00777f+0.084683f, -1f)-(mapbackinstance.transform.localPosition-corepo), OnPathComplete);
 		}
 	}
 	
@@ -1094,7 +1094,7 @@ public class PauseMenu : MonoBehaviour {
 		
 		// An enemy (TEAM 2) within 1.2 units of the pointer becomes the target. The mark tween
 		// replays only when the target changes, so repeated clicks do not restart it.
-		for (int pie = 0; pie < (int)Engine.instance.OurShipDATA.Crew.size; pie++) {
+		for (int pie = 0; pie < Engine.instance.OurShipDATA.Crew.size; pie++) {
 			if (pie != index && Engine.instance.OurShipDATA.Crew[pie].STATS.TEAM == 2) {
 				if (Mathf.Abs(Engine.instance.OurShipDATA.Crew[pie].prefab.transform.position.x - Engine.instance.mouseposition.x) < 1.2f) {
 					if (Mathf.Abs(Engine.instance.OurShipDATA.Crew[pie].prefab.transform.position.y - Engine.instance.mouseposition.y) < 1.2f) {
@@ -1236,7 +1236,7 @@ public class PauseMenu : MonoBehaviour {
 				}
 				
 				
-				if (AstarPath.active.GetNearest(pos + new Vector3(0,(float)addz/(float)4,0)).node.walkable && !pi.STATS.TakingDamage) {
+				if (AstarPath.active.GetNearest(pos + new Vector3(0,addz/(float)4,0)).node.walkable && !pi.STATS.TakingDamage) {
 					
 					Engine.instance.OtherEffect(pos_2+new Vector3(0,0,-3),15);
 					
@@ -1246,7 +1246,7 @@ public class PauseMenu : MonoBehaviour {
 					pi.block_randompath = true;
 					pi.path = null;
 					pi.STATS.TARGET = null;
-					pi.GOTO(pos + new Vector3(0,(float)addz/(float)4,0)+ new Vector3(0,0,-0));
+					pi.GOTO(pos + new Vector3(0,addz/(float)4,0)+ new Vector3(0,0,-0));
 					
 					GameObject tradespawn = (GameObject)Instantiate(ActionTrailEnd);
 					tradespawn.transform.position = Engine.instance.mouseposition-new Vector3(0,0,30);
@@ -1330,7 +1330,7 @@ public class PauseMenu : MonoBehaviour {
 		if (insTravelPoint != null && path_destionation != null) {
 		if (Simulation.instance.SAILING == 0 && ShipLibrary.instance.SHIP_ENCOUNTER_ID == -1) {
 			GameObject.Find("MAP.SAIL").GetComponent<TweenPosition>().Play(true);
-			((UILabel)GameObject.Find("MAP.SAIL").transform.FindChild("DISTANCE").GetComponent<UILabel>()).text = "距离 [FFFF55]" + Simulation.instance.SAIL_PATH.Count;
+			GameObject.Find("MAP.SAIL").transform.FindChild("DISTANCE").GetComponent<UILabel>().text = "距离 [FFFF55]" + Simulation.instance.SAIL_PATH.Count;
 		} else {
 			GameObject.Find("MAP.SAIL").GetComponent<TweenPosition>().Play(false);
 		}
@@ -1395,8 +1395,8 @@ public class PauseMenu : MonoBehaviour {
 					Seeker seeker = GetComponent<Seeker>();
 					// Both ends are shifted by the backdrop's drag offset (localPosition -
 					// corepo). This puts them in the graph's space as it was when scanned.
-					seeker.StartPath (POINT2.transform.position + new Vector3((float)Simulation.instance.X*0.00777f-0.08348244f, 
-				    	-(float)Simulation.instance.Y*0.00777f+0.084683f, -1f)-(mapbackinstance.transform.localPosition-corepo), 
+					seeker.StartPath (POINT2.transform.position + new Vector3(Simulation.instance.X*0.00777f-0.08348244f, 
+				    	-Simulation.instance.Y*0.00777f+0.084683f, -1f)-(mapbackinstance.transform.localPosition-corepo), 
 						POINT2.transform.position + new Vector3(float.Parse(youth[0])*0.00777f-0.08348244f, 
 				  		-(float.Parse(youth[1]))*0.00777f+0.084683f, -1f)-(mapbackinstance.transform.localPosition-corepo), OnPathComplete);
 				} else {
@@ -1410,8 +1410,8 @@ public class PauseMenu : MonoBehaviour {
 						TravelPoint.time = 0f;
 						path_destionation = null;
 						Seeker seeker = GetComponent<Seeker>();
-						seeker.StartPath (POINT2.transform.position + new Vector3((float)Simulation.instance.X*0.00777f-0.08348244f, 
-				    	-(float)Simulation.instance.Y*0.00777f+0.084683f, -1f)-(mapbackinstance.transform.localPosition-corepo), 
+						seeker.StartPath (POINT2.transform.position + new Vector3(Simulation.instance.X*0.00777f-0.08348244f, 
+				    	-Simulation.instance.Y*0.00777f+0.084683f, -1f)-(mapbackinstance.transform.localPosition-corepo), 
 						POINT2.transform.position + new Vector3(float.Parse(youth[0])*0.00777f-0.08348244f, 
 				  		-(float.Parse(youth[1]))*0.00777f+0.084683f, -1f)-(mapbackinstance.transform.localPosition-corepo), OnPathComplete);
 					}
@@ -1428,7 +1428,7 @@ public class PauseMenu : MonoBehaviour {
 			instanceDestination.GetComponentInChildren<AnimateTiledTexture>().renderer.material.SetFloat("_Loc",locc);
 			instanceDestination.GetComponentInChildren<AnimateTiledTexture>()._sprite = 5;
 			instanceDestination.GetComponentInChildren<AnimateTiledTexture>().ApplyOffset();
-			instanceDestination.transform.localPosition = new Vector3((float)Simulation.instance.SAIL_x*0.00777f-0.08348244f, -(float)Simulation.instance.SAIL_y*0.00777f+0.084683f, -3f);
+			instanceDestination.transform.localPosition = new Vector3(Simulation.instance.SAIL_x*0.00777f-0.08348244f, -Simulation.instance.SAIL_y*0.00777f+0.084683f, -3f);
 			
 		} else if (instanceDestination != null) {
 			Destroy(instanceDestination);

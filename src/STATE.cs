@@ -407,7 +407,7 @@ public class STATE : MonoBehaviour {
         // HOST_ADRESS, then "[chunk]", then the core data. SaveFinal writes it this way.
         // RemoveEmptyEntries means a file written as empty gives a zero-length array, so the whole
         // restore is skipped.
-        string[] raw = File.ReadAllText((string)(string.Empty + SLOT) + ".save").Split(new string[] { "[chunk]" }, System.StringSplitOptions.RemoveEmptyEntries);
+        string[] raw = File.ReadAllText(string.Empty + SLOT + ".save").Split(new string[] { "[chunk]" }, System.StringSplitOptions.RemoveEmptyEntries);
 
         if (raw.Length > 0) {
             // 解包时间/金钱等基础数值
@@ -1326,13 +1326,13 @@ public class STATE : MonoBehaviour {
 
         data += ("[chunk]" + HOST_ADRESS + "[chunk]" + "\n" + _core);
 
-        File.WriteAllText((string)(string.Empty + SLOT) + ".save", data);
+        File.WriteAllText(string.Empty + SLOT + ".save", data);
     }
 
     public IEnumerator SaveNewGame() {
         // The slot is blanked first so the LoadGame below takes the empty-file path. That path
         // resets menus and loading without restoring anything.
-        File.WriteAllText((string)(string.Empty + SLOT) + ".save", string.Empty);
+        File.WriteAllText(string.Empty + SLOT + ".save", string.Empty);
         // fresh start game.
         GA.API.Design.NewEvent("GAME:CORE:NEWGAME");
         GA.API.Design.NewEvent("GAME:CORE:WORLD_NAME:" + ui_worldname.text.Replace("\n", string.Empty));
@@ -1646,7 +1646,7 @@ public class STATE : MonoBehaviour {
                     SeaPoints.Add(lo);
                     counter++;
                 }
-                story.label.text = "正在生成世界地图 " + "[77FF77]" + ((long)(((float) counter / (float) whole) * 100F)).ToString() + "[-]" + "%";
+                story.label.text = "正在生成世界地图 " + "[77FF77]" + ((long)((counter / (float) whole) * 100F)).ToString() + "[-]" + "%";
                 story.answer1.text = "地点 - " + "[FFFF77]" + locations.Count + "[-]";
                 story.answer2.text = "遭遇 - " + "[FFFF77]" + SHIPS.size + "[-]";
                 yield return new WaitForSeconds(0.01F);

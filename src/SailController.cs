@@ -22,12 +22,12 @@ public class SailController : MonoBehaviour {
 				Sails.enabled = false;
 				Sails.enabled = true;
 				delayer = Time.time + 0.1f;
-				Sails.externalAcceleration = -Sails.transform.up * (float)UnityEngine.Random.Range(500, 1000);
+				Sails.externalAcceleration = -Sails.transform.up * UnityEngine.Random.Range(500, 1000);
 			} else {
 				Sails.enabled = false;
 				Sails.enabled = true;
 				delayer = Time.time + 0.1f;
-				Sails.externalAcceleration = -Sails.transform.up * (float)UnityEngine.Random.Range(5, 10);
+				Sails.externalAcceleration = -Sails.transform.up * UnityEngine.Random.Range(5, 10);
 			}
 		}
 		if(Simulation.instance.pause == false && paused == true) {

@@ -97,7 +97,7 @@ public class Pirate {
 	
 	internal float fish_delay;
 	
-	private float zz;
+	private float kept_z;
 	
 	private float idleanimationtimer;
 	private bool idleanimationstage;
@@ -112,7 +112,7 @@ public class Pirate {
 	internal float blocksimulation;
 	internal float idled;
 	
-	internal float zzwaitime;
+	internal float kept_z_time;
 	
 	internal float targetdelay;
 	internal float lastGOTO;
@@ -203,7 +203,7 @@ public class Pirate {
 	}
 	
 	internal void Init() {
-		zzwaitime = Time.time + 2;
+		kept_z_time = Time.time + 2;
 		
 		STATS.pi = this;
 		
@@ -452,11 +452,11 @@ public class Pirate {
 	private void AmISleepy() {
 		if(prefab == null)
 			return;
-		if(zz == 0) {
+		if(kept_z == 0) {
 			return;
 		}
 		
-		prefab.transform.localPosition = new Vector3(prefab.transform.localPosition.x,prefab.transform.localPosition.y,zz);
+		prefab.transform.localPosition = new Vector3(prefab.transform.localPosition.x,prefab.transform.localPosition.y,kept_z);
 	}
 	
 	public bool Update () { // UPDATE //
@@ -467,10 +467,10 @@ public class Pirate {
 		
 		// The depth a pirate settles at is captured once about 2 s after Init, then reapplied each
 		// frame by AmISleepy so it stays in its layer.
-		if(zzwaitime != 0 && prefab.transform.localPosition.z != 0) {
-			if(zzwaitime < Time.time) {
-				zzwaitime = 0f;
-				zz = prefab.transform.localPosition.z;
+		if(kept_z_time != 0 && prefab.transform.localPosition.z != 0) {
+			if(kept_z_time < Time.time) {
+				kept_z_time = 0f;
+				kept_z = prefab.transform.localPosition.z;
 			}
 		}
 
@@ -514,12 +514,12 @@ public class Pirate {
 			li.transform.position = new Vector3(li.transform.position.x, li.transform.position.y, 9005f);
 		}
 		else {
-			Transform lio = emblemtile.transform.FindChild("life").FindChild("value");
+			Transform lifebar = emblemtile.transform.FindChild("life").FindChild("value");
 			li.transform.position = new Vector3(li.transform.position.x, li.transform.position.y, 0);
-			lio.transform.localScale = new Vector3(2.8f * (STATS.LIFE/STATS.LIFE_MAX), 0.4f, 1);
-			if(STATS.TEAM == 2) lio.GetComponent<UISprite>().color = Color.yellow;
+			lifebar.transform.localScale = new Vector3(2.8f * (STATS.LIFE/STATS.LIFE_MAX), 0.4f, 1);
+			if(STATS.TEAM == 2) lifebar.GetComponent<UISprite>().color = Color.yellow;
 			else
-			lio.GetComponent<UISprite>().color = Color.Lerp(Color.red, Color.green, STATS.LIFE/STATS.LIFE_MAX);
+			lifebar.GetComponent<UISprite>().color = Color.Lerp(Color.red, Color.green, STATS.LIFE/STATS.LIFE_MAX);
 		}
 		
 		AmISleepy();

@@ -597,14 +597,14 @@ public class ShipData : MonoBehaviour
         // truncated. With base 200 at AGE 2: 7 - 6 = 1 point.
         int base_ = (int)pi.STATS.BASE_STR;
         // base_ / 50 is integer division, so Mathf.Ceil has no effect.
-        int str = (int)(1f + Mathf.Ceil(base_ / 50) + ((pi.STATS.AGE) * ((2 * base_ + (pi.STATS.AGE))) / 3f) / 99f);
-        int str2 = (int)(1f + Mathf.Ceil(base_ / 50) + ((pi.STATS.AGE - 1f) * ((2 * base_ + (pi.STATS.AGE - 1f))) / 3f) / 99f);
-        pi.STATS.STR += str - str2;
+        int curve_now = (int)(1f + Mathf.Ceil(base_ / 50) + ((pi.STATS.AGE) * ((2 * base_ + (pi.STATS.AGE))) / 3f) / 99f);
+        int curve_before = (int)(1f + Mathf.Ceil(base_ / 50) + ((pi.STATS.AGE - 1f) * ((2 * base_ + (pi.STATS.AGE - 1f))) / 3f) / 99f);
+        pi.STATS.STR += curve_now - curve_before;
 
         base_ = (int)pi.STATS.BASE_VIT;
-        str = (int)(1f + Mathf.Ceil(base_ / 50) + ((pi.STATS.AGE) * ((2 * base_ + (pi.STATS.AGE))) / 3f) / 99f);
-        str2 = (int)(1f + Mathf.Ceil(base_ / 50) + ((pi.STATS.AGE - 1f) * ((2 * base_ + (pi.STATS.AGE - 1f))) / 3f) / 99f);
-        pi.STATS.VIT += str - str2;
+        curve_now = (int)(1f + Mathf.Ceil(base_ / 50) + ((pi.STATS.AGE) * ((2 * base_ + (pi.STATS.AGE))) / 3f) / 99f);
+        curve_before = (int)(1f + Mathf.Ceil(base_ / 50) + ((pi.STATS.AGE - 1f) * ((2 * base_ + (pi.STATS.AGE - 1f))) / 3f) / 99f);
+        pi.STATS.VIT += curve_now - curve_before;
 
         if (pi.STATS.PassiveID() == 40)
         {
@@ -612,26 +612,26 @@ public class ShipData : MonoBehaviour
         }
 
         base_ = (int)pi.STATS.BASE_INT;
-        str = (int)(1f + Mathf.Ceil(base_ / 50) + ((pi.STATS.AGE) * ((2 * base_ + (pi.STATS.AGE))) / 3f) / 99f);
-        str2 = (int)(1f + Mathf.Ceil(base_ / 50) + ((pi.STATS.AGE - 1f) * ((2 * base_ + (pi.STATS.AGE - 1f))) / 3f) / 99f);
-        pi.STATS.INT += (str - str2);
+        curve_now = (int)(1f + Mathf.Ceil(base_ / 50) + ((pi.STATS.AGE) * ((2 * base_ + (pi.STATS.AGE))) / 3f) / 99f);
+        curve_before = (int)(1f + Mathf.Ceil(base_ / 50) + ((pi.STATS.AGE - 1f) * ((2 * base_ + (pi.STATS.AGE - 1f))) / 3f) / 99f);
+        pi.STATS.INT += (curve_now - curve_before);
 
         base_ = (int)pi.STATS.BASE_DEX;
-        str = (int)(1f + Mathf.Ceil(base_ / 50) + ((pi.STATS.AGE) * ((2 * base_ + (pi.STATS.AGE))) / 3f) / 99f);
-        str2 = (int)(1f + Mathf.Ceil(base_ / 50) + ((pi.STATS.AGE - 1f) * ((2 * base_ + (pi.STATS.AGE - 1f))) / 3f) / 99f);
-        pi.STATS.DEX += (str - str2);
+        curve_now = (int)(1f + Mathf.Ceil(base_ / 50) + ((pi.STATS.AGE) * ((2 * base_ + (pi.STATS.AGE))) / 3f) / 99f);
+        curve_before = (int)(1f + Mathf.Ceil(base_ / 50) + ((pi.STATS.AGE - 1f) * ((2 * base_ + (pi.STATS.AGE - 1f))) / 3f) / 99f);
+        pi.STATS.DEX += (curve_now - curve_before);
 
         base_ = (int)pi.STATS.BASE_AGI;
-        str = (int)(1f + Mathf.Ceil(base_ / 50) + ((pi.STATS.AGE) * ((2 * base_ + (pi.STATS.AGE))) / 3f) / 99f);
-        str2 = (int)(1f + Mathf.Ceil(base_ / 50) + ((pi.STATS.AGE - 1f) * ((2 * base_ + (pi.STATS.AGE - 1f))) / 3f) / 99f);
-        pi.STATS.AGI += (str - str2);
+        curve_now = (int)(1f + Mathf.Ceil(base_ / 50) + ((pi.STATS.AGE) * ((2 * base_ + (pi.STATS.AGE))) / 3f) / 99f);
+        curve_before = (int)(1f + Mathf.Ceil(base_ / 50) + ((pi.STATS.AGE - 1f) * ((2 * base_ + (pi.STATS.AGE - 1f))) / 3f) / 99f);
+        pi.STATS.AGI += (curve_now - curve_before);
 
         // LUCK's growth reads the current LUCK, not BASE_LUCK, so luck bonuses compound over
         // levels.
         base_ = (int)pi.STATS.LUCK;
-        str = (int)(1f + Mathf.Ceil(base_ / 50) + ((pi.STATS.AGE) * ((2 * base_ + (pi.STATS.AGE))) / 3f) / 99f);
-        str2 = (int)(1f + Mathf.Ceil(base_ / 50) + ((pi.STATS.AGE - 1f) * ((2 * base_ + (pi.STATS.AGE - 1f))) / 3f) / 99f);
-        pi.STATS.LUCK += (str - str2);
+        curve_now = (int)(1f + Mathf.Ceil(base_ / 50) + ((pi.STATS.AGE) * ((2 * base_ + (pi.STATS.AGE))) / 3f) / 99f);
+        curve_before = (int)(1f + Mathf.Ceil(base_ / 50) + ((pi.STATS.AGE - 1f) * ((2 * base_ + (pi.STATS.AGE - 1f))) / 3f) / 99f);
+        pi.STATS.LUCK += (curve_now - curve_before);
 
         // The stat floors stop penalties like SICKLY BUILD or MAGE from leaving a stat at zero or
         // below.
@@ -1506,15 +1506,15 @@ public class ShipData : MonoBehaviour
 
         if (Engine.instance.Equips.Shirt.Count > 0)
         {
-            int postavlja = Random.Range(0, Engine.instance.Equips.Shirt.Count);
+            int choice = Random.Range(0, Engine.instance.Equips.Shirt.Count);
 
             if (!randomize)// GENERATOR - This should be false for generated defaults only
             {
-                postavlja = ob.STATS.SHIRT;
+                choice = ob.STATS.SHIRT;
             }
 
-            Botnak.SetTexture("_Shirt", Engine.instance.Equips.Shirt[postavlja]);
-            ob.STATS.SHIRT = postavlja;
+            Botnak.SetTexture("_Shirt", Engine.instance.Equips.Shirt[choice]);
+            ob.STATS.SHIRT = choice;
 
             Color col = ColorHSV.GetRandomColor(Random.Range(0f, 360f), 1, 1);
 
@@ -1529,15 +1529,15 @@ public class ShipData : MonoBehaviour
 
         if (Engine.instance.Equips.Jacket.Count > 0)
         {
-            int postavlja = Random.Range(0, Engine.instance.Equips.Jacket.Count);
+            int choice = Random.Range(0, Engine.instance.Equips.Jacket.Count);
 
             if (!randomize)// GENERATOR - This should be false for generated defaults only
             {
-                postavlja = ob.STATS.JACKET;
+                choice = ob.STATS.JACKET;
             }
 
-            Botnak.SetTexture("_Jacket", Engine.instance.Equips.Jacket[postavlja]);
-            ob.STATS.JACKET = postavlja;
+            Botnak.SetTexture("_Jacket", Engine.instance.Equips.Jacket[choice]);
+            ob.STATS.JACKET = choice;
 
             Color col = ColorHSV.GetRandomColor(Random.Range(0f, 360f), 1, 1);
 
@@ -1552,15 +1552,15 @@ public class ShipData : MonoBehaviour
 
         if (Engine.instance.Equips.Acc1.Count > 0)
         {
-            int postavlja = Random.Range(0, Engine.instance.Equips.Acc1.Count);
+            int choice = Random.Range(0, Engine.instance.Equips.Acc1.Count);
 
             if (!randomize)// GENERATOR - This should be false for generated defaults only
             {
-                postavlja = ob.STATS.ACC1;
+                choice = ob.STATS.ACC1;
             }
 
-            Botnak.SetTexture("_Acc", Engine.instance.Equips.Acc1[postavlja]);
-            ob.STATS.ACC1 = postavlja;
+            Botnak.SetTexture("_Acc", Engine.instance.Equips.Acc1[choice]);
+            ob.STATS.ACC1 = choice;
 
             Color col = ColorHSV.GetRandomColor(Random.Range(0f, 360f), 1, 1);
 
@@ -2745,8 +2745,8 @@ public class ShipData : MonoBehaviour
             attacker.LookAtTarget();
             attacker.MakeWeaponAnimation();
 
-            int dmd = (int)(Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].DAMAGE + (attacker.STATS.DEX / 20f));
-            int knp = (int)(Random.Range((Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].KNOK / 1.2f), Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].KNOK) / 1.5f);
+            int ranged_damage = (int)(Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].DAMAGE + (attacker.STATS.DEX / 20f));
+            int ranged_knock = (int)(Random.Range((Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].KNOK / 1.2f), Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].KNOK) / 1.5f);
 
             get = attacker.STATS.GetBoost("bolt", eqNum);
 
@@ -2759,12 +2759,12 @@ public class ShipData : MonoBehaviour
             if (Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME.Contains("战斧"))
             {
                 SFX.instance.PlaySound2("tomahawk", false, Vector3.zero, Random.Range(0.8f, 1.2f));
-                SpawnProjectile(attacker.STATS.TEAM, Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME, true, dmd, knp, attacker.prefab.transform.position, victim.prefab.transform.position, attacker.Weapon.GetComponent<Renderer>().material, 0.54f, 1.0f);
+                SpawnProjectile(attacker.STATS.TEAM, Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME, true, ranged_damage, ranged_knock, attacker.prefab.transform.position, victim.prefab.transform.position, attacker.Weapon.GetComponent<Renderer>().material, 0.54f, 1.0f);
             }
             else if (Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME.Contains("长矛"))
             {
                 SFX.instance.PlaySound2("tomahawk", false, Vector3.zero, Random.Range(1.2f, 1.6f));
-                SpawnProjectile(attacker.STATS.TEAM, Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME, false, dmd, knp, attacker.prefab.transform.position, victim.prefab.transform.position, attacker.Weapon.GetComponent<Renderer>().material, 0.54f, 1.5f);
+                SpawnProjectile(attacker.STATS.TEAM, Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME, false, ranged_damage, ranged_knock, attacker.prefab.transform.position, victim.prefab.transform.position, attacker.Weapon.GetComponent<Renderer>().material, 0.54f, 1.5f);
             }
             else if (Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME.Contains("弓"))
             {
@@ -2772,7 +2772,7 @@ public class ShipData : MonoBehaviour
                 bow_arrow.SetTexture("_MainTex", Engine.instance.Equips.WeaponSkins[79]);
 
                 SFX.instance.PlaySound2("tomahawk", false, Vector3.zero, Random.Range(1.8f, 2.2f));
-                SpawnProjectile(attacker.STATS.TEAM, Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME, false, dmd, knp, attacker.prefab.transform.position, victim.prefab.transform.position, bow_arrow, 0.54f, 1.5f);
+                SpawnProjectile(attacker.STATS.TEAM, Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME, false, ranged_damage, ranged_knock, attacker.prefab.transform.position, victim.prefab.transform.position, bow_arrow, 0.54f, 1.5f);
                 Destroy(bow_arrow);
             }
             else if (Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME.Contains("弩"))
@@ -2781,7 +2781,7 @@ public class ShipData : MonoBehaviour
                 bow_arrow.SetTexture("_MainTex", Engine.instance.Equips.WeaponSkins[79]);
 
                 SFX.instance.PlaySound2("tomahawk", false, Vector3.zero, Random.Range(1.8f, 2.2f));
-                SpawnProjectile(attacker.STATS.TEAM, Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME, false, dmd, knp, attacker.prefab.transform.position, victim.prefab.transform.position, bow_arrow, 0.54f, 1.5f);
+                SpawnProjectile(attacker.STATS.TEAM, Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME, false, ranged_damage, ranged_knock, attacker.prefab.transform.position, victim.prefab.transform.position, bow_arrow, 0.54f, 1.5f);
                 Destroy(bow_arrow);
             }
             else if (Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME.Contains("忍者镖"))
@@ -2790,7 +2790,7 @@ public class ShipData : MonoBehaviour
                 bow_arrow.SetTexture("_MainTex", Engine.instance.Equips.WeaponSkins[79]);
 
                 SFX.instance.PlaySound2("tomahawk", false, Vector3.zero, Random.Range(2.8f, 3.2f));
-                SpawnProjectile(attacker.STATS.TEAM, Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME, false, dmd, knp, attacker.prefab.transform.position, victim.prefab.transform.position, bow_arrow, 0.54f, 1.5f);
+                SpawnProjectile(attacker.STATS.TEAM, Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME, false, ranged_damage, ranged_knock, attacker.prefab.transform.position, victim.prefab.transform.position, bow_arrow, 0.54f, 1.5f);
                 Destroy(bow_arrow);
             }
             else if (Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME.Contains("回旅镖"))
@@ -2799,13 +2799,13 @@ public class ShipData : MonoBehaviour
                 bow_arrow.SetTexture("_MainTex", Engine.instance.Equips.WeaponSkins[94]);
 
                 SFX.instance.PlaySound2("tomahawk", false, Vector3.zero, Random.Range(2.8f, 3.2f));
-                SpawnProjectile(attacker.STATS.TEAM, Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME, false, dmd, knp, attacker.prefab.transform.position, victim.prefab.transform.position, attacker.Weapon.GetComponent<Renderer>().material, 0.54f, 1.5f);
+                SpawnProjectile(attacker.STATS.TEAM, Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME, false, ranged_damage, ranged_knock, attacker.prefab.transform.position, victim.prefab.transform.position, attacker.Weapon.GetComponent<Renderer>().material, 0.54f, 1.5f);
             }
             else if (Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME.Contains("药物"))
             {
                 SFX.instance.PlaySound2("tomahawk", false, Vector3.zero, Random.Range(1.6f, 2.0f));
                 // This item is thrown straight up above the attacker, not at the victim.
-                SpawnProjectile(attacker.STATS.TEAM, Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME, false, dmd, knp, attacker.prefab.transform.position, attacker.prefab.transform.position + new Vector3(0.1f, 10f, 0f), attacker.Weapon.GetComponent<Renderer>().material, 0.54f, 2.5f);
+                SpawnProjectile(attacker.STATS.TEAM, Engine.instance.Equips.ITEMS[attacker.STATS.EQUIP2].WEAPON_NAME, false, ranged_damage, ranged_knock, attacker.prefab.transform.position, attacker.prefab.transform.position + new Vector3(0.1f, 10f, 0f), attacker.Weapon.GetComponent<Renderer>().material, 0.54f, 2.5f);
             }
 
             // The cooldown is (35 - AGI/12 - DELAY*3)/10 seconds; AGI 60 and DELAY 2 give 2.4 s. A
@@ -2843,14 +2843,14 @@ public class ShipData : MonoBehaviour
 
             // The dodge chance is AGI/15, capped at 50, out of 101 values; AGI 150 gives about
             // 10%. Dodging overrides an earlier MISS message.
-            int chch = (int)(victim.STATS.AGI / 15f);
+            int dodge_chance = (int)(victim.STATS.AGI / 15f);
 
-            if (chch > 50)
+            if (dodge_chance > 50)
             {
-                chch = 50;
+                dodge_chance = 50;
             }
 
-            if (Random.Range(0, 101) < chch)
+            if (Random.Range(0, 101) < dodge_chance)
             {
                 hit = false;
                 Engine.instance.DisplayCombatMessage(Color.yellow, "DODGE", victim.prefab.transform.position, (attacker.prefab.transform.right + new Vector3(Random.Range(-1, 1), Random.Range(2, 5), 0f)) * Random.Range(50, 70));

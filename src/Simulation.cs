@@ -336,8 +336,8 @@ public class Simulation : MonoBehaviour
                                 if (shipitem.CANNONS > 0 && !Engine.instance.Tiles[shipitem.TILE_INDEX].CANNON && pi.STATS.GetSkillLV("CANNON MASTERY") > 0 && pi.STATS.AI_CANNON == 1)
                                 {
                                     UnityEngine.Debug.Log(pi.name + "被炮轰");
-                                    bool isRojtieSo = Simulation_CannonAmmo(pi, shipitem, 0, 0);
-                                    if (isRojtieSo)
+                                    bool ammoFetched = Simulation_CannonAmmo(pi, shipitem, 0, 0);
+                                    if (ammoFetched)
                                     {
                                         if (simulate)
                                         {
@@ -2452,19 +2452,19 @@ public class Simulation : MonoBehaviour
             if (shipitem.CANNONS > 0 && !Engine.instance.Tiles[shipitem.TILE_INDEX].CANNON && pi.DragCannon == null)
             {
 
-                bool isnul = false;
+                bool freeCannon = false;
 
                 if (pi.STATS.TEAM == 2)
                 {
-                    isnul = AnyFreeUnarmedCannons(i, ShipLibrary.instance.ITEMS.ToArray());
+                    freeCannon = AnyFreeUnarmedCannons(i, ShipLibrary.instance.ITEMS.ToArray());
                 }
                 else
                 {
-                    isnul = AnyFreeUnarmedCannons(i, Engine.instance.OurShipDATA.ShipItems);
+                    freeCannon = AnyFreeUnarmedCannons(i, Engine.instance.OurShipDATA.ShipItems);
                 }
 
 
-                if (isnul)
+                if (freeCannon)
                 {
 
 

@@ -53,13 +53,13 @@ public class ShipLibrary : MonoBehaviour
 		}
 		
 	    int dificulty = STATE.instance.SHIPS[instance.SHIP_ENCOUNTER_ID].dificulty;
-	    // A stored difficulty of 1000 or more carries bal = difficulty - 1000. For example, 1002
-	    // gives bal 2 and an effective difficulty of 5 + 2 = 7. Only these ships have bal >= 0,
+	    // A stored difficulty of 1000 or more carries boss_level = difficulty - 1000. For example, 1002
+	    // gives boss_level 2 and an effective difficulty of 5 + 2 = 7. Only these ships have boss_level >= 0,
 	    // which fixes the crew count and adds the boss below.
-	    int bal = STATE.instance.SHIPS[instance.SHIP_ENCOUNTER_ID].dificulty-1000;
+	    int boss_level = STATE.instance.SHIPS[instance.SHIP_ENCOUNTER_ID].dificulty-1000;
 		if(dificulty>20)
 		{
-			dificulty = 5 + bal;
+			dificulty = 5 + boss_level;
 		}
 		
 		// Random.Range with ints excludes the upper bound, so the count is difficulty or twice
@@ -72,7 +72,7 @@ public class ShipLibrary : MonoBehaviour
 			enemy_count = 1;
 		}
 		
-		if(bal>=0)
+		if(boss_level>=0)
 		{
 			enemy_count = dificulty * 1;
 		}
@@ -696,10 +696,10 @@ public class ShipLibrary : MonoBehaviour
 
 					
 				}else{
-					if(bal>=0)
+					if(boss_level>=0)
 					{
-						// Boss-encounter crews get a fixed level of 10 + 2·bal, so bal 3 gives 16.
-						Pirate PIRATE = Engine.instance.OurShipDATA.AddCrew(Engine.instance.LIBRARY.GenerateRandomName(),0,2,item,true, 10+2*bal);
+						// Boss-encounter crews get a fixed level of 10 + 2·boss_level, so boss_level 3 gives 16.
+						Pirate PIRATE = Engine.instance.OurShipDATA.AddCrew(Engine.instance.LIBRARY.GenerateRandomName(),0,2,item,true, 10+2*boss_level);
 						PIRATE.prefab.transform.parent=ship.transform;
 						PIRATE.STATS.AddSkill("CANNON MASTERY",1);
 					}else{
@@ -737,14 +737,14 @@ public class ShipLibrary : MonoBehaviour
 		}
 		
 		//HELLVATROLLER !!!!
-		if(bal>=0)
+		if(boss_level>=0)
 		{
-			Vector3 itemalum = positions[UnityEngine.Random.Range(0,positions.Count)];
+			Vector3 boss_position = positions[UnityEngine.Random.Range(0,positions.Count)];
 			float row = -2+Engine.instance.OurShipDATA.Crew.size/1000f;
-			itemalum = new Vector3(itemalum.x,itemalum.y+2,row);
-			// Level 20 + 10·bal; for example, bal 2 gives 40.
-			Pirate PIRATEalum = Engine.instance.OurShipDATA.AddCrew(Engine.instance.LIBRARY.GenerateRandomName(),5,2,itemalum,true, 20+(10*bal));
-			PIRATEalum.prefab.transform.parent=ship.transform;
+			boss_position = new Vector3(boss_position.x,boss_position.y+2,row);
+			// Level 20 + 10·boss_level; for example, boss_level 2 gives 40.
+			Pirate BOSS = Engine.instance.OurShipDATA.AddCrew(Engine.instance.LIBRARY.GenerateRandomName(),5,2,boss_position,true, 20+(10*boss_level));
+			BOSS.prefab.transform.parent=ship.transform;
 		}
 		
 		//DROP CHEST IN RANDOM PLACES

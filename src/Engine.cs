@@ -1088,11 +1088,11 @@ public class Engine : MonoBehaviour
                     return true;
                 }
         }
-        var ima = new Item();
-        ima.index = index;
-        ima.category = "tiles";
-        ima.amount = amount;
-        OurShipDATA.ITEMS.Add(ima);
+        var tile_item = new Item();
+        tile_item.index = index;
+        tile_item.category = "tiles";
+        tile_item.amount = amount;
+        OurShipDATA.ITEMS.Add(tile_item);
         return false;
     }
 

@@ -352,77 +352,77 @@ public class PauseMenu : MonoBehaviour {
 		
 		List<int> Indexes = Engine.instance.OurShipDATA.SIM_LOGIC.GetCrewIndexesIncCaptain(0);
 		
-		int amountz = 0;
+		int not_beaten = 0;
 		for (int i = 0; i < Indexes.Count; i++) { // AGI
 			if (Engine.instance.OurShipDATA.Crew[Indexes[i]].STATS.AGI <= pi.STATS.AGI) {
-				amountz++;
+				not_beaten++;
 			}
 		}
 		// Gold when no crewmate beats this stat, half-gold when exactly one does. Ties count as
 		// not beaten.
-		if (amountz == Indexes.Count) {
+		if (not_beaten == Indexes.Count) {
 			OBJ.transform.FindChild("stat_AGI").FindChild("txt_value").GetComponent<UILabel>().color = Color.Lerp( Color.white, Color.yellow, 1f);
-		} else if (amountz+1 == Indexes.Count) {
+		} else if (not_beaten+1 == Indexes.Count) {
 			OBJ.transform.FindChild("stat_AGI").FindChild("txt_value").GetComponent<UILabel>().color = Color.Lerp( Color.white, Color.yellow, 0.5f);
 		}
 		
-		amountz = 0;
+		not_beaten = 0;
 		for (int i = 0; i < Indexes.Count; i++) { // STR
 			if (Engine.instance.OurShipDATA.Crew[Indexes[i]].STATS.STR <= pi.STATS.STR) {
-				amountz++;
+				not_beaten++;
 			}
 		}
-		if (amountz == Indexes.Count) {
+		if (not_beaten == Indexes.Count) {
 			OBJ.transform.FindChild("stat_STR").FindChild("txt_value").GetComponent<UILabel>().color = Color.Lerp( Color.white, Color.yellow, 1f);
-		} else if (amountz+1 == Indexes.Count) {
+		} else if (not_beaten+1 == Indexes.Count) {
 			OBJ.transform.FindChild("stat_STR").FindChild("txt_value").GetComponent<UILabel>().color = Color.Lerp( Color.white, Color.yellow, 0.5f);
 		}
 		
-		amountz = 0;
+		not_beaten = 0;
 		for (int i = 0; i < Indexes.Count; i++) { // DEX
 			if (Engine.instance.OurShipDATA.Crew[Indexes[i]].STATS.DEX <= pi.STATS.DEX) {
-				amountz++;
+				not_beaten++;
 			}
 		}
-		if (amountz == Indexes.Count) {
+		if (not_beaten == Indexes.Count) {
 			OBJ.transform.FindChild("stat_DEX").FindChild("txt_value").GetComponent<UILabel>().color = Color.Lerp( Color.white, Color.yellow, 1f);
-		} else if (amountz+1 == Indexes.Count) {
+		} else if (not_beaten+1 == Indexes.Count) {
 			OBJ.transform.FindChild("stat_DEX").FindChild("txt_value").GetComponent<UILabel>().color = Color.Lerp( Color.white, Color.yellow, 0.5f);
 		}
 		
-		amountz = 0;
+		not_beaten = 0;
 		for (int i = 0; i < Indexes.Count; i++) { // INT
 			if (Engine.instance.OurShipDATA.Crew[Indexes[i]].STATS.INT <= pi.STATS.INT) {
-				amountz++;
+				not_beaten++;
 			}
 		}
-		if (amountz == Indexes.Count) {
+		if (not_beaten == Indexes.Count) {
 			OBJ.transform.FindChild("stat_INT").FindChild("txt_value").GetComponent<UILabel>().color = Color.Lerp( Color.white, Color.yellow, 1f);
-		} else if (amountz+1 == Indexes.Count) {
+		} else if (not_beaten+1 == Indexes.Count) {
 			OBJ.transform.FindChild("stat_INT").FindChild("txt_value").GetComponent<UILabel>().color = Color.Lerp( Color.white, Color.yellow, 0.5f);
 		}
 		
-		amountz = 0;
+		not_beaten = 0;
 		for (int i = 0; i < Indexes.Count; i++) { // LUCK
 			if (Engine.instance.OurShipDATA.Crew[Indexes[i]].STATS.LUCK <= pi.STATS.LUCK) {
-				amountz++;
+				not_beaten++;
 			}
 		}
-		if (amountz == Indexes.Count) {
+		if (not_beaten == Indexes.Count) {
 			OBJ.transform.FindChild("stat_LUCK").FindChild("txt_value").GetComponent<UILabel>().color = Color.Lerp( Color.white, Color.yellow, 1f);
-		} else if (amountz+1 == Indexes.Count) {
+		} else if (not_beaten+1 == Indexes.Count) {
 			OBJ.transform.FindChild("stat_LUCK").FindChild("txt_value").GetComponent<UILabel>().color = Color.Lerp( Color.white, Color.yellow, 0.5f);
 		}
 		
-		amountz = 0;
+		not_beaten = 0;
 		for (int i = 0; i < Indexes.Count; i++) { // VIT
 			if (Engine.instance.OurShipDATA.Crew[Indexes[i]].STATS.VIT <= pi.STATS.VIT) {
-				amountz++;
+				not_beaten++;
 			}
 		}
-		if (amountz == Indexes.Count) {
+		if (not_beaten == Indexes.Count) {
 			OBJ.transform.FindChild("stat_VIT").FindChild("txt_value").GetComponent<UILabel>().color = Color.Lerp( Color.white, Color.yellow, 1f);
-		} else if (amountz+1 == Indexes.Count) {
+		} else if (not_beaten+1 == Indexes.Count) {
 			OBJ.transform.FindChild("stat_VIT").FindChild("txt_value").GetComponent<UILabel>().color = Color.Lerp( Color.white, Color.yellow, 0.5f);
 		}
 		
@@ -622,18 +622,18 @@ public class PauseMenu : MonoBehaviour {
 		}
 		
 		for (int i = 0; i < IslandGenerator.instance.RawIslandData.size; i++) {
-			string[] youth = IslandGenerator.instance.RawIslandData[i][1].Split('_');
+			string[] coords = IslandGenerator.instance.RawIslandData[i][1].Split('_');
 			// The island at the ship's own cell gets no tile. The player marker drawn below takes
 			// its place.
-			if (Mathf.Abs(Simulation.instance.X - int.Parse(youth[0])) != 0 || Mathf.Abs(Simulation.instance.Y - int.Parse(youth[1])) != 0) {
+			if (Mathf.Abs(Simulation.instance.X - int.Parse(coords[0])) != 0 || Mathf.Abs(Simulation.instance.Y - int.Parse(coords[1])) != 0) {
 				OBJ = (GameObject)Instantiate(WorldMapTiles[0]);
 				OBJ.GetComponentInChildren<AnimateTiledTexture>()._sprite = 3;
 				OBJ.GetComponentInChildren<AnimateTiledTexture>().ApplyOffset();
 				OBJ.transform.parent = POINT2.transform;
-				OBJ.transform.localPosition = new Vector3(float.Parse(youth[0])*0.00777f-0.08348244f, -float.Parse(youth[1])*0.00777f+0.084683f, -2f);
+				OBJ.transform.localPosition = new Vector3(float.Parse(coords[0])*0.00777f-0.08348244f, -float.Parse(coords[1])*0.00777f+0.084683f, -2f);
 				OBJ.transform.localScale = new Vector3(0.085f,0.085f,0.05f);
 				OBJ.GetComponentInChildren<AnimateTiledTexture>().renderer.material.SetFloat("_Loc",locc);
-				OBJ.transform.name = (float.Parse(youth[0]))+"_"+(float.Parse(youth[1]));
+				OBJ.transform.name = (float.Parse(coords[0]))+"_"+(float.Parse(coords[1]));
 				
 				if (IslandGenerator.instance.RawIslandData[i][4] == "explored") {
 					OBJ.GetComponent<TweenRotation>().enabled = false;
@@ -653,13 +653,13 @@ public class PauseMenu : MonoBehaviour {
 					OBJ.GetComponentInChildren<AnimateTiledTexture>().gameObject.renderer.material.SetFloat("_Alpa",0.7f);
 					
 					
-					float asjam = 8f;
+					float marker_size = 8f;
 					GameObject KV = (GameObject)Instantiate(GameObject.Find("RADIUS"));
 					KV.transform.parent = OBJ.transform;
 					KV.transform.localPosition = Vector3.zero + new Vector3(0,0,7f);
-					KV.transform.localScale = new Vector3(asjam/5,asjam/5,1);
-					KV.GetComponent<TweenScale>().from = new Vector3(asjam/5.1f,asjam/5.1f,1f);
-					KV.GetComponent<TweenScale>().to = new Vector3(asjam/4.9f,asjam/4.9f,1);
+					KV.transform.localScale = new Vector3(marker_size/5,marker_size/5,1);
+					KV.GetComponent<TweenScale>().from = new Vector3(marker_size/5.1f,marker_size/5.1f,1f);
+					KV.GetComponent<TweenScale>().to = new Vector3(marker_size/4.9f,marker_size/4.9f,1);
 					Destroy(KV.transform.GetChild(0).gameObject);
 					KV.transform.GetChild(0).renderer.material.SetFloat("_Loc",locc);
 					KV.renderer.materials[0].SetFloat("_Loc",locc);
@@ -668,7 +668,7 @@ public class PauseMenu : MonoBehaviour {
 					// is what MapLocations stores and what the hover test finds.
 					OBJ = (GameObject)Instantiate(WorldMapTiles[0]);
 					OBJ.transform.parent = POINT2.transform;
-					OBJ.transform.localPosition = new Vector3(float.Parse(youth[0])*0.00777f-0.08348244f, -float.Parse(youth[1])*0.00777f+0.084683f, -1.99f);
+					OBJ.transform.localPosition = new Vector3(float.Parse(coords[0])*0.00777f-0.08348244f, -float.Parse(coords[1])*0.00777f+0.084683f, -1.99f);
 					OBJ.transform.localScale = new Vector3(0.070f,0.070f,0.05f);
 					OBJ.GetComponentInChildren<AnimateTiledTexture>().renderer.material.SetFloat("_Loc",locc);
 					OBJ.GetComponentInChildren<AnimateTiledTexture>()._sprite = 20;
@@ -676,7 +676,7 @@ public class PauseMenu : MonoBehaviour {
 				} else if (IslandGenerator.instance.RawIslandData[i][4] == "unexplored") {
 					// max2 is a Manhattan distance in cells: 20 plus 30 per MAP READING level.
 					// Islands farther away show the no-info sprite 22.
-					if (Mathf.Abs(Simulation.instance.X - int.Parse(youth[0])) + Mathf.Abs(Simulation.instance.Y - int.Parse(youth[1])) > max2) {
+					if (Mathf.Abs(Simulation.instance.X - int.Parse(coords[0])) + Mathf.Abs(Simulation.instance.Y - int.Parse(coords[1])) > max2) {
 						OBJ.GetComponentInChildren<AnimateTiledTexture>()._sprite = 22;
 						OBJ.GetComponentInChildren<AnimateTiledTexture>().ApplyOffset();
 						OBJ.GetComponent<TweenRotation>().enabled = false;
@@ -696,7 +696,7 @@ public class PauseMenu : MonoBehaviour {
 					
 					// max is a square radius: 35 plus 5 per MAP AWARENESS level. Islands outside
 					// it are shrunk to 0.007, and the hover test skips that exact scale.
-					if (Mathf.Abs(Simulation.instance.X - int.Parse(youth[0])) >= max || Mathf.Abs(Simulation.instance.Y - int.Parse(youth[1])) >= max) {
+					if (Mathf.Abs(Simulation.instance.X - int.Parse(coords[0])) >= max || Mathf.Abs(Simulation.instance.Y - int.Parse(coords[1])) >= max) {
 						OBJ.transform.localScale = new Vector3(0.007f,0.007f,0.05f);
 					}
 				}
@@ -718,15 +718,15 @@ public class PauseMenu : MonoBehaviour {
 		
 		// The player's sight ring and the ship filter both use max. A 35-cell radius gives a tween
 		// between 35/6.4 and 35/6.
-		float asja = max;
+		float sight = max;
 
 		
 		GameObject OBJX = (GameObject)Instantiate(GameObject.Find("RADIUS"));
 		OBJX.transform.parent = OBJ.transform;
 		OBJX.transform.localPosition = Vector3.zero + new Vector3(0,0,11f);
-		OBJX.transform.localScale = new Vector3(asja/5,asja/5,1);
-		OBJX.GetComponent<TweenScale>().from = new Vector3(asja/6.4f,asja/6.4f,1f);
-		OBJX.GetComponent<TweenScale>().to = new Vector3(asja/6f,asja/6f,1);
+		OBJX.transform.localScale = new Vector3(sight/5,sight/5,1);
+		OBJX.GetComponent<TweenScale>().from = new Vector3(sight/6.4f,sight/6.4f,1f);
+		OBJX.GetComponent<TweenScale>().to = new Vector3(sight/6f,sight/6f,1);
 		OBJX.transform.GetChild(0).renderer.material.SetFloat("_Loc",locc);
 		OBJX.renderer.materials[0].SetFloat("_Loc",locc);
 		
@@ -735,7 +735,7 @@ public class PauseMenu : MonoBehaviour {
 			float[] position = new float[] {STATE.instance.SHIPS[i].location.x,STATE.instance.SHIPS[i].location.y};
 			// Ships inside the sight square are drawn, and so are ships with difficulty above 999
 			// at any distance.
-			if (Mathf.Abs(Simulation.instance.X - position[0]) < asja && Mathf.Abs(Simulation.instance.Y - position[1]) < asja || STATE.instance.SHIPS[i].dificulty > 999) {
+			if (Mathf.Abs(Simulation.instance.X - position[0]) < sight && Mathf.Abs(Simulation.instance.Y - position[1]) < sight || STATE.instance.SHIPS[i].dificulty > 999) {
 				OBJ = (GameObject)Instantiate(WorldMapTiles[0]);
 				OBJ.transform.parent = POINT2.transform;
 				OBJ.transform.localPosition = new Vector3(position[0]*0.00777f-0.08348244f, -position[1]*0.00777f+0.084683f, -2f);
@@ -778,13 +778,13 @@ public class PauseMenu : MonoBehaviour {
 					OBJ.GetComponent<TweenRotation>().enabled = true;
 					
 					
-					float asjam = 8f;
+					float marker_size = 8f;
 					GameObject KV = (GameObject)Instantiate(GameObject.Find("RADIUS"));
 					KV.transform.parent = OBJ.transform;
 					KV.transform.localPosition = Vector3.zero + new Vector3(0,0,7f);
-					KV.transform.localScale = new Vector3(asjam/5,asjam/5,1);
-					KV.GetComponent<TweenScale>().from = new Vector3(asjam/5.1f,asjam/5.1f,1f);
-					KV.GetComponent<TweenScale>().to = new Vector3(asjam/4.9f,asjam/4.9f,1);
+					KV.transform.localScale = new Vector3(marker_size/5,marker_size/5,1);
+					KV.GetComponent<TweenScale>().from = new Vector3(marker_size/5.1f,marker_size/5.1f,1f);
+					KV.GetComponent<TweenScale>().to = new Vector3(marker_size/4.9f,marker_size/4.9f,1);
 					Destroy(KV.transform.GetChild(0).gameObject);
 					
 					extra = ((int)position[0]).ToString() + "_" + ((int)position[1]).ToString() + "_[FF9999]传奇敌人[-]\n[FFFFFF]危险 [-][FF5544]10.000[-]";
@@ -1015,8 +1015,8 @@ public class PauseMenu : MonoBehaviour {
 	
 	
 	internal void DisplayCategory() {
-		int aaxaboy = 0;
-		int aaxaboy2 = 0;
+		int grid_x = 0;
+		int grid_y = 0;
 		for (int i = 0; i < STATE.instance.ShipItemsList.Count; i++) {
 			Destroy(STATE.instance.ShipItemsList[i]);
 		}
@@ -1026,7 +1026,7 @@ public class PauseMenu : MonoBehaviour {
 		if ((STATE.instance.SHIPITEMS_category == "hull" || STATE.instance.SHIPITEMS_category == "decor" || STATE.instance.SHIPITEMS_category == "special") && IslandGenerator.instance.index == 0) {
 			GameObject OBJZ = (GameObject)Instantiate(STATE.instance.SHIPITEM_PREFAB);
 			OBJZ.transform.parent = STATE.instance.SHIPITEMPOINTER.transform;
-			OBJZ.transform.localPosition = new Vector3(6,-aaxaboy2*2,0f);
+			OBJZ.transform.localPosition = new Vector3(6,-grid_y*2,0f);
 			OBJZ.transform.localScale = new Vector3(14.28571f,14.28571f,14.28571f);
 			OBJZ.transform.name = "block";
 			OBJZ.GetComponentInChildren<BoxCollider>().enabled = false;
@@ -1043,7 +1043,7 @@ public class PauseMenu : MonoBehaviour {
 					OBJ.transform.parent = STATE.instance.SHIPITEMPOINTER.transform;
 					// Parts are laid out four per row, 2 units apart. The name holds the tile
 					// index for the click receiver.
-					OBJ.transform.localPosition = new Vector3(aaxaboy*2,-aaxaboy2*2,0f);
+					OBJ.transform.localPosition = new Vector3(grid_x*2,-grid_y*2,0f);
 					OBJ.transform.localScale = new Vector3(14.28571f,14.28571f,14.28571f);
 					OBJ.transform.name = Engine.instance.OurShipDATA.ITEMS[i].index.ToString();
 					STATE.instance.ShipItemsList.Add(OBJ);
@@ -1058,10 +1058,10 @@ public class PauseMenu : MonoBehaviour {
 					
 					OBJ.GetComponentInChildren<UILabel>().text = Engine.instance.OurShipDATA.ITEMS[i].amount.ToString();
 					
-					aaxaboy++;
-					if (aaxaboy > 3) {
-						aaxaboy = 0;
-						aaxaboy2++;
+					grid_x++;
+					if (grid_x > 3) {
+						grid_x = 0;
+						grid_y++;
 					}
 				}
 			}
@@ -1340,10 +1340,10 @@ public class PauseMenu : MonoBehaviour {
 		// A trail dot is dropped every 300000 ticks, which is 0.03 s.
 		if (delayer_ins + 300000 < DateTime.Now.ToBinary()) {
 			delayer_ins  = DateTime.Now.ToBinary();
-			GameObject ggg = (GameObject)Instantiate (TravelDot, 
+			GameObject travel_dot = (GameObject)Instantiate (TravelDot, 
 			                                          insTravelPoint.transform.position + new Vector3(0,0,-0.9f), Quaternion.identity);
-			ggg.transform.name = delayer_ins.ToString();
-			objs.Add(ggg);
+			travel_dot.transform.name = delayer_ins.ToString();
+			objs.Add(travel_dot);
 		}
 		for (int i = 0; i < objs.Count; i++) {
 			
@@ -1384,9 +1384,9 @@ public class PauseMenu : MonoBehaviour {
 				// A map_id above 10000 means a ship was clicked, and its cell comes from
 				// enc_x/enc_y. Lower values index RawIslandData directly.
 				if (map_id > 10000) {
-					string[] youth = new string[] {enc_x.ToString(), enc_y.ToString()};
-					Simulation.instance.SAIL_x = float.Parse(youth[0]);
-					Simulation.instance.SAIL_y = float.Parse(youth[1]);
+					string[] coords = new string[] {enc_x.ToString(), enc_y.ToString()};
+					Simulation.instance.SAIL_x = float.Parse(coords[0]);
+					Simulation.instance.SAIL_y = float.Parse(coords[1]);
 					
 					TravelPoint.time = 0f;
 					path_destionation = null;
@@ -1397,23 +1397,23 @@ public class PauseMenu : MonoBehaviour {
 					// corepo). This puts them in the graph's space as it was when scanned.
 					seeker.StartPath (POINT2.transform.position + new Vector3(Simulation.instance.X*0.00777f-0.08348244f, 
 				    	-Simulation.instance.Y*0.00777f+0.084683f, -1f)-(mapbackinstance.transform.localPosition-corepo), 
-						POINT2.transform.position + new Vector3(float.Parse(youth[0])*0.00777f-0.08348244f, 
-				  		-(float.Parse(youth[1]))*0.00777f+0.084683f, -1f)-(mapbackinstance.transform.localPosition-corepo), OnPathComplete);
+						POINT2.transform.position + new Vector3(float.Parse(coords[0])*0.00777f-0.08348244f, 
+				  		-(float.Parse(coords[1]))*0.00777f+0.084683f, -1f)-(mapbackinstance.transform.localPosition-corepo), OnPathComplete);
 				} else {
-					string[] youth = IslandGenerator.instance.RawIslandData[map_id][1].Split('_');
+					string[] coords = IslandGenerator.instance.RawIslandData[map_id][1].Split('_');
 				
 					// Clicking the island the ship is already on starts no path.
-					if (float.Parse(youth[0]) != Simulation.instance.X || float.Parse(youth[1]) != Simulation.instance.Y) {
-						Simulation.instance.SAIL_x = float.Parse(youth[0]);
-						Simulation.instance.SAIL_y = float.Parse(youth[1]);
+					if (float.Parse(coords[0]) != Simulation.instance.X || float.Parse(coords[1]) != Simulation.instance.Y) {
+						Simulation.instance.SAIL_x = float.Parse(coords[0]);
+						Simulation.instance.SAIL_y = float.Parse(coords[1]);
 					
 						TravelPoint.time = 0f;
 						path_destionation = null;
 						Seeker seeker = GetComponent<Seeker>();
 						seeker.StartPath (POINT2.transform.position + new Vector3(Simulation.instance.X*0.00777f-0.08348244f, 
 				    	-Simulation.instance.Y*0.00777f+0.084683f, -1f)-(mapbackinstance.transform.localPosition-corepo), 
-						POINT2.transform.position + new Vector3(float.Parse(youth[0])*0.00777f-0.08348244f, 
-				  		-(float.Parse(youth[1]))*0.00777f+0.084683f, -1f)-(mapbackinstance.transform.localPosition-corepo), OnPathComplete);
+						POINT2.transform.position + new Vector3(float.Parse(coords[0])*0.00777f-0.08348244f, 
+				  		-(float.Parse(coords[1]))*0.00777f+0.084683f, -1f)-(mapbackinstance.transform.localPosition-corepo), OnPathComplete);
 					}
 				}
 			}
@@ -1496,41 +1496,41 @@ public class PauseMenu : MonoBehaviour {
 			if (Mathf.Abs(MapLocations[i].transform.position.x - hit.point.x) < 0.03f) {
 				if (Mathf.Abs(MapLocations[i].transform.position.y - hit.point.y) < 0.03f && MapLocations[i].transform.localScale != new Vector3(0.007f,0.007f,0.05f)) {
 					seen = true;
-					float xaxa = 0.040f;
-					float yaya = 0;
+					float offset_x = 0.040f;
+					float offset_y = 0;
 					// The tooltip flips to the left of the marker when the pointer is on the right
 					// half of the screen.
 					if (Screen.width/2 < Input.mousePosition.x) {
-						xaxa = -0.460f;
+						offset_x = -0.460f;
 					}
 					
-					Engine.instance.MapOverlay.transform.position = MapLocations[i].transform.position + new Vector3(xaxa,-0.01f+yaya,-2);
+					Engine.instance.MapOverlay.transform.position = MapLocations[i].transform.position + new Vector3(offset_x,-0.01f+offset_y,-2);
 					if (MapLocations[i].GetComponentInChildren<AnimateTiledTexture>() != null) {
 					if (MapLocations[i].transform.name.Contains("DANGER") 
 					    || MapLocations[i].transform.name.Contains("危险")
 					    || MapLocations[i].transform.name.Contains("Event")
 						) {
-						string[] youth = MapLocations[i].transform.name.Split('_');
-						enc_x = int.Parse(youth[0]);
-						enc_y = int.Parse(youth[1]);
+						string[] coords = MapLocations[i].transform.name.Split('_');
+						enc_x = int.Parse(coords[0]);
+						enc_y = int.Parse(coords[1]);
 						map_id = 10000 + i;
 						if (MapLocations[i].GetComponentInChildren<AnimateTiledTexture>()._sprite == 22) {
 							Engine.instance.MapOverlay.GetComponent<Overlay>().Nimi.text = "[FFFF66]无信息\n[aaaaaa]未能阅读地图";
 						} else
-						Engine.instance.MapOverlay.GetComponent<Overlay>().Nimi.text = "" + youth[2] + "";
+						Engine.instance.MapOverlay.GetComponent<Overlay>().Nimi.text = "" + coords[2] + "";
 					} else {
 
 						
-						string asja = "岛屿";
+						string kind = "岛屿";
 						// Field 5 values "1" and "999" are towns. The same values choose sprite 2
 						// on the map.
 						if (IslandGenerator.instance.RawIslandData[i][5] == "1" || IslandGenerator.instance.RawIslandData[i][5] == "999") {
-							asja = "城镇";
+							kind = "城镇";
 						}
 						if (MapLocations[i].GetComponentInChildren<AnimateTiledTexture>()._sprite == 22) {
 							Engine.instance.MapOverlay.GetComponent<Overlay>().Nimi.text = "[FFFF66]无信息\n[aaaaaa]未能阅读地图";
 						} else if (IslandGenerator.instance.RawIslandData[i][4] == "explored") {
-							Engine.instance.MapOverlay.GetComponent<Overlay>().Nimi.text = "[FFFF66]" + asja + "[-] [66FF66](已探索) [-] \n" + IslandGenerator.instance.RawIslandData[i][0];
+							Engine.instance.MapOverlay.GetComponent<Overlay>().Nimi.text = "[FFFF66]" + kind + "[-] [66FF66](已探索) [-] \n" + IslandGenerator.instance.RawIslandData[i][0];
 							// Population and building lines need a record with more than nine
 							// fields. The "?"-separated field 3 is counted as residents.
 							if (IslandGenerator.instance.RawIslandData[i].size > 9) {
@@ -1543,7 +1543,7 @@ public class PauseMenu : MonoBehaviour {
 							}
 						} else {
 							
-							Engine.instance.MapOverlay.GetComponent<Overlay>().Nimi.text = "[FFFF66]" + asja + "[-]\n" + IslandGenerator.instance.RawIslandData[i][0];
+							Engine.instance.MapOverlay.GetComponent<Overlay>().Nimi.text = "[FFFF66]" + kind + "[-]\n" + IslandGenerator.instance.RawIslandData[i][0];
 						}
 						map_id = i;
 					}}

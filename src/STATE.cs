@@ -1676,9 +1676,9 @@ public class STATE : MonoBehaviour {
             // Boss difficulty is 1000 plus the boss index. Two draws can pick the same ship, and
             // the later boss then replaces the earlier one.
             for (int i = 0; i < Bosses.Count; i++) {
-                int iin = UnityEngine.Random.Range(0, SHIPS.size);
-                SHIPS[iin].dificulty = 1000 + Bosses[i];
-                SHIPS[iin].crew_name = Engine.instance.LIBRARY.GenerateRandomCrewName();
+                int ship_index = UnityEngine.Random.Range(0, SHIPS.size);
+                SHIPS[ship_index].dificulty = 1000 + Bosses[i];
+                SHIPS[ship_index].crew_name = Engine.instance.LIBRARY.GenerateRandomCrewName();
             }
         }
 

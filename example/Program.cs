@@ -1,4 +1,4 @@
-// The host's part: builds the scene, runs frames and reads the typed commands of DESIGN.md.
+// The host's part: builds the scene, runs frames and reads the typed commands that README lists.
 using System;
 using System.Collections;
 using System.Globalization;
@@ -137,7 +137,7 @@ public static class Program
         {
             GameObject caller = Scene.Find(arg);
             if (caller == null && !HasStringHandler(go, method)) caller = new GameObject(arg);
-            value = caller != null ? (object)caller.transform : arg;
+            value = caller != null ? caller.transform : arg;
         }
         go.SendMessage(method, value);
         Frames(1);

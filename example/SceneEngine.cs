@@ -442,7 +442,7 @@ public static partial class Scene
         {
             GameObject part = Obj(f.Name, go);
             if (f.FieldType == typeof(GameObject)) part.AddComponent<UISprite>();
-            f.SetValue(sheet, f.FieldType == typeof(GameObject) ? (object)part : part.AddComponent(f.FieldType));
+            f.SetValue(sheet, f.FieldType == typeof(GameObject) ? part : part.AddComponent(f.FieldType));
         }
         // Morale and hunger flash when they fall under 30 %.
         foreach (UILabel percent in new[] { sheet.STAT_TEXT_MORALE, sheet.STAT_TEXT_HUNGER })

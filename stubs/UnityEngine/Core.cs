@@ -134,7 +134,7 @@ namespace UnityEngine
                     if (eq < 0 || line.Length < eq + 3) continue;
                     string key = Unescape(line.Substring(0, eq)), v = Unescape(line.Substring(eq + 3));
                     char type = line[eq + 1];
-                    values[key] = type == 'i' ? int.Parse(v) : type == 'f' ? (object)float.Parse(v, System.Globalization.CultureInfo.InvariantCulture) : v;
+                    values[key] = type == 'i' ? int.Parse(v) : type == 'f' ? float.Parse(v, System.Globalization.CultureInfo.InvariantCulture) : v;
                 }
                 return values;
             }

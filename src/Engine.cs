@@ -1542,14 +1542,14 @@ public class Engine : MonoBehaviour
     {
         if (HitEffects.Count > 0)
         {
-            GameObject particle = (Instantiate(HitEffects[UnityEngine.Random.Range(0, HitEffects.Count)].Effect, pos, new Quaternion(0, 0, 0, 0))) as GameObject;
+            Instantiate(HitEffects[UnityEngine.Random.Range(0, HitEffects.Count)].Effect, pos, new Quaternion(0, 0, 0, 0));
         }
     }
     internal void DeathEffect(Vector3 pos)
     {
         if (DeathEffects.Count > 0)
         {
-            GameObject particle = (Instantiate(DeathEffects[UnityEngine.Random.Range(0, DeathEffects.Count)].Effect, pos, new Quaternion(0, 0, 0, 0))) as GameObject;
+            Instantiate(DeathEffects[UnityEngine.Random.Range(0, DeathEffects.Count)].Effect, pos, new Quaternion(0, 0, 0, 0));
         }
     }
 
@@ -1560,8 +1560,7 @@ public class Engine : MonoBehaviour
     {
         if (OtherEffects.Count > 0)
         {
-            GameObject particle = (Instantiate(OtherEffects[index].Effect, pos, new Quaternion(0, 0, 0, 0))) as GameObject;
-            return particle;
+            return Instantiate(OtherEffects[index].Effect, pos, new Quaternion(0, 0, 0, 0)) as GameObject;
         }
         return null;
     }
@@ -1569,7 +1568,7 @@ public class Engine : MonoBehaviour
     {
         if (BloodEffects.Count > 0)
         {
-            GameObject particle = (Instantiate(BloodEffects[UnityEngine.Random.Range(0, BloodEffects.Count)].Effect, pos, new Quaternion(0, 0, 0, 0))) as GameObject;
+            Instantiate(BloodEffects[UnityEngine.Random.Range(0, BloodEffects.Count)].Effect, pos, new Quaternion(0, 0, 0, 0));
         }
     }
 

@@ -3186,8 +3186,7 @@ public class Simulation : MonoBehaviour
     /// </summary>
     internal int CanDoActionMorale(Pirate pi)
     {
-        int raf = 2;
-        return raf;
+        return 2;
     }
 
     private int ShipItemUnderUs(Vector3 pos)

@@ -53,7 +53,7 @@ public class Simulation : MonoBehaviour
     internal float Y = 0f;
     internal int SAILING = 0;
     internal int MINUTES_SAIL_CURRENT = 0;
-    Vector3 samez = Vector3.zero;
+    Vector3 item_at_pirate_depth = Vector3.zero;
     internal bool night;
     internal bool pause;
 
@@ -153,10 +153,10 @@ public class Simulation : MonoBehaviour
         if (shipitem != null && shipitem.team == pi.STATS.TEAM || shipitem.team == 2 && pi.STATS.TEAM == 1)
         {
             int inuseby = shipitem.INUSEBY;
-            samez = shipitem.transform.position;
-            // samez keeps the item position at the pirate's own depth. Simulation_RepairHull and
+            item_at_pirate_depth = shipitem.transform.position;
+            // The item position is kept at the pirate's own depth. Simulation_RepairHull and
             // Simulation_Sleep measure distance against it, so it must be set before they run.
-            samez = new Vector3(samez.x, samez.y, pi.prefab.transform.position.z);
+            item_at_pirate_depth = new Vector3(item_at_pirate_depth.x, item_at_pirate_depth.y, pi.prefab.transform.position.z);
 
             // Jobs run only on free items or items already claimed by this crew index.
             if (inuseby == -1 || inuseby == i)
@@ -2530,7 +2530,7 @@ public class Simulation : MonoBehaviour
 
                 // Repair works within 2 units, which is four times closeby, of the item at the
                 // pirate's depth.
-                if (Vector3.Distance(pi.prefab.transform.position, samez) > closeby * 4)
+                if (Vector3.Distance(pi.prefab.transform.position, item_at_pirate_depth) > closeby * 4)
                 {
                     // too far away
                     if (pi.pathdelay < Time.time)
@@ -3049,9 +3049,9 @@ public class Simulation : MonoBehaviour
                 busywithaction = true;
                 pi.STATS.PREFFERED_SHIPITEM = x;
 
-                // The pirate must be within 0.9 of the bed at its own depth, via samez, before
+                // The pirate must be within 0.9 of the bed at its own depth, via item_at_pirate_depth, before
                 // MakeSleep runs.
-                if (Vector3.Distance(pi.prefab.transform.position, samez) > 0.9f)
+                if (Vector3.Distance(pi.prefab.transform.position, item_at_pirate_depth) > 0.9f)
                 {
                     pi.goingto = Vector3.zero;
                     pi.GOTO(shipitem.transform.position);

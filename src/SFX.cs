@@ -43,7 +43,7 @@ public class SFX : MonoBehaviour
 		ingame = true;
 	}
 
-	public int reff ()
+	public int FreeSource ()
 	{
 		for(int i=0; i<sources.Count; i++)
 		{
@@ -123,46 +123,46 @@ public class SFX : MonoBehaviour
 		}
 	}
 
-	IEnumerator FadeOut(AudioSource sourc)
+	IEnumerator FadeOut(AudioSource source)
 	{	
 		// The "-" name marks a fading or faded-out source, so the menu volume sync in Update
 		// leaves it to fall silent.
-		sourc.name = "-";
+		source.name = "-";
 		// Each step lowers volume by 0.01, so a fade from 1 takes about 100 steps and at least one
 		// second.
-		while (sourc.volume > 0f)
+		while (source.volume > 0f)
 		{
-		sourc.volume -= 0.01f;
+		source.volume -= 0.01f;
 
 		yield return new WaitForSeconds(0.01f);
 		}
 
-		sourc.Stop();
+		source.Stop();
 	}
 
-	IEnumerator FadeTo(AudioSource sourc, float val)
+	IEnumerator FadeTo(AudioSource source, float val)
 	{	
 		// The 0.06 tolerance is above the 0.05 step, so the loop settles instead of overshooting
 		// back and forth around the target.
-		while (Mathf.Abs(sourc.volume- val) > 0.06f)
+		while (Mathf.Abs(source.volume- val) > 0.06f)
 		{
-			if (sourc.volume < val)
-				sourc.volume += 0.05f;
+			if (source.volume < val)
+				source.volume += 0.05f;
 			else
-				sourc.volume -= 0.05f;
+				source.volume -= 0.05f;
 			
 			yield return new WaitForSeconds(0.01f);
 		}
 	}
 
-	void FadeTo2(AudioSource sourc, float val)
+	void FadeTo2(AudioSource source, float val)
 	{	
-		while (sourc.volume != val)
+		while (source.volume != val)
 		{
-			if (sourc.volume < val)
-				sourc.volume += 0.05f;
+			if (source.volume < val)
+				source.volume += 0.05f;
 			else
-				sourc.volume -= 0.05f;
+				source.volume -= 0.05f;
 		}
 	}
 	
@@ -175,10 +175,10 @@ public class SFX : MonoBehaviour
 			{
 				// Returns -1 when every pooled source is busy and the pool is at
 				// MaxSourcesAllowed; the sound is then dropped rather than cutting off another.
-				int ref2 = reff();
-				if (ref2 == -1) return;
+				int source_index = FreeSource();
+				if (source_index == -1) return;
 				
-				var s = sources[ref2];
+				var s = sources[source_index];
 
 				// INIT
 
@@ -210,8 +210,8 @@ public class SFX : MonoBehaviour
 				
 				// pitch and vol are stored per slot so Update can rescale pitch and FadeClipTo and the
 				// menu sync can scale the clip's own volume; both lists stay index-aligned with sources.
-				pitch[ref2] = s.pitch;
-				vol[ref2] = CLIP[i].Volume;
+				pitch[source_index] = s.pitch;
+				vol[source_index] = CLIP[i].Volume;
 				s.Play();
 				break;
 			}
@@ -225,10 +225,10 @@ public class SFX : MonoBehaviour
 		{
 			if (CLIP[i] != null && CLIP[i].CLIP != null && CLIP[i].CLIP.name == clipname)
 			{
-				int ref2 = reff();
-				if (ref2 == -1) return;
+				int source_index = FreeSource();
+				if (source_index == -1) return;
 
-				var s = sources[ref2];
+				var s = sources[source_index];
 
 				// INIT
 
@@ -257,8 +257,8 @@ public class SFX : MonoBehaviour
 				
 				s.pitch = _pitch;
 				
-				pitch[ref2] = s.pitch;
-				vol[ref2] = CLIP[i].Volume;
+				pitch[source_index] = s.pitch;
+				vol[source_index] = CLIP[i].Volume;
 				s.Play();
 				break;
 			}

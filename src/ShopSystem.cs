@@ -142,7 +142,7 @@ public class ShopSystem
                     {
                         // Shown speed is (35 - DELAY*3) / 10; for example a DELAY of 5 gives 2.00.
                         // It is negative once DELAY passes 11.
-                        float as_s = (35 - (Engine.instance.Equips.RangedWeapons[int.Parse(cut_item[i]) - 1000].DELAY[0] * 3)) / 10.0f;
+                        float attack_speed = (35 - (Engine.instance.Equips.RangedWeapons[int.Parse(cut_item[i]) - 1000].DELAY[0] * 3)) / 10.0f;
 
                         sh_item.INFO.text = Engine.instance.Equips.RangedWeapons[int.Parse(cut_item[i]) - 1000].TAG;
                         sh_item.PRICE.text = Engine.instance.OurShipDATA.SIM_LOGIC.GetFinalShopPrice(Engine.instance.Equips.RangedWeapons[int.Parse(cut_item[i]) - 1000].COST).ToString();
@@ -150,18 +150,18 @@ public class ShopSystem
                         // RANGE of 250 shows as 2.50.
                         sh_item.DESC1.text = "伤害 [" + "FFFF35" + "]" + Engine.instance.Equips.RangedWeapons[int.Parse(cut_item[i]) - 1000].DAMAGE[0] + "[-]" +
                                                  "\n射程 [" + "FFFF35" + "]" + string.Format("{0:0.00}", Engine.instance.Equips.RangedWeapons[int.Parse(cut_item[i]) - 1000].RANGE[0] / 100.0f) + "[-]";
-                        sh_item.DESC2.text =     "速度 [" + "FFFF35" + "]" + string.Format("{0:0.00}", as_s) + "[-]" +
+                        sh_item.DESC2.text =     "速度 [" + "FFFF35" + "]" + string.Format("{0:0.00}", attack_speed) + "[-]" +
                                                  "\n敲打 [" + "FFFF35" + "]" + string.Format("{0:0.00}", Engine.instance.Equips.RangedWeapons[int.Parse(cut_item[i]) - 1000].KNOK[0] / 100.0f) + "[-]";
                     }
                     else
                     {
-                        float as_s = (35 - (Engine.instance.Equips.Weapons[int.Parse(cut_item[i])].DELAY[0] * 3)) / 10.0f;
+                        float attack_speed = (35 - (Engine.instance.Equips.Weapons[int.Parse(cut_item[i])].DELAY[0] * 3)) / 10.0f;
 
                         sh_item.INFO.text = Engine.instance.Equips.Weapons[int.Parse(cut_item[i])].TAG;
                         sh_item.PRICE.text = Engine.instance.OurShipDATA.SIM_LOGIC.GetFinalShopPrice(Engine.instance.Equips.Weapons[int.Parse(cut_item[i])].COST).ToString();
                         sh_item.DESC1.text = "伤害 [" + "FFFF35" + "]" + Engine.instance.Equips.Weapons[int.Parse(cut_item[i])].DAMAGE[0] + "[-]" +
                                                  "\n射程 [" + "FFFF35" + "]" + string.Format("{0:0.00}", Engine.instance.Equips.Weapons[int.Parse(cut_item[i])].RANGE[0] / 100.0f) + "[-]";
-                        sh_item.DESC2.text = "速度 [" + "FFFF35" + "]" + string.Format("{0:0.00}", as_s) + "[-]" +
+                        sh_item.DESC2.text = "速度 [" + "FFFF35" + "]" + string.Format("{0:0.00}", attack_speed) + "[-]" +
                                                  "\n敲打 [" + "FFFF35" + "]" + string.Format("{0:0.00}", Engine.instance.Equips.Weapons[int.Parse(cut_item[i])].KNOK[0] / 100.0f) + "[-]";
                     }
                 }
@@ -255,28 +255,28 @@ public class ShopSystem
                 TWEEN.to = Vector3.zero + new Vector3(0, -2 * i, 0);
                 TWEEN.Play(true);
 
-                int IT = Engine.instance.OurShipDATA.ITEMS[i].index;
+                int item_index = Engine.instance.OurShipDATA.ITEMS[i].index;
                 if (Engine.instance.OurShipDATA.ITEMS[i].category == "wep" || Engine.instance.OurShipDATA.ITEMS[i].category == "r wep")
                 {
-                    sh_item.INFO.text = "[" + "FF8888" + "]" + Engine.instance.Equips.ITEMS[IT].WEAPON_NAME + "[-]";
-                    sh_item.PRICE.text = Engine.instance.OurShipDATA.SIM_LOGIC.GetFinalShopSellPrice((int)Engine.instance.Equips.ITEMS[IT].PRICE).ToString();
-                    sh_item.DESC1.text = "伤害 [" + "FFFF35" + "]" + ((int)Engine.instance.Equips.ITEMS[IT].DAMAGE).ToString() + "[-]" +
-                                                 "\n射程 [" + "FFFF35" + "]" + string.Format("{0:0.00}", Engine.instance.Equips.ITEMS[IT].RANGE / 100.0f).ToString() + "[-]";
-                    float as_s = (35 - (Engine.instance.Equips.ITEMS[IT].DELAY * 3)) / 10.0f;
-                    sh_item.DESC2.text =     "速度 [" + "FFFF35" + "]" + string.Format("{0:0.00}", as_s).ToString() + "[-]" +
-                                                 "\n敲打 [" + "FFFF35" + "]" + string.Format("{0:0.00}", Engine.instance.Equips.ITEMS[IT].KNOK / 100.0f).ToString() + "[-]";
+                    sh_item.INFO.text = "[" + "FF8888" + "]" + Engine.instance.Equips.ITEMS[item_index].WEAPON_NAME + "[-]";
+                    sh_item.PRICE.text = Engine.instance.OurShipDATA.SIM_LOGIC.GetFinalShopSellPrice((int)Engine.instance.Equips.ITEMS[item_index].PRICE).ToString();
+                    sh_item.DESC1.text = "伤害 [" + "FFFF35" + "]" + ((int)Engine.instance.Equips.ITEMS[item_index].DAMAGE).ToString() + "[-]" +
+                                                 "\n射程 [" + "FFFF35" + "]" + string.Format("{0:0.00}", Engine.instance.Equips.ITEMS[item_index].RANGE / 100.0f).ToString() + "[-]";
+                    float attack_speed = (35 - (Engine.instance.Equips.ITEMS[item_index].DELAY * 3)) / 10.0f;
+                    sh_item.DESC2.text =     "速度 [" + "FFFF35" + "]" + string.Format("{0:0.00}", attack_speed).ToString() + "[-]" +
+                                                 "\n敲打 [" + "FFFF35" + "]" + string.Format("{0:0.00}", Engine.instance.Equips.ITEMS[item_index].KNOK / 100.0f).ToString() + "[-]";
                 }
                 else if (Engine.instance.OurShipDATA.ITEMS[i].category == "tiles")
                 {
-                    sh_item.INFO.text = "[" + "88FF88" + "]" + Engine.instance.Tiles[IT].NAME + "[-]";
-                    sh_item.PRICE.text = Engine.instance.OurShipDATA.SIM_LOGIC.GetFinalShopSellPrice(Engine.instance.Tiles[IT].COST).ToString();
+                    sh_item.INFO.text = "[" + "88FF88" + "]" + Engine.instance.Tiles[item_index].NAME + "[-]";
+                    sh_item.PRICE.text = Engine.instance.OurShipDATA.SIM_LOGIC.GetFinalShopSellPrice(Engine.instance.Tiles[item_index].COST).ToString();
                     sh_item.DESC1.text = "数量：" + Engine.instance.OurShipDATA.ITEMS[i].amount;
                     sh_item.DESC2.text = string.Empty;
                 }
                 else if (Engine.instance.OurShipDATA.ITEMS[i].category == "passive")
                 {
-                    sh_item.INFO.text = "[" + "8888FF" + "]" + Engine.instance.Equips.PassiveItems[IT].TAG + "[-]";
-                    sh_item.PRICE.text = Engine.instance.OurShipDATA.SIM_LOGIC.GetFinalShopSellPrice(Engine.instance.Equips.PassiveItems[IT].price).ToString();
+                    sh_item.INFO.text = "[" + "8888FF" + "]" + Engine.instance.Equips.PassiveItems[item_index].TAG + "[-]";
+                    sh_item.PRICE.text = Engine.instance.OurShipDATA.SIM_LOGIC.GetFinalShopSellPrice(Engine.instance.Equips.PassiveItems[item_index].price).ToString();
                     sh_item.DESC1.text = "数量：" + Engine.instance.OurShipDATA.ITEMS[i].amount;
                     sh_item.DESC2.text = string.Empty;
                 }

@@ -3550,8 +3550,11 @@ public class ShipData : MonoBehaviour
                 Engine.instance.CharSheet.GetComponent<TweenPosition>().Play(false);
                 Engine.instance.selected_pirate = -1;
             }
-            else if (Crew.IndexOf(victim) != -1 && Crew.IndexOf(victim) < Engine.instance.selected_pirate)
-                Engine.instance.selected_pirate--;
+            else
+            {
+                int index = Crew.IndexOf(victim);
+                if (index != -1 && index < Engine.instance.selected_pirate) Engine.instance.selected_pirate--;
+            }
         }
     }
 
